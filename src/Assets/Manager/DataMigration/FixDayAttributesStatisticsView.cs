@@ -1,0 +1,35 @@
+using Microsoft.Data.Sqlite;
+using SqliteExtensions.DataMigration;
+
+namespace Assets.Manager.DataMigration
+{
+    [ScriptOrder(83)]
+    [ScriptId("919d040c-b94e-4d5f-8ecb-896dcc971085")]
+    public class FixDayAttributesStatisticsView : IDataMigrationScript
+    {
+        public void Migrate(SqliteCommand cmd)
+        {
+            // DROP VIEW has no IF EXISTS, so the view must already exist. The date keeps only the
+            // day, so all plans on one day form one group.
+            cmd.CommandText = @"
+                DROP VIEW DayAttributesStatistics;
+
+                CREATE VIEW DayAttributesStatistics AS 
+                    SELECT 
+                        strftime('%Y-%m-%d 00:00:00', pic.date) as date,
+                        coalesce(t.original_team_id, t.id) as team_id, 
+                        ROUND(SUM(CAST(s.technics AS REAL))/COUNT(*)) AS avarage_technics,
+                        ROUND(SUM(CAST(s.tactics AS REAL))/COUNT(*)) AS avarage_tactics,
+                        ROUND(SUM(CAST(s.fun AS REAL))/COUNT(*)) AS avarage_fun,
+                        ROUND(SUM(CAST(s.fitness AS REAL))/COUNT(*)) AS avarage_fitness 
+                    FROM SceneInPackage sip 
+                    INNER JOIN Package p ON p.id = sip.package_id
+                    INNER JOIN Team t ON t.id = p.team_id
+                    INNER JOIN PackageInCalendar pic ON pic.id = p.id
+                    LEFT JOIN Scene s ON sip.scene_id = s.id 
+                    GROUP BY strftime('%Y-%m-%d 00:00:00', pic.date), p.team_id;
+            ";
+            cmd.ExecuteNonQuery();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace GALLANIX.MVVM
+{
+    /// <summary>
+    /// Entered text arrives only through onComplete. The options overload bundles its settings into
+    /// one object.
+    /// </summary>
+    public interface ITextInputDialogPresenter
+    {
+        void Show(string message, Action<string> onComplete, Action onCancel);
+        void Show(TextInputDialogOptions options);
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Puck line kinds come before player kinds, and PUCK_PASS, being zero, is the default.
+/// </summary>
+public enum LinienType { PUCK_PASS, PUCK_BANDEN_PASS, PUCK_VORLEGER, PUCK_DUMP_IN, PUCK_SHOT, PLAYER_LAUFEN_MIT_PUCK_VW, PLAYER_LAUFEN_MIT_PUCK_RW, PLAYER_LAUFEN_MIT_PUCK_SW, PLAYER_LAUFEN_OHNE_PUCK_VW, PLAYER_LAUFEN_OHNE_PUCK_RW, PLAYER_LAUFEN_OHNE_PUCK_SW };

@@ -1,0 +1,8 @@
+public enum OnIceEventType
+{
+  /// <summary>
+  /// START is zero and ENDE is last. Members across both lines are numbered by position.
+  /// </summary>
+  START, PUCK_AUFNAHME, PUCK_DROP, PUCK_DUMP_IN, SKATE, PASS, SCHUSS_GEZOGEN, SCHUSS_SNAP, SCHUSS_SLAP, SCHUSS_BACKHAND, BREMSEN,
+  DREHEN, DREHEN_LINKS, DREHEN_RECHTS, BODYCHECK, BODYCHECK_BEKOMMEN, BLOCK, BLOCK_LIEGEND, TIMING_PUNKT, ENDE
+};

@@ -1,0 +1,4 @@
+/// <summary>
+/// STILL is zero, so an unset puck animation reads STILL.
+/// </summary>
+public enum PuckAnimationType { STILL, PASS, SHOT, DUMP }

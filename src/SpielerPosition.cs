@@ -1,0 +1,4 @@
+/// <summary>
+/// STURM is zero and the default, and COACH is last.
+/// </summary>
+public enum SpielerPosition { STURM, VERTEIDIGUNG, TORHUETER, COACH };

@@ -1,0 +1,9 @@
+namespace SqliteExtensions.Synchronization
+{
+    public class AsyncActionResults
+    {
+        public AsyncActionResult Result { get; set; }
+
+        public object AdditionalData { get; set; }
+    }
+}

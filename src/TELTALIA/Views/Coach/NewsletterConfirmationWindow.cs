@@ -1,0 +1,127 @@
+using GALLANIX;
+using GALLANIX.UI.Routing;
+using GALLANIX.UI.UserControls;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using GALLANIX.UI.Model;
+using GALLANIX.MVVM;
+using GALLANIX.MVVM.View;
+using GALLANIX.MVVM.ViewModel;
+using GALLANIX.MVVM.Commands;
+using NoesisExtensions;
+using NoesisExtensions.Utilities;
+using NoesisExtensions.Binding;
+using NoesisExtensions.Animation;
+using UnityEngine;
+using System;
+using Noesis;
+using NoesisExtensions.UI.Routing;
+using BestHTTP;
+using TELTALIA.Models;
+using TELTALIA.Services;
+using TELTALIA.DataAccess;
+using TELTALIA.EZText.Models;
+using TELTALIA.EZText.Services;
+using TELTALIA.Services.StateManagement;
+using TELTALIA.Analytics;
+using TELTALIA.UI.Models;
+using TELTALIA.UI;
+using TELTALIA.Multiplayer;
+using TELTALIA.Multiplayer.SignalR;
+using TELTALIA.ViewModels.Shared;
+using TELTALIA.ViewModels.Coach;
+using TELTALIA.ViewModels.Scheduler;
+using TELTALIA.ViewModels.Player;
+using TELTALIA.ViewModels;
+using TELTALIA.ViewModels.Members;
+using TELTALIA.ViewModels.Auth;
+using TELTALIA.ViewModels.Admin;
+using TELTALIA.Services.StateManagement.Actions;
+using TELTALIA.Scheduler;
+using Microsoft.Extensions.Configuration;
+using TELTALIA.Admin;
+using CV.Logging.Unity;
+using TELTALIA.Members;
+using Serilog;
+using Serilog.Sinks.File;
+using ICSharpCode.SharpZipLib.Zip;
+using System.IO.Compression;
+using Serilog.Extensions.Logging;
+using Serilog.Sinks.Http;
+using Serilog.Formatting.Compact;
+using Microsoft.Extensions.Logging.Abstractions;
+using GALLANIX.UI;
+using TELTALIA.CI.Tasks;
+using TELTALIA.CI;
+using CV.Logging;
+using TELTALIA.Player.Core;
+using TELTALIA.Team;
+using TELTALIA.Scheduler.ViewModels;
+using TELTALIA.Scheduler.Views;
+using TELTALIA.Analytics.SQLiteEventSerializer;
+using TELTALIA.Services.Navigation;
+using Unity.Services.Core;
+
+namespace TELTALIA.Views.Coach
+{
+    /// <summary>
+    /// Confirmation window; all behaviour is in the view model, and this class only hosts it and
+    /// passes navigation through.
+    /// </summary>
+    public class NewsletterConfirmationWindow : NoesisUserControl
+    {
+        private NewsletterConfirmationViewModel _viewModel;
+        
+        //used for hosting in a window
+        public NewsletterConfirmationWindow()
+        {
+
+        }
+
+        /// <summary>
+        /// InitializeComponent runs before the view model is assigned. That is fine because
+        /// DataContext is set in OnInitialized, which runs after the constructor finishes.
+        /// </summary>
+        [ActivatorUtilitiesConstructor]
+        public NewsletterConfirmationWindow(NewsletterConfirmationViewModel viewModel)
+        {
+            InitializeComponent();
+            _viewModel = viewModel;
+
+        }
+
+        private void InitializeComponent()
+        {
+            Noesis.GUI.LoadComponent(this, @"Assets/Manager/Views/Coach/NewsletterConfirmationWindow.xaml");
+        }
+
+        protected override void OnInitialized(object sender, Noesis.EventArgs args)
+        {
+            DataContext = _viewModel;
+        }
+
+        protected override void OnUnloaded(object sender, RoutedEventArgs args)
+        {
+        }
+
+
+        /// <summary>
+        /// These are plain public methods; the class does not implement INavigationAware, so
+        /// callers need the concrete type.
+        /// </summary>
+        public void NavigateTo(Action<string, object[]> navigationRequest, params object[] parameters)
+        {
+            _viewModel.NavigateTo(navigationRequest, parameters);
+        }
+        public void RequestNavigateFrom(Action navigateFrom)
+        {
+            // Closing is never blocked and needs no cleanup, so both exits just run their
+            // callbacks.
+            navigateFrom();
+        }
+        public void NavigateFrom(Action navigationEnded)
+        {
+            navigationEnded();
+        }
+    }
+}

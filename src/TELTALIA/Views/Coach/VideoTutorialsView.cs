@@ -1,0 +1,76 @@
+using TELTALIA.Base;
+using TELTALIA.ViewModels.Coach;
+using GALLANIX;
+using GALLANIX.MVVM;
+using GALLANIX.UI.UserControls;
+using Noesis;
+using Microsoft.Extensions.DependencyInjection;
+using System;
+
+namespace TELTALIA.Views.Coach
+{
+	/// <summary>
+	/// Tutorials page; all navigation logic is passed to the view model.
+	/// </summary>
+	public class VideoTutorialsView : NoesisUserControl, INavigationAware
+	{
+		#region Fields
+
+		private VideoTutorialsViewModel _viewModel;
+        private System.Action _navigationEnded;
+
+		#endregion // Fields
+
+		#region Constructor
+
+		public VideoTutorialsView()
+        {
+        }
+
+		[ActivatorUtilitiesConstructor]
+		public VideoTutorialsView(VideoTutorialsViewModel viewModel)
+		{
+			_viewModel = viewModel;
+
+			InitializeComponent();
+		}
+
+		#endregion // Constructor
+
+		#region UserControl
+
+		private void InitializeComponent()
+		{
+			GUI.LoadComponent(this, @"Assets/Manager/Views/Coach/VideoTutorialsView.xaml");
+		}
+
+		protected override void OnInitialized(object sender, Noesis.EventArgs args)
+		{
+			DataContext = _viewModel;
+        }
+
+		protected override void OnUnloaded(object sender, RoutedEventArgs args)
+		{
+		}
+
+		public void NavigateTo(System.Action<string, object[]> navigateAway, params object[] parameters)
+		{
+			_viewModel.NavigateTo(navigateAway, parameters);
+		}
+
+		public void RequestNavigateFrom(System.Action navigateFrom)
+		{
+			navigateFrom.Invoke();
+		}
+
+		/// <summary>
+		/// The callback is only stored here, not invoked. Navigation away from this view finishes
+		/// only if something invokes _navigationEnded.
+		/// </summary>
+		public void NavigateFrom(System.Action navigationEnded)
+		{
+			_navigationEnded = navigationEnded;
+        }
+        #endregion // UserControl
+    }
+}
