@@ -1,4 +1,3 @@
-using GALLANIX.CanvasTest;
 using System;
 using UnityEngine;
 

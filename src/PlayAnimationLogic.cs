@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DalmeLin;
 
 /// <summary>
 /// State machine for drill playback. LateUpdate runs the current state only while on is true, and

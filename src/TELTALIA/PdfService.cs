@@ -1,4 +1,3 @@
-using TELTALIA.Base;
 using TELTALIA.DataAccess;
 using TELTALIA.Logging;
 using TELTALIA.Models;

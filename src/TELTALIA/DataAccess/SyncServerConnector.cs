@@ -1,5 +1,4 @@
 using GALLANIX;
-using SqliteExtensions.Sqlite;
 using SqliteExtensions.Synchronization;
 
 using BestHTTP;

@@ -1,10 +1,7 @@
 using GALLANIX;
-using CV.Extensions;
 using TELTALIA.DataAccess.AsyncActionProviders;
 using TELTALIA.DataAccess.Files;
-using TELTALIA.DataAccess.Sqlite;
 
-using TELTALIA.Enums;
 using TELTALIA.Models;
 using TELTALIA.Models.Queryable;
 using TELTALIA.Utilities;
@@ -12,11 +9,8 @@ using TELTALIA.Utilities;
 using Microsoft.Data.Sqlite;
 
 using SqliteExtensions;
-using SqliteExtensions.Enums;
 using SqliteExtensions.Logging;
-using SqliteExtensions.Mappings;
 using SqliteExtensions.Migrations;
-using SqliteExtensions.Sqlite;
 using SqliteExtensions.Synchronization;
 using SqliteExtensions.Utilities;
 

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 
 namespace TELTALIA.DataAccess
 {
-    using TELTALIA.Common;
 
     /// <summary>
     /// Wraps single server calls in callbacks. A null response is reported as 503 "No internet

@@ -1,6 +1,5 @@
 using GALLANIX;
 using GALLANIX.MVVM;
-using TELTALIA.Maintenance;
 using TELTALIA.Models;
 using TELTALIA.ViewModels;
 using TELTALIA.ViewModels.Mobile;

@@ -4,7 +4,6 @@ namespace GALLANIX.UI.UserControls
     using Localization;
     using MVVM;
     using Noesis;
-    using Dispatch;
     using UnityEngine;
 
     /// <summary>

@@ -2,7 +2,6 @@ using TELTALIA.Models;
 using TELTALIA.Models.Queryable;
 using Microsoft.Data.Sqlite;
 using SqliteExtensions.Synchronization;
-using SqliteExtensions.Synchronization.Transactions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

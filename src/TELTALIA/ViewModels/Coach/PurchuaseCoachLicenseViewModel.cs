@@ -3,14 +3,9 @@ using System.Windows.Input;
 
 using GALLANIX.MVVM;
 using GALLANIX.Localization;
-using CV.Sales;
 
 using TELTALIA.DataAccess;
-using CV.Logging;
-using TELTALIA.BusinessLogic;
-using TELTALIA.Common;
 using TELTALIA.Models;
-using TELTALIA.StateTransitions;
 using Serilog;
 using UnityEngine;
 

@@ -1,16 +1,11 @@
 using GALLANIX;
-using CV.Backup;
 using GALLANIX.Localization;
 using GALLANIX.MVVM;
-using CV.Series;
-using CV.Translation;
 using GALLANIX.UI;
-using TELTALIA.Backup;
 using TELTALIA.DataAccess;
 using TELTALIA.Helpers;
 using TELTALIA.Logging;
 using TELTALIA.Models;
-using TELTALIA.Series;
 using TELTALIA.Utilities;
 using System;
 using System.Collections.Generic;

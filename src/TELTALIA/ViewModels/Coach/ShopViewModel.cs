@@ -1,8 +1,6 @@
-using CV.Backup;
 using GALLANIX.Localization;
 using GALLANIX.MVVM;
 using GALLANIX.UI;
-using TELTALIA.Backup;
 using TELTALIA.Utilities;
 using System.Windows.Input;
 using TELTALIA.Models;

@@ -1,8 +1,5 @@
-using CV.Backup;
 using GALLANIX.Localization;
 using GALLANIX.MVVM;
-using CV.Translation;
-using TELTALIA.Backup;
 using TELTALIA.Models;
 using System;
 using System.Collections.ObjectModel;

@@ -17,10 +17,8 @@ using TELTALIA.Models;
 using TELTALIA.DataAccess;
 using SqliteExtensions.Synchronization;
 using TELTALIA.Views;
-using TELTALIA.Messages;
 using System.Xml.Linq;
 using TELTALIA.Logging;
-using TELTALIA.Views.Choose_Team;
 
 #endregion
 

@@ -10,7 +10,6 @@ using GALLANIX;
 using GALLANIX.MVVM;
 using GALLANIX.MVVM.View;
 using OneOf;
-using AmbitiousSurvivor;
 using EventArgs = Noesis.EventArgs;
 
 namespace TELTALIA.Views.Coach

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System;
 using TELTALIA.ViewModels.Shared;
 using TELTALIA.Models;
-using UI;
 
 namespace TELTALIA.Views.Coach
 {

@@ -1,6 +1,5 @@
 using GALLANIX.MVVM;
 using GALLANIX.MVVM.View;
-using GALLANIX.MVVM.ViewModel;
 using TELTALIA.Models;
 using TELTALIA.ViewModels.Shared;
 using Microsoft.Extensions.DependencyInjection;

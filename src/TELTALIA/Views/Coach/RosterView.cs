@@ -1,7 +1,6 @@
 using GALLANIX.Localization;
 using GALLANIX.MVVM;
 using GALLANIX.MVVM.View;
-using GALLANIX.MVVM.ViewModel;
 using GALLANIX.UI.UserControls;
 using TELTALIA.Helpers;
 using TELTALIA.ViewModels.Coach;

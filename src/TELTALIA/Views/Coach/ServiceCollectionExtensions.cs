@@ -1,6 +1,5 @@
 using GALLANIX.MVVM.View;
 using TELTALIA.ViewModels.Shared;
-using TELTALIA.Views.Shared;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace TELTALIA.Views.Coach

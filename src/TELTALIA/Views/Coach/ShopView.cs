@@ -1,4 +1,3 @@
-using TELTALIA.Base;
 using TELTALIA.ViewModels.Coach;
 using GALLANIX;
 using GALLANIX.MVVM;

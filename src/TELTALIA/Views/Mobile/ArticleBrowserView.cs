@@ -6,7 +6,6 @@ using GALLANIX.MVVM;
 using System;
 using GALLANIX.Localization;
 using TELTALIA.Models;
-using TELTALIA.Models.ViewModels;
 
 namespace TELTALIA.Views.Mobile
 {
