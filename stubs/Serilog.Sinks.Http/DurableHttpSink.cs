@@ -82,13 +82,12 @@ namespace Serilog.Sinks.Http
             }
         }
 
+        /// <summary>
+        /// Stops shipping without waiting for a post in flight; whatever was not posted stays in the buffer.
+        /// </summary>
         public void Dispose()
         {
-            using (var stopped = new ManualResetEvent(false))
-            {
-                _timer.Dispose(stopped);
-                stopped.WaitOne();
-            }
+            _timer.Dispose();
             _httpClient.Dispose();
         }
 
