@@ -48,6 +48,7 @@ CREATE TABLE IF NOT EXISTS Version (operating_system TEXT NOT NULL, application_
     build_number INTEGER NOT NULL, PRIMARY KEY (operating_system, application_type));
 CREATE TABLE IF NOT EXISTS UploadedLog (id INTEGER PRIMARY KEY AUTOINCREMENT, kind TEXT NOT NULL, user_id INTEGER NULL,
     received INTEGER NOT NULL, event TEXT NOT NULL);
+INSERT OR IGNORE INTO Organisation (uid, name) VALUES (1, 'Drill store');
 INSERT OR IGNORE INTO Configuration (key, value) VALUES
     ('CoachVersionPrice', '49'),
     ('CoachLimitedConfiguration:MaxNumberOfCreatedDrills', '3'),

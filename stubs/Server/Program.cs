@@ -277,7 +277,7 @@ authed.MapPost("/sync/logs/1/update", async (HttpContext ctx) =>
         var last = (string)db.Scalar("SELECT sync_id FROM SyncLog WHERE user_id = $0 ORDER BY seq DESC LIMIT 1", Me(ctx).Id);
         if (last != (requested == "" ? null : Guid.Parse(requested).ToString()))
         {
-            return Fail(404, $"Log {requested} is not last log");
+            return Fail(404, $"Log {(requested == "" ? "(none)" : requested)} is not last log");
         }
         foreach (var log in logs)
         {
@@ -447,6 +447,7 @@ foreach (var store in new[] { "/purchase/android/package", "/purchase/android/su
     authed.MapPost(store, () => Fail(402, "No store can validate a receipt here"));
 }
 
+// A scene goes to its uploader, the editors of its organisation, and whoever may read an article holding it.
 authed.MapGet("/teltalia/1/shop/scene/download/{sceneUid:long}", (HttpContext ctx, long sceneUid) =>
 {
     var scene = db.Query("SELECT organisation_uid, user_id, scene_json, archive, folder FROM Scene WHERE uid = $0", sceneUid).FirstOrDefault();
@@ -454,7 +455,7 @@ authed.MapGet("/teltalia/1/shop/scene/download/{sceneUid:long}", (HttpContext ct
     {
         return Fail(404, "Scene does not exist");
     }
-    var allowed = (long)scene[1] == Me(ctx).Id || MemberType(ctx, (long)scene[0]) != null
+    var allowed = (long)scene[1] == Me(ctx).Id || editors.Contains(MemberType(ctx, (long)scene[0]))
         || db.Query(ArticleSelect + " WHERE a.uid IN (SELECT article_uid FROM ArticleScene WHERE scene_uid = $0)", sceneUid).Any(a => CanRead(ctx, a));
     return allowed
         ? Download(Archives.SingleScene(sceneUid, (JsonObject)JsonNode.Parse((string)scene[2]), (byte[])scene[3], (string)scene[4]), ctx, "application/zip")
