@@ -2,7 +2,6 @@
 // LateUpdate and OnDestroy the player loop calls), with coroutines and the yield instructions they wait on.
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityStub;
 
@@ -55,6 +54,11 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             MethodInfo method = PlayerLoop.FindMethod(GetType(), methodName, m => m.GetParameters().Length == 1);
+            if (method == null)
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
             return StartCoroutine((IEnumerator)method.Invoke(this, new[] { value }));
         }
 

@@ -103,8 +103,8 @@ namespace UnityEngine
     /// <summary>Pixel formats.</summary>
     public enum TextureFormat
     {
-        ARGB32 = 5,
-        RGBA32 = 4
+        RGBA32,
+        ARGB32
     }
 
     /// <summary>Decodes and encodes images of a Texture2D.</summary>
