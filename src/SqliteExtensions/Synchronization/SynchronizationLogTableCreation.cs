@@ -12,8 +12,7 @@ namespace SqliteExtensions.Synchronization
     {
         public void Migrate(SqliteCommand cmd)
         {
-            // The foreign key points to a table named Log, which none of the log tables in this
-            // project are called.
+            // The foreign key points to Log, which LogTableCreation creates at order 1.
             cmd.CommandText = @"CREATE TABLE SynchronizationLog 
                 (Id INTEGER PRIMARY KEY AUTOINCREMENT, LocalLogId INTEGER, 
                 ServerLogId INTEGER, StartedAt  DATETIME, ForceReset INTEGER,

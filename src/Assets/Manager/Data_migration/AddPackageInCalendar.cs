@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("a4fc4965-bf92-4561-b166-804e243a71be")]
     [DataMigration.ScriptOrder(54)]
     public class AddPackageInCalendar : DataMigration.IDataMigrationScript

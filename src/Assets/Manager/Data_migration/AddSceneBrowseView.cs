@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("b337dd9c-5176-48fd-807e-d20dbf2e3fc0")]
     [DataMigration.ScriptOrder(51)]
     public class AddSceneBrowseView: DataMigration.IDataMigrationScript

@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("c93c518b-1ebc-49b0-8b15-456c6800a274")]
     [DataMigration.ScriptOrder(49)]
     public class AddSceneInPackageBrowseView : DataMigration.IDataMigrationScript

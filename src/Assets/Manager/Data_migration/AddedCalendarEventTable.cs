@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("b088e456-87b4-4183-9592-b8a77608038d")]
     [DataMigration.ScriptOrder(55)]
     public class AddedCalendarEventTable : DataMigration.IDataMigrationScript

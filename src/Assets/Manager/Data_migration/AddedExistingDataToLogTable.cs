@@ -8,6 +8,7 @@ using System;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("91cb419f-5cf1-4529-8863-7d23914874c5")]
     [DataMigration.ScriptOrder(52)]
     public class AddedExistingDataToLogTable: DataMigration.IDataMigrationScript

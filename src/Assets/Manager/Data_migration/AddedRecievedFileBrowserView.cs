@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("4a6e34a1-96ad-4e32-aa47-b26c40035a00")]
     [DataMigration.ScriptOrder(53)]
     public class AddedRecievedFileBrowserView: DataMigration.IDataMigrationScript

@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("be661824-1b6e-416e-bd80-01c9da1b1e4b")]
     [DataMigration.ScriptOrder(56)]
     public class AddedStatisticsViews : DataMigration.IDataMigrationScript

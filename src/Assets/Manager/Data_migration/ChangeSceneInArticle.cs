@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("15afca6a-b24b-47d8-8ac8-5ce520e1e3d0")]
     [DataMigration.ScriptOrder(48)]
     public class ChangeSceneInArticle : DataMigration.IDataMigrationScript

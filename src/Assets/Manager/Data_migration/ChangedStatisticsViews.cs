@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("44a99df8-0b63-48da-b3e3-40973843b403")]
     [DataMigration.ScriptOrder(57)]
     public class ChangedStatisticsViews : DataMigration.IDataMigrationScript

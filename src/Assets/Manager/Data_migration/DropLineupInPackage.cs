@@ -6,6 +6,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     /// <summary>
     /// Copies the lineup links into an underscore table before dropping the original, so the
     /// package migration at order 45 can still join packages to teams through it.

@@ -6,6 +6,7 @@ using TELTALIA.Models.Mappers;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("385a80ba-fd47-48a3-a9b4-f681e0934e25")]
     [DataMigration.ScriptOrder(47)]
     public class PrepareArticleForSynchronization: DataMigration.IDataMigrationScript

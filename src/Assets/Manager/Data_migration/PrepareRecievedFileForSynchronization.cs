@@ -5,6 +5,7 @@ using TELTALIA.Models.Mappers;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("c05bb589-c624-4fdd-94b8-b180f42bd164")]
     [DataMigration.ScriptOrder(50)]
     public class PrepareRecievedFileForSynchronization: DataMigration.IDataMigrationScript

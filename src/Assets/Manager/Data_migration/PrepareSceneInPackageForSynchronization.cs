@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("53c0d4bb-b74a-4a8f-b575-babfc654ed7a")]
     [DataMigration.ScriptOrder(46)]
     public class PrepareSceneInPackageForSynchronization: DataMigration.IDataMigrationScript

@@ -8,6 +8,7 @@ using TELTALIA.Models.Mappers;
 
 namespace Assets.Manager.Data_migration
 {
+    using DataMigration = SqliteExtensions.DataMigration;
     [DataMigration.ScriptId("dac242fe-91a6-4f9a-af84-6e49178c2468")]
     [DataMigration.ScriptOrder(45)]
     public class PrepareTablePackageForSynchronization: DataMigration.IDataMigrationScript

@@ -1,0 +1,8 @@
+namespace SqliteExtensions.Synchronization
+{
+    public enum GetLogsError
+    {
+        UnknownError,
+        LogIdDoesNotEsist
+    }
+}
