@@ -3,7 +3,7 @@ using System;
 namespace SqliteExtensions.DataMigration
 {
     /// <summary>
-    /// Scripts run by ascending order; scripts with the same order run by class name.
+    /// Scripts run by ascending order; scripts with the same order run by full class name.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public class ScriptOrderAttribute : Attribute
