@@ -1,0 +1,495 @@
+// Stand-in for NoesisGUI's value types, brushes, geometry, transforms, images, templates,
+// resources, animation timelines and VisualTreeHelper. Nothing is drawn or animated: a begun
+// Storyboard completes in the next frame.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Xml.Linq;
+
+namespace Noesis
+{
+    public enum Visibility
+    {
+        Visible,
+        Hidden,
+        Collapsed
+    }
+
+    public enum HorizontalAlignment
+    {
+        Left,
+        Center,
+        Right,
+        Stretch
+    }
+
+    public enum VerticalAlignment
+    {
+        Top,
+        Center,
+        Bottom,
+        Stretch
+    }
+
+    public enum FontWeight
+    {
+        Normal,
+        Bold
+    }
+
+    public enum PanningMode
+    {
+        Both,
+        VerticalFirst
+    }
+
+    public enum EasingMode
+    {
+        EaseIn,
+        EaseOut,
+        EaseInOut
+    }
+
+    /// <summary>
+    /// A point in element coordinates.
+    /// </summary>
+    public struct Point : IEquatable<Point>
+    {
+        public Point(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public float X { get; set; }
+
+        public float Y { get; set; }
+
+        public static Vector operator -(Point a, Point b)
+        {
+            return new Vector(a.X - b.X, a.Y - b.Y);
+        }
+
+        public static bool operator ==(Point a, Point b)
+        {
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(Point a, Point b)
+        {
+            return !a.Equals(b);
+        }
+
+        public bool Equals(Point other)
+        {
+            return X == other.X && Y == other.Y;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Point other && Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(X, Y);
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1}", X, Y);
+        }
+    }
+
+    /// <summary>
+    /// A displacement between two points.
+    /// </summary>
+    public struct Vector
+    {
+        public Vector(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public float X { get; }
+
+        public float Y { get; }
+    }
+
+    /// <summary>
+    /// A width and height.
+    /// </summary>
+    public struct Size
+    {
+        public Size(float width, float height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public float Width { get; }
+
+        public float Height { get; }
+    }
+
+    /// <summary>
+    /// An ARGB colour.
+    /// </summary>
+    public struct Color
+    {
+        public byte A { get; set; }
+
+        public byte R { get; set; }
+
+        public byte G { get; set; }
+
+        public byte B { get; set; }
+
+        public static Color FromArgb(byte a, byte r, byte g, byte b)
+        {
+            return new Color { A = a, R = r, G = g, B = b };
+        }
+
+        public static Color FromRgb(byte r, byte g, byte b)
+        {
+            return FromArgb(255, r, g, b);
+        }
+
+        public override string ToString()
+        {
+            return $"#{A:X2}{R:X2}{G:X2}{B:X2}";
+        }
+    }
+
+    /// <summary>
+    /// Base of brushes.
+    /// </summary>
+    public abstract class Brush : DependencyObject
+    {
+    }
+
+    /// <summary>
+    /// A brush of one colour.
+    /// </summary>
+    public class SolidColorBrush : Brush
+    {
+        public SolidColorBrush()
+        {
+        }
+
+        public SolidColorBrush(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+
+        public override string ToString()
+        {
+            return Color.ToString();
+        }
+    }
+
+    /// <summary>
+    /// A geometry, kept as its path data.
+    /// </summary>
+    public class Geometry : DependencyObject
+    {
+        internal Geometry(string data)
+        {
+            Data = data;
+        }
+
+        internal string Data { get; }
+    }
+
+    /// <summary>
+    /// Base of transforms.
+    /// </summary>
+    public class Transform : DependencyObject
+    {
+    }
+
+    /// <summary>
+    /// A translation by X and Y.
+    /// </summary>
+    public class TranslateTransform : Transform
+    {
+        public static readonly DependencyProperty XProperty = DependencyProperty.Register("X", typeof(float), typeof(TranslateTransform));
+        public static readonly DependencyProperty YProperty = DependencyProperty.Register("Y", typeof(float), typeof(TranslateTransform));
+
+        public TranslateTransform()
+        {
+        }
+
+        public TranslateTransform(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public float X
+        {
+            get { return (float)GetValue(XProperty); }
+            set { SetValue(XProperty, value); }
+        }
+
+        public float Y
+        {
+            get { return (float)GetValue(YProperty); }
+            set { SetValue(YProperty, value); }
+        }
+    }
+
+    /// <summary>
+    /// Base of image sources.
+    /// </summary>
+    public abstract class ImageSource : DependencyObject
+    {
+    }
+
+    /// <summary>
+    /// An image source showing a Unity texture.
+    /// </summary>
+    public class TextureSource : ImageSource
+    {
+        public TextureSource(UnityEngine.Texture texture)
+        {
+            Texture = texture;
+        }
+
+        public UnityEngine.Texture Texture { get; }
+    }
+
+    /// <summary>
+    /// A style. There is no styling, so it holds nothing.
+    /// </summary>
+    public class Style : DependencyObject
+    {
+    }
+
+    /// <summary>
+    /// A piece of XAML that is built anew each time it is applied, with its own name scope.
+    /// </summary>
+    public abstract class FrameworkTemplate : DependencyObject
+    {
+        internal XElement VisualTree { get; set; }
+
+        internal string SourcePath { get; set; }
+
+        /// <summary>
+        /// Builds the template's tree; a given data context is set on its root.
+        /// </summary>
+        internal FrameworkElement LoadContent(object dataContext)
+        {
+            if (VisualTree == null)
+            {
+                return null;
+            }
+            FrameworkElement root = XamlLoader.LoadTemplate(VisualTree, SourcePath);
+            if (dataContext != null)
+            {
+                root.DataContext = dataContext;
+            }
+            return root;
+        }
+    }
+
+    /// <summary>
+    /// The visual tree of a control.
+    /// </summary>
+    public class ControlTemplate : FrameworkTemplate
+    {
+    }
+
+    /// <summary>
+    /// The visual tree of a data item.
+    /// </summary>
+    public class DataTemplate : FrameworkTemplate
+    {
+    }
+
+    /// <summary>
+    /// Resources by key.
+    /// </summary>
+    public class ResourceDictionary : IEnumerable
+    {
+        private readonly Dictionary<object, object> _entries = new Dictionary<object, object>();
+
+        /// <summary>
+        /// The resource of that key, or null.
+        /// </summary>
+        public object this[object key]
+        {
+            get
+            {
+                object value;
+                return _entries.TryGetValue(key, out value) ? value : null;
+            }
+            set { _entries[key] = value; }
+        }
+
+        public int Count
+        {
+            get { return _entries.Count; }
+        }
+
+        public ICollection Keys
+        {
+            get { return _entries.Keys; }
+        }
+
+        public void Add(object key, object value)
+        {
+            _entries.Add(key, value);
+        }
+
+        public bool Contains(object key)
+        {
+            return _entries.ContainsKey(key);
+        }
+
+        public void Remove(object key)
+        {
+            _entries.Remove(key);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _entries.GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// Base of animations; Completed is raised when one ends.
+    /// </summary>
+    public class Timeline : DependencyObject
+    {
+        public event EventHandler Completed;
+
+        internal void RaiseCompleted()
+        {
+            Completed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// A group of animations. Nothing is animated: Begin completes it in the next frame (the
+    /// player loop's main-thread queue), unless it is begun again or paused before then.
+    /// </summary>
+    public class Storyboard : Timeline
+    {
+        private int _run;
+
+        public void Begin()
+        {
+            int run = ++_run;
+            UnityStub.MainThread.Post(() =>
+            {
+                if (run == _run)
+                {
+                    RaiseCompleted();
+                }
+            });
+        }
+
+        public void Pause()
+        {
+            _run++;
+        }
+    }
+
+    /// <summary>
+    /// Base of property animations.
+    /// </summary>
+    public class AnimationTimeline : Timeline
+    {
+    }
+
+    /// <summary>
+    /// An animation of a float property.
+    /// </summary>
+    public class DoubleAnimation : AnimationTimeline
+    {
+    }
+
+    /// <summary>
+    /// Base of easing functions.
+    /// </summary>
+    public class EasingFunctionBase : DependencyObject
+    {
+        public EasingMode EasingMode { get; set; }
+    }
+
+    public class PowerEase : EasingFunctionBase
+    {
+    }
+
+    public class QuinticEase : EasingFunctionBase
+    {
+    }
+
+    public class CubicEase : EasingFunctionBase
+    {
+    }
+
+    /// <summary>
+    /// What a hit test found; VisualHit is null when nothing was hit.
+    /// </summary>
+    public class HitTestResult
+    {
+        internal HitTestResult(DependencyObject visualHit)
+        {
+            VisualHit = visualHit;
+        }
+
+        public DependencyObject VisualHit { get; }
+    }
+
+    /// <summary>
+    /// Walks the element tree.
+    /// </summary>
+    public static class VisualTreeHelper
+    {
+        public static DependencyObject GetParent(DependencyObject reference)
+        {
+            return (reference as UIElement)?.VisualParent;
+        }
+
+        public static int GetChildrenCount(DependencyObject reference)
+        {
+            return reference is UIElement element ? element.GetChildren().Count : 0;
+        }
+
+        public static DependencyObject GetChild(DependencyObject reference, int childIndex)
+        {
+            return ((UIElement)reference).GetChildren()[childIndex];
+        }
+
+        public static Size GetSize(Visual visual)
+        {
+            return visual is FrameworkElement element ? new Size(element.ActualWidth, element.ActualHeight) : new Size();
+        }
+
+        /// <summary>
+        /// There is no layout to test against: the element hit is the one that last received
+        /// input, when it lies within the reference.
+        /// </summary>
+        public static HitTestResult HitTest(Visual reference, Point point)
+        {
+            return new HitTestResult(reference is UIElement element ? UIElement.PointerTargetWithin(element) : null);
+        }
+    }
+
+    /// <summary>
+    /// Converts values between a binding source and target.
+    /// </summary>
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+
+        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+}
