@@ -472,7 +472,7 @@ namespace Noesis
     /// The items of an ItemsControl. While ItemsSource is set it shows the source and cannot be
     /// changed directly.
     /// </summary>
-    public class ItemCollection : IEnumerable
+    public class ItemCollection
     {
         private readonly ItemsControl _owner;
         private readonly List<object> _items = new List<object>();
@@ -498,37 +498,15 @@ namespace Noesis
             _owner.OnItemsChanged();
         }
 
-        public void Insert(int index, object item)
-        {
-            Local().Insert(index, item);
-            _owner.OnItemsChanged();
-        }
-
-        public void Remove(object item)
-        {
-            Local().Remove(item);
-            _owner.OnItemsChanged();
-        }
-
         public void Clear()
         {
             Local().Clear();
             _owner.OnItemsChanged();
         }
 
-        public int IndexOf(object item)
+        internal int IndexOf(object item)
         {
             return ToList().IndexOf(item);
-        }
-
-        public bool Contains(object item)
-        {
-            return IndexOf(item) >= 0;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return ToList().GetEnumerator();
         }
 
         internal List<object> ToList()
@@ -644,7 +622,7 @@ namespace Noesis
     }
 
     /// <summary>
-    /// The container of one ListBox item; IsSelected reads and sets the list's selection.
+    /// The container of one ListBox item; IsSelected tells whether the list has it selected.
     /// </summary>
     public class ListBoxItem : ContentControl
     {
@@ -654,14 +632,6 @@ namespace Noesis
             {
                 Selector owner = VisualParent as Selector;
                 return owner != null && owner.SelectedIndex >= 0 && owner.SelectedIndex == owner.IndexOfContainer(this);
-            }
-            set
-            {
-                Selector owner = VisualParent as Selector;
-                if (owner != null && value != IsSelected)
-                {
-                    owner.Select(value ? owner.IndexOfContainer(this) : -1);
-                }
             }
         }
     }

@@ -39,17 +39,15 @@ namespace Noesis
             dp.CheckValue(value);
             object oldValue = GetValue(dp);
             _values[dp] = value;
-            Changed(dp, oldValue, value);
-        }
-
-        /// <summary>
-        /// Removes the value set on this object, so the default shows again.
-        /// </summary>
-        public void ClearValue(DependencyProperty dp)
-        {
-            object oldValue = GetValue(dp);
-            _values.Remove(dp);
-            Changed(dp, oldValue, GetValue(dp));
+            if (Equals(oldValue, value))
+            {
+                return;
+            }
+            PropertyChangedCallback callback = dp.GetMetadata(GetType()).PropertyChangedCallback;
+            if (callback != null)
+            {
+                callback(this, new DependencyPropertyChangedEventArgs(oldValue, value));
+            }
         }
 
         /// <summary>
@@ -57,19 +55,6 @@ namespace Noesis
         /// </summary>
         public void Dispose()
         {
-        }
-
-        private void Changed(DependencyProperty dp, object oldValue, object newValue)
-        {
-            if (Equals(oldValue, newValue))
-            {
-                return;
-            }
-            PropertyChangedCallback callback = dp.GetMetadata(GetType()).PropertyChangedCallback;
-            if (callback != null)
-            {
-                callback(this, new DependencyPropertyChangedEventArgs(dp, oldValue, newValue));
-            }
         }
     }
 
@@ -88,11 +73,11 @@ namespace Noesis
             _metadata[ownerType] = Complete(metadata);
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
-        public Type PropertyType { get; }
+        internal Type PropertyType { get; }
 
-        public Type OwnerType { get; }
+        internal Type OwnerType { get; }
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType)
         {
@@ -176,7 +161,7 @@ namespace Noesis
             PropertyChangedCallback = propertyChangedCallback;
         }
 
-        public object DefaultValue
+        internal object DefaultValue
         {
             get { return _defaultValue; }
             set
@@ -186,7 +171,7 @@ namespace Noesis
             }
         }
 
-        public PropertyChangedCallback PropertyChangedCallback { get; set; }
+        internal PropertyChangedCallback PropertyChangedCallback { get; set; }
 
         internal bool HasDefaultValue { get; private set; }
     }
@@ -211,16 +196,12 @@ namespace Noesis
 
         public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags) : base(defaultValue)
         {
-            Options = flags;
         }
 
         public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags, PropertyChangedCallback propertyChangedCallback)
             : base(defaultValue, propertyChangedCallback)
         {
-            Options = flags;
         }
-
-        public FrameworkPropertyMetadataOptions Options { get; }
     }
 
     /// <summary>
@@ -229,23 +210,19 @@ namespace Noesis
     [Flags]
     public enum FrameworkPropertyMetadataOptions
     {
-        None = 0,
         BindsTwoWayByDefault = 256
     }
 
     /// <summary>
-    /// The property that changed, with its old and new value.
+    /// A property's old and new value.
     /// </summary>
     public struct DependencyPropertyChangedEventArgs
     {
-        public DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
+        internal DependencyPropertyChangedEventArgs(object oldValue, object newValue)
         {
-            Property = property;
             OldValue = oldValue;
             NewValue = newValue;
         }
-
-        public DependencyProperty Property { get; }
 
         public object OldValue { get; }
 

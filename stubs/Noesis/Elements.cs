@@ -1,6 +1,5 @@
 // Stand-in for NoesisGUI's panels, decorators, text, shapes and other plain elements. Attached
 // layout values (Grid column, Canvas position) are stored; nothing is measured or drawn.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Noesis
@@ -24,9 +23,9 @@ namespace Noesis
     }
 
     /// <summary>
-    /// The children of a Panel; adding and removing attaches and detaches them.
+    /// The children of a Panel; an added child joins the tree.
     /// </summary>
-    public class UIElementCollection : IEnumerable
+    public class UIElementCollection
     {
         private readonly Panel _owner;
 
@@ -49,42 +48,9 @@ namespace Noesis
 
         public void Add(UIElement element)
         {
-            Insert(Items.Count, element);
-        }
-
-        public void Insert(int index, UIElement element)
-        {
             UIElement.CheckCanAttach(element);
-            Items.Insert(index, element);
+            Items.Add(element);
             _owner.AttachChild(element);
-        }
-
-        public void Remove(UIElement element)
-        {
-            if (Items.Remove(element))
-            {
-                _owner.DetachChild(element);
-            }
-        }
-
-        public void Clear()
-        {
-            List<UIElement> removed = new List<UIElement>(Items);
-            Items.Clear();
-            foreach (UIElement element in removed)
-            {
-                _owner.DetachChild(element);
-            }
-        }
-
-        public int IndexOf(UIElement element)
-        {
-            return Items.IndexOf(element);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return Items.GetEnumerator();
         }
     }
 
@@ -305,7 +271,7 @@ namespace Noesis
             }
         }
 
-        public List<Inline> Inlines { get; } = new List<Inline>();
+        internal List<Inline> Inlines { get; } = new List<Inline>();
 
         public Brush Foreground { get; set; }
 

@@ -51,7 +51,7 @@ namespace Noesis
     /// </summary>
     public sealed class RoutedEvent
     {
-        public RoutedEvent(string name, RoutingStrategy routingStrategy)
+        internal RoutedEvent(string name, RoutingStrategy routingStrategy)
         {
             Name = name;
             RoutingStrategy = routingStrategy;

@@ -2,7 +2,6 @@
 // resources, animation timelines and VisualTreeHelper. Nothing is drawn or animated: a begun
 // Storyboard completes in the next frame.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Linq;
@@ -46,9 +45,7 @@ namespace Noesis
 
     public enum EasingMode
     {
-        EaseIn,
-        EaseOut,
-        EaseInOut
+        EaseOut
     }
 
     /// <summary>
@@ -260,7 +257,7 @@ namespace Noesis
             Texture = texture;
         }
 
-        public UnityEngine.Texture Texture { get; }
+        internal UnityEngine.Texture Texture { get; }
     }
 
     /// <summary>
@@ -314,7 +311,7 @@ namespace Noesis
     /// <summary>
     /// Resources by key.
     /// </summary>
-    public class ResourceDictionary : IEnumerable
+    public class ResourceDictionary
     {
         private readonly Dictionary<object, object> _entries = new Dictionary<object, object>();
 
@@ -331,34 +328,14 @@ namespace Noesis
             set { _entries[key] = value; }
         }
 
-        public int Count
-        {
-            get { return _entries.Count; }
-        }
-
-        public ICollection Keys
-        {
-            get { return _entries.Keys; }
-        }
-
-        public void Add(object key, object value)
-        {
-            _entries.Add(key, value);
-        }
-
         public bool Contains(object key)
         {
             return _entries.ContainsKey(key);
         }
 
-        public void Remove(object key)
+        internal IEnumerable<KeyValuePair<object, object>> Entries
         {
-            _entries.Remove(key);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _entries.GetEnumerator();
+            get { return _entries; }
         }
     }
 

@@ -34,9 +34,9 @@ namespace Noesis
         public static readonly RoutedEvent TouchMoveEvent = new RoutedEvent("TouchMove", RoutingStrategy.Bubble);
         public static readonly RoutedEvent KeyDownEvent = new RoutedEvent("KeyDown", RoutingStrategy.Bubble);
 
-        public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register(
+        private static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register(
             "Visibility", typeof(Visibility), typeof(UIElement), new PropertyMetadata(Visibility.Visible));
-        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register(
+        private static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register(
             "IsEnabled", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
 
         private static UIElement _mouseCapture;
@@ -391,7 +391,7 @@ namespace Noesis
 
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(
             "Width", typeof(float), typeof(FrameworkElement), new PropertyMetadata(float.NaN, OnSizeChanged));
-        public static readonly DependencyProperty HeightProperty = DependencyProperty.Register(
+        private static readonly DependencyProperty HeightProperty = DependencyProperty.Register(
             "Height", typeof(float), typeof(FrameworkElement), new PropertyMetadata(float.NaN, OnSizeChanged));
 
         protected static readonly DependencyProperty DefaultStyleKeyProperty = DependencyProperty.Register(
@@ -474,7 +474,7 @@ namespace Noesis
             get { return IsInLoadedTree; }
         }
 
-        public bool IsInitialized { get; private set; }
+        internal bool IsInitialized { get; private set; }
 
         public ResourceDictionary Resources
         {

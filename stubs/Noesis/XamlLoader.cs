@@ -2,7 +2,6 @@
 // Presentation elements are Noesis types; clr-namespace prefixes name project types. Markup
 // extensions ({Binding}, {StaticResource}...) are not evaluated and are skipped.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -185,7 +184,7 @@ namespace Noesis
             PropertyInfo property = FindProperty(instance.GetType(), member);
             object current = property?.GetValue(instance);
             bool fill = property != null && property.GetSetMethod() == null
-                && (current is ResourceDictionary || current is IList || current is ItemCollection || current is UIElementCollection);
+                && (current is ResourceDictionary || current is ItemCollection || current is UIElementCollection);
             if (fill)
             {
                 foreach (XElement child in propertyElement.Elements())
@@ -210,7 +209,7 @@ namespace Noesis
                 case ResourceDictionary dictionary:
                     if (child is ResourceDictionary entries && Key(childElement) == null)
                     {
-                        foreach (DictionaryEntry entry in entries)
+                        foreach (KeyValuePair<object, object> entry in entries.Entries)
                         {
                             dictionary[entry.Key] = entry.Value;
                         }
@@ -244,9 +243,6 @@ namespace Noesis
                     return;
                 case TextBlock textBlock when child is Inline inline:
                     textBlock.Inlines.Add(inline);
-                    return;
-                case IList list:
-                    list.Add(child);
                     return;
             }
             throw Error(childElement, $"{parent.GetType().Name} cannot hold {child.GetType().Name}");
