@@ -137,14 +137,15 @@ namespace TELTALIA.DataAccess
             }
             Uri uri = new Uri(filename);
             string connectionString = null;
-            // The file URI prefix is rewritten differently on macOS and other platforms.
+            // A Data Source that starts with "file:" is opened as an SQLite URI; on macOS the
+            // prefix is shortened to "file:/".
             if (Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor)
             {
-                connectionString = "URI=" + uri.ToString().Replace("file:///", "file:/") + ", version=3";
+                connectionString = "Data Source=" + uri.ToString().Replace("file:///", "file:/");
             }
             else
             {
-                connectionString = "URI=" + uri.ToString().Replace("file:///", "file://") + ", version=3";
+                connectionString = "Data Source=" + uri.AbsoluteUri;
             }
             SqliteConnection connection = new SqliteConnection(connectionString);
             connection.Open();

@@ -1,5 +1,6 @@
 using TELTALIA.Models;
 using TELTALIA.Models.Queryable;
+using Line = TELTALIA.Models.Queryable.Line;
 using Microsoft.Data.Sqlite;
 using SqliteExtensions.Synchronization;
 using System;

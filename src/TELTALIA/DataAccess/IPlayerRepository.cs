@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using TELTALIA.Models;
+
+namespace TELTALIA.DataAccess
+{
+    /// <summary>
+    /// The players of the roster.
+    /// </summary>
+    public interface IPlayerRepository
+    {
+        event Action<Player, Player, Player> PlayersChanged;
+
+        void Add(Player player);
+        void Update(Player player);
+        void Remove(Player player);
+        Player GetById(Guid id);
+        List<Player> GetByIds(List<Guid> ids);
+        IEnumerable<Player> GetAll();
+    }
+}
