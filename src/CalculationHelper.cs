@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,7 +14,7 @@ public static class CalculationHelper
     /// </summary>
     public static float BerechneTranformRotation(Vector3 parRichtung)
     {
-        float winkel = Mathf.Atan2(parRichtung.x, parRichtung.z) * Mathf.Rad2Deg;
+        float winkel = (float)(Math.Atan2(parRichtung.x, parRichtung.z) * 180.0 / Math.PI);
         if (winkel < 0f)
         {
             winkel += 360f;

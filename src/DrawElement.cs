@@ -20,6 +20,16 @@ public abstract class DrawElement
     private bool showOnExit = true;
 
     /// <summary>
+    /// End of the drill on the board; SpielfeldLogik sets it whenever the drill length changes.
+    /// </summary>
+    private static float drillEnde;
+
+    public static void SetDrillEnde(float parZeit)
+    {
+        drillEnde = parZeit;
+    }
+
+    /// <summary>
     /// The edited end, or the end of the whole drill while the end was never edited.
     /// </summary>
     public float GetEffektiveEndZeit()
@@ -28,7 +38,7 @@ public abstract class DrawElement
         {
             return this.endTiming;
         }
-        return Singleton<SpielfeldLogik>.Instance.GetMaxZeit();
+        return drillEnde;
     }
 
     protected void KopiereNach(DrawElement parZiel)

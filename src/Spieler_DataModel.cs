@@ -66,7 +66,7 @@ public class Spieler_DataModel
 
         foreach (SpielerWegpunkt wegpunkt in this.spielerWegpunkte)
         {
-            if (wegpunkt.Position != this.spielerWegpunkte[0].Position)
+            if ((wegpunkt.Position - this.spielerWegpunkte[0].Position).magnitude > 0f)
             {
                 break;
             }
