@@ -54,6 +54,18 @@ public static class CalculationHelper
     }
 
     /// <summary>
+    /// Lays a piece that is one unit long along its z axis from one point to another: centred
+    /// between them, turned along the way and stretched to its length.
+    /// </summary>
+    public static void StueckZwischenPunkteLegen(Transform parStueck, Vector3 parVon, Vector3 parNach)
+    {
+        Vector3 weg = parNach - parVon;
+        parStueck.localPosition = parVon + weg * 0.5f;
+        parStueck.localEulerAngles = new Vector3(0f, BerechneTranformRotation(weg), 0f);
+        parStueck.localScale = new Vector3(parStueck.localScale.x, parStueck.localScale.y, weg.magnitude);
+    }
+
+    /// <summary>
     /// Binary search in waypoints sorted by Timing, between the indices parVon and parBis. With
     /// parVorher it finds the last waypoint before the time, otherwise the first after it;
     /// parGleich lets a waypoint exactly at the time count. Times outside the range give its

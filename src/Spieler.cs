@@ -655,7 +655,7 @@ public class Spieler : MonoBehaviour
 
     /// <summary>
     /// Shows wheels, jersey texture and stick to match the sport. Sports other than INLINE,
-    /// ICEHOCKEY and RINGETTE change nothing, so the previous gear stays visible. The goalie only
+    /// EISHOCKEY and RINGETTE change nothing, so the previous gear stays visible. The goalie only
     /// gets wheels toggled, and the coach keeps its texture.
     /// </summary>
     private void setGear(Sportmode parSport, SpielerPosition parPos)
@@ -683,7 +683,7 @@ public class Spieler : MonoBehaviour
                 }
                 else
                 {
-                    if (parSport == Sportmode.ICEHOCKEY) // man ist Verteidiger oder Stürmer im AUsgangsmodell 
+                    if (parSport == Sportmode.EISHOCKEY) // man ist Verteidiger oder Stürmer im AUsgangsmodell 
                     {
                         transform.Find("Container/Body/hockeyPlayer012x/metarig/root/hips_Main/hips_bone/hips/thigh.L/shin.L/foot.L/foot.L_end/RollersL/Rolle").GetComponent<MeshRenderer>().enabled = false;
                         transform.Find("Container/Body/hockeyPlayer012x/metarig/root/hips_Main/hips_bone/hips/thigh.L/shin.L/foot.L/foot.L_end/RollersL/Rolle (1)").GetComponent<MeshRenderer>().enabled = false;
@@ -738,7 +738,7 @@ public class Spieler : MonoBehaviour
                 }
                 else
                 {
-                    if (parSport == Sportmode.ICEHOCKEY)
+                    if (parSport == Sportmode.EISHOCKEY)
                     {
                         transform.Find("Container/Body/Trainer_Model/metarig/root/hips_Main/hips_bone/hips/thigh.L/shin.L/foot.L/foot.L_end/RollersL/Rolle").GetComponent<MeshRenderer>().enabled = false;
                         transform.Find("Container/Body/Trainer_Model/metarig/root/hips_Main/hips_bone/hips/thigh.L/shin.L/foot.L/foot.L_end/RollersL/Rolle (1)").GetComponent<MeshRenderer>().enabled = false;
@@ -787,7 +787,7 @@ public class Spieler : MonoBehaviour
                 }
                 else
                 {
-                    if (parSport == Sportmode.ICEHOCKEY || parSport == Sportmode.RINGETTE)
+                    if (parSport == Sportmode.EISHOCKEY || parSport == Sportmode.RINGETTE)
                     {
                         transform.Find("Container/Body/Goalie_Model/null/main/Charakter/Biped_rig/Root_null_jnt/Spine_FK_null/L_Leg_null/L_Hip_jnt/L_Knee_jnt/L_Foot_jnt/L_Toe_jnt/RollersL/Rolle").GetComponent<MeshRenderer>().enabled = false;
                         transform.Find("Container/Body/Goalie_Model/null/main/Charakter/Biped_rig/Root_null_jnt/Spine_FK_null/L_Leg_null/L_Hip_jnt/L_Knee_jnt/L_Foot_jnt/L_Toe_jnt/RollersL/Rolle (1)").GetComponent<MeshRenderer>().enabled = false;
