@@ -33,6 +33,13 @@ namespace UnityEngine
             System.Numerics.Vector3 world = System.Numerics.Vector3.Transform(local, transform.World);
             return new Vector3(world.X, world.Y, world.Z);
         }
+
+        /// <summary>The ray through a screen point, along the camera's view.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
+            return new Ray(origin, ScreenToWorldPoint(new Vector3(position.x, position.y, 1f)) - origin);
+        }
     }
 
     /// <summary>Draws a GameObject; here it only keeps its material and whether it is shown.</summary>
@@ -43,7 +50,11 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
 
         /// <summary>This renderer's own material, made on first use.</summary>
-        public Material material => _material ?? (_material = new Material());
+        public Material material
+        {
+            get => _material ?? (_material = new Material());
+            set => _material = value;
+        }
 
         public Material[] materials => new[] { material };
 
@@ -83,6 +94,8 @@ namespace UnityEngine
         public string text { get; set; } = "";
 
         public Color color { get; set; } = Color.white;
+
+        public Font font { get; set; }
     }
 
     /// <summary>Shape for hit tests.</summary>
@@ -156,6 +169,9 @@ namespace UnityEngine
         {
             return new Font { _name = fontnames.FirstOrDefault() ?? "" };
         }
+
+        /// <summary>The material that draws this font's glyphs.</summary>
+        public Material material { get; } = new Material();
     }
 
     /// <summary>Plays animation clips; here it only keeps the states of clips by name.</summary>
@@ -197,7 +213,29 @@ namespace UnityEngine
     /// <summary>A sound source; it plays nothing here.</summary>
     public sealed class AudioSource : Behaviour
     {
-        public bool isPlaying => false;
+        /// <summary>True from Play until Pause or Stop; nothing is heard.</summary>
+        public bool isPlaying { get; private set; }
+
+        public AudioClip clip { get; set; }
+
+        /// <summary>Playback position in seconds.</summary>
+        public float time { get; set; }
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+        }
+
+        public void Pause()
+        {
+            isPlaying = false;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+            time = 0f;
+        }
 
         public bool playOnAwake { get; set; } = true;
 
