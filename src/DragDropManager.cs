@@ -140,7 +140,7 @@ public class DragDropManager : Singleton<DragDropManager>
 
     public void StartDrag(object data, Brush brush, InputEventArgs inputEventArgs)
     {
-        StartDrag(data, brush, new SolidColorBrush(Color.FromRgb(255, 255, 255)), inputEventArgs);
+        StartDrag(data, brush, new SolidColorBrush(Noesis.Color.FromRgb(255, 255, 255)), inputEventArgs);
     }
     #endregion // API
 

@@ -20,6 +20,15 @@ namespace GALLANIX
         }
 
         /// <summary>
+        /// Downloads the file at url (http or file) and hands its bytes to onLoaded, or the
+        /// request's error text to onError.
+        /// </summary>
+        public static void LoadFileFromUrlAsync(string url, Action<byte[]> onLoaded, Action<string> onError)
+        {
+            Singleton<UnityHelperGameObject>.Instance.StartCoroutine(Singleton<UnityHelperGameObject>.Instance.LoadFile(url, onLoaded, onError));
+        }
+
+        /// <summary>
         /// Transparent areas are flattened onto white first, because JPG has no alpha channel. Null
         /// input gives null.
         /// </summary>
@@ -127,6 +136,20 @@ namespace GALLANIX
             }
             // OnComplete runs on failure too. Callers must check the texture content themselves.
             loadTextueArgument.OnComplete.Invoke();
+        }
+
+        internal IEnumerator LoadFile(string url, Action<byte[]> onLoaded, Action<string> onError)
+        {
+            using var request = UnityWebRequest.Get(url);
+            yield return request.SendWebRequest();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                onLoaded(request.downloadHandler.data);
+            }
+            else
+            {
+                onError(request.error);
+            }
         }
     }
 

@@ -346,6 +346,14 @@ namespace Noesis
     {
         public event EventHandler Completed;
 
+        public TimeSpan? BeginTime { get; set; }
+
+        public Duration Duration { get; set; }
+
+        internal DependencyObject Target { get; set; }
+
+        internal DependencyProperty TargetProperty { get; set; }
+
         internal void RaiseCompleted()
         {
             Completed?.Invoke(this, EventArgs.Empty);
@@ -354,11 +362,25 @@ namespace Noesis
 
     /// <summary>
     /// A group of animations. Nothing is animated: Begin completes it in the next frame (the
-    /// player loop's main-thread queue), unless it is begun again or paused before then.
+    /// player loop's main-thread queue), unless it is begun again or paused before then. On
+    /// completion each child animation with a target sets its end value there and completes, then
+    /// the storyboard completes.
     /// </summary>
     public class Storyboard : Timeline
     {
         private int _run;
+
+        public List<Timeline> Children { get; } = new List<Timeline>();
+
+        public static void SetTarget(Timeline element, DependencyObject value)
+        {
+            element.Target = value;
+        }
+
+        public static void SetTargetProperty(Timeline element, PropertyPath path)
+        {
+            element.TargetProperty = path.Property;
+        }
 
         public void Begin()
         {
@@ -367,6 +389,14 @@ namespace Noesis
             {
                 if (run == _run)
                 {
+                    foreach (Timeline child in Children)
+                    {
+                        if (child is DoubleAnimation animation && animation.To.HasValue && child.Target != null)
+                        {
+                            child.Target.SetValue(child.TargetProperty, animation.To.Value);
+                        }
+                        child.RaiseCompleted();
+                    }
                     RaiseCompleted();
                 }
             });
@@ -390,6 +420,37 @@ namespace Noesis
     /// </summary>
     public class DoubleAnimation : AnimationTimeline
     {
+        public float? From { get; set; }
+
+        public float? To { get; set; }
+
+        public EasingFunctionBase EasingFunction { get; set; }
+    }
+
+    /// <summary>
+    /// A length of time.
+    /// </summary>
+    public struct Duration
+    {
+        public Duration(TimeSpan timeSpan)
+        {
+            TimeSpan = timeSpan;
+        }
+
+        public TimeSpan TimeSpan { get; }
+    }
+
+    /// <summary>
+    /// Names the property an animation changes.
+    /// </summary>
+    public class PropertyPath
+    {
+        public PropertyPath(DependencyProperty property)
+        {
+            Property = property;
+        }
+
+        internal DependencyProperty Property { get; }
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-using NoesisExtensions.Utilities;
+using GALLANIX.MVVM;
 using System;
 using Noesis;
 using System.Windows.Input;
@@ -8,7 +8,7 @@ namespace GALLANIX.Unity
     /// <summary>
     /// The player does not hide itself. Closing is left to subscribers of OnClose.
     /// </summary>
-    public class FullScreenVideoPlayer : NoesisExtensions.Controls.VideoPlayer
+    public class FullScreenVideoPlayer : global::NoesisExtensions.Controls.VideoPlayer
     {
         public static DependencyProperty CloseCommandProperty =
             DependencyProperty.Register("CloseCommand", typeof(ICommand), typeof(FullScreenVideoPlayer));

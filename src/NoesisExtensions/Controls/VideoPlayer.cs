@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Input;
 using Noesis;
 using NoesisExtensions.Utilities;
+using GALLANIX.MVVM;
 using UnityEngine;
 using UnityEngine.Video;
 using Object = UnityEngine.Object;
@@ -326,7 +327,7 @@ namespace NoesisExtensions.Controls
 
         private void setupCaptions(string captionsUrl)
         {
-            UnityHelper.LoadFileFromUrlAsync(captionsUrl, data =>
+            GALLANIX.UnityHelper.LoadFileFromUrlAsync(captionsUrl, data =>
             {
                 // Drops a download whose URL was replaced while loading, so a slow response cannot
                 // overwrite newer captions.

@@ -13,7 +13,6 @@ using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using NoesisUnity;
 using Serilog;
 using Serilog.Configuration;
 using Serilog.Core;

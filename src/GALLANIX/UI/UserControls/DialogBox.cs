@@ -4,6 +4,7 @@ namespace GALLANIX.UI.UserControls
     using Localization;
     using MVVM;
     using Noesis;
+    using EventArgs = Noesis.EventArgs;
     using UnityEngine;
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace GALLANIX.UI.UserControls
     using System.Linq;
     using GALLANIX.Localization;
     using Noesis;
+    using EventArgs = Noesis.EventArgs;
 
     /// <summary>
     /// Tree file browser rooted at the user folder. Folders load their children on first expand,
@@ -233,7 +234,7 @@ namespace GALLANIX.UI.UserControls
                         subitem.Header = new FileDescription {
                             Path = currnetFilePath,
                             IsDirectory = false,
-                            Name = Path.GetFileName(currnetFilePath)
+                            Name = System.IO.Path.GetFileName(currnetFilePath)
                         };
                         subitem.Tag = currnetFilePath;
                         subitem.Expanded += folder_Expanded;

@@ -5,6 +5,7 @@ namespace GALLANIX.UI.UserControls
     using System.IO;
     using System.Linq;
     using Noesis;
+    using EventArgs = Noesis.EventArgs;
 
     /// <summary>
     /// Save variant of the browser. The selected item fills the folder and file name fields. Paths

@@ -1,4 +1,5 @@
 using Noesis;
+using EventArgs = Noesis.EventArgs;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,6 @@
 using GALLANIX.MVVM;
 using Noesis;
+using EventArgs = Noesis.EventArgs;
 using System;
 
 namespace GALLANIX.UI.UserControls

@@ -1,6 +1,7 @@
 using GALLANIX.Localization;
 using GALLANIX.MVVM;
 using Noesis;
+using EventArgs = Noesis.EventArgs;
 using System;
 
 namespace GALLANIX.UI.UserControls

@@ -1,5 +1,6 @@
 using System;
 using GALLANIX;
+using GALLANIX.Localization;
 using GALLANIX.MVVM;
 using TELTALIA.DataAccess;
 using TELTALIA.Helpers;

@@ -7,6 +7,7 @@ using TELTALIA.Models;
 using TELTALIA.Utilities;
 using Microsoft.Extensions.Logging;
 using TELTALIA.Services;
+using SqliteExtensions.Synchronization;
 
 namespace TELTALIA.ViewModels.Mobile
 {

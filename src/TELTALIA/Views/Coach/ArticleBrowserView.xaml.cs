@@ -7,6 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 using NoesisExtensions.Utilities;
 using Noesis;
 using GALLANIX;
+using VisualTreeUtilityMethods = GALLANIX.VisualTreeUtilityMethods;
 using GALLANIX.MVVM;
 using GALLANIX.MVVM.View;
 using OneOf;

@@ -4,6 +4,7 @@ using GALLANIX.MVVM.View;
 using TELTALIA.Models;
 using Microsoft.Extensions.DependencyInjection;
 using NoesisExtensions.Utilities;
+using Noesis;
 using System;
 
 namespace TELTALIA.Views.Coach

@@ -5,6 +5,7 @@ using GALLANIX.MVVM;
 using GALLANIX.UI.UserControls;
 using Noesis;
 using NoesisExtensions.Utilities;
+using VisualTreeUtilityMethods = NoesisExtensions.Utilities.VisualTreeUtilityMethods;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using Microsoft.Extensions.DependencyInjection;

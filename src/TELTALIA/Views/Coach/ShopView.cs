@@ -4,6 +4,7 @@ using GALLANIX.MVVM;
 using GALLANIX.UI.UserControls;
 using Noesis;
 using NoesisExtensions.Utilities;
+using VisualTreeUtilityMethods = NoesisExtensions.Utilities.VisualTreeUtilityMethods;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 
