@@ -1,6 +1,6 @@
 // Stand-in for NoesisGUI's value types, brushes, geometry, transforms, images, templates,
 // resources, animation timelines and VisualTreeHelper. Nothing is drawn or animated: a begun
-// Storyboard completes in the next frame.
+// Storyboard completes in the next frame, its animations jumping to their end values.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
