@@ -3,38 +3,37 @@ using System;
 namespace GALLANIX
 {
     /// <summary>
-    /// Conversions between DateTime and unix times (seconds or milliseconds since 1970-01-01 UTC).
+    /// Conversions between UTC times and Unix time stamps (seconds or milliseconds since
+    /// 1970-01-01 UTC), and the date part of a time.
     /// </summary>
     public static class DateTimeHelper
     {
-        private static readonly DateTime _epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
-        public static long ToUnixTimeStampFromUtc(this DateTime utcTime)
-        {
-            return (long)(utcTime - _epoch).TotalSeconds;
-        }
-
-        public static long ToUnixTimeStampInMilisecondsFromUtc(DateTime utcTime)
-        {
-            return (long)(utcTime - _epoch).TotalMilliseconds;
-        }
-
         public static DateTime FromUnixTimeStampToUtcTime(long seconds)
         {
-            return _epoch.AddSeconds(seconds);
+            return DateTimeOffset.FromUnixTimeSeconds(seconds).UtcDateTime;
         }
 
         public static DateTime FromUnixTimeStampInMilisecondsToUtcTime(long miliseconds)
         {
-            return _epoch.AddMilliseconds(miliseconds);
+            return DateTimeOffset.FromUnixTimeMilliseconds(miliseconds).UtcDateTime;
+        }
+
+        public static long ToUnixTimeStampFromUtc(this DateTime utcTime)
+        {
+            return new DateTimeOffset(DateTime.SpecifyKind(utcTime, DateTimeKind.Utc)).ToUnixTimeSeconds();
+        }
+
+        public static long ToUnixTimeStampInMilisecondsFromUtc(DateTime utcTime)
+        {
+            return new DateTimeOffset(DateTime.SpecifyKind(utcTime, DateTimeKind.Utc)).ToUnixTimeMilliseconds();
         }
 
         /// <summary>
-        /// The day of the time, at midnight.
+        /// The same day at midnight, so times of one day compare equal.
         /// </summary>
-        public static DateTime GetDate(this DateTime time)
+        public static DateTime GetDate(this DateTime value)
         {
-            return time.Date;
+            return value.Date;
         }
     }
 }
