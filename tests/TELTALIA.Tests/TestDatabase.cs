@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Logging.Abstractions;
 using SqliteExtensions.DataMigration;
 using SqliteExtensions.Sqlite;
+using SqliteExtensions.Synchronization;
 
 namespace TELTALIA.Tests
 {
@@ -32,6 +34,14 @@ namespace TELTALIA.Tests
             var connection = ConnectionProvider.GetDatabaseConnection();
             Migrator.Migrate(connection);
             return connection;
+        }
+
+        /// <summary>
+        /// The user's synchronization service over this database, with no server, as the repositories use it.
+        /// </summary>
+        public SynchronizationService CreateSynchronizationService()
+        {
+            return new SynchronizationService(NullLogger<SynchronizationService>.Instance, ConnectionProvider, null, new JsonSerializer(), Migrator);
         }
 
         public void Dispose()
