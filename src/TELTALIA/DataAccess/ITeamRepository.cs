@@ -17,5 +17,6 @@ namespace TELTALIA.DataAccess
         IEnumerable<Player> GetAllPlayersInTeam(Team team);
         IEnumerable<Line> GetAllLinesInTeam(Team team);
         void UpdateLinesInTeam(Team team, List<Line> lines);
+        void UpdatePlayersInTeam(Team team, List<Player> players);
     }
 }

@@ -115,5 +115,21 @@ namespace TELTALIA.DataAccess.Repositories
         {
             _syncService.UpdateMany(lines.Select(x => _lineMapper.ToQueryable(x, team.Id)).ToList());
         }
+
+        /// <summary>
+        /// Makes the given players the team's players: memberships of others are removed, the
+        /// missing ones added, and the kept ones left as they are.
+        /// </summary>
+        public void UpdatePlayersInTeam(Team team, List<Player> players)
+        {
+            var id = team.Id.ToString();
+            _syncService.ExecuteInTransactionIfAlreadyExists((transaction) =>
+            {
+                var memberships = _syncService.Query<PlayerInTeamQueryable>("SELECT * FROM PlayerInTeam WHERE team_id = @id", new { id = id });
+                _syncService.DeleteMany(memberships.Where(x => !players.Any(p => p.Id == Guid.Parse(x.player_id))).ToList());
+                _syncService.InsertMany(players.Where(p => !memberships.Any(x => p.Id == Guid.Parse(x.player_id)))
+                    .Select(p => new PlayerInTeamQueryable() { player_id = p.Id.ToString(), team_id = id }).ToList());
+            });
+        }
     }
 }

@@ -1,0 +1,15 @@
+namespace TELTALIA.Models
+{
+    /// <summary>
+    /// The six positions of a line of the lineup.
+    /// </summary>
+    public enum PlayerPosition
+    {
+        Goaltender,
+        LeftDefender,
+        RightDefender,
+        LeftWing,
+        Center,
+        RightWing
+    }
+}
