@@ -19,7 +19,7 @@ namespace TELTALIA.Utilities
                 return null;
             }
             Uri uri;
-            if (!Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out uri))
+            if (!Uri.TryCreate(path, UriKind.Absolute, out uri))
             {
                 Debug.LogError("Could not convert the path " + path + " to an Uri.");
                 return null;
