@@ -12,6 +12,7 @@ namespace TELTALIA.Tests
     /// <summary>
     /// The GALLANIX dialogs, each loaded from its own XAML.
     /// </summary>
+    [Collection("TELTALIA_DATA_PATH")]
     public class GallanixControlsTests
     {
         [Fact]
