@@ -7,6 +7,7 @@ using TELTALIA.DataAccess;
 using TELTALIA.DataAccess.Repositories;
 using TELTALIA.Logging;
 using TELTALIA.Models;
+using TELTALIA.Utilities.Pdf;
 using Xunit;
 
 namespace TELTALIA.Tests
@@ -107,6 +108,15 @@ namespace TELTALIA.Tests
             Assert.Contains("U12 FALCONS", page);
             Assert.Contains("TOP LINE", page);
             Assert.Contains("87\n", page);
+        }
+
+        [Fact]
+        public void JpegSizeIsReadFromTheFrameHeaderAndOtherBytesAreRefused()
+        {
+            Size size = JPEGUtils.GetJpegImageSize(File.ReadAllBytes(_application.EmptyCourtHockeyImagePath));
+
+            Assert.Equal((16, 8), (size.w, size.h));
+            Assert.Throws<ArgumentException>(() => JPEGUtils.GetJpegImageSize(File.ReadAllBytes(_application.TELTALIAIceLogoPath)));
         }
 
         public void Log(string eventName)
