@@ -13,6 +13,11 @@ namespace TELTALIA.ViewModels.Coach
     /// </summary>
     public class EditNoteViewModel : BaseViewModel
     {
+        /// <summary>
+        /// The colour a new note gets until another is chosen (a note must have one).
+        /// </summary>
+        private const string DefaultColor = "#FFBC2F2F";
+
         private readonly INoteRepository _noteRepository;
         private Note _note;
         private Action<string, object[]> _navigationRequest;
@@ -43,7 +48,12 @@ namespace TELTALIA.ViewModels.Coach
         public void NavigateTo(Action<string, object[]> navigationRequest, params object[] parameters)
         {
             _navigationRequest = navigationRequest;
-            Note = parameters[0] as Note;
+            var note = parameters[0] as Note;
+            if (string.IsNullOrEmpty(note.Color))
+            {
+                note.Color = DefaultColor;
+            }
+            Note = note;
         }
 
         private void execute_Save(object o)
