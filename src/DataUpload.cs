@@ -35,7 +35,7 @@ public class DataUpload : MonoBehaviour
             await utilityService.ArchiveAllData(message =>
             {
                 LogMessage(message);
-            }, alsoArchiveCategories: true);
+            }, skipFilesFolder: false);
         }
         catch(Exception ex)
         {

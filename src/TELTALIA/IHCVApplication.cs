@@ -9,6 +9,8 @@ namespace TELTALIA
     {
         int Version { get; }
 
+        string ApplicationVersion { get; }
+
         string ApplicationSettingsFolderName { get; }
 
         string ApplicationSettingsDataFolder { get; }

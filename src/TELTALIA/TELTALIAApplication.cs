@@ -52,7 +52,7 @@ namespace TELTALIA
 
         public bool IsMobileVersion { get; private set; }
 
-        public String ServerURL => "https://api.drillboard.example";
+        public String ServerURL => Environment.GetEnvironmentVariable("TELTALIA_SERVER_URL") ?? "https://api.drillboard.example";
 
         public string EmptyCourtHockeyImagePath
         {

@@ -1,8 +1,9 @@
-// Stand-in for Unity's application services: Application (paths, platform, log event), Debug (console
+// Stand-in for Unity's application services: Application (paths, platform, network reachability, log event), Debug (console
 // and log event), Time, Screen, SystemInfo and TouchScreenKeyboard as this desktop host has them.
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.NetworkInformation;
 using UnityStub;
 
 namespace UnityEngine
@@ -16,6 +17,10 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+
+        /// <summary>Reachable when a network interface other than loopback is up.</summary>
+        public static NetworkReachability internetReachability =>
+            NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
         /// <summary>The folder named by TELTALIA_DATA_PATH, else ~/.teltalia; it is created if missing.</summary>
         public static string persistentDataPath
@@ -85,6 +90,13 @@ namespace UnityEngine
         Warning,
         Log,
         Exception
+    }
+
+    /// <summary>How the device can reach the internet.</summary>
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaLocalAreaNetwork
     }
 
     /// <summary>The platform the player runs on.</summary>

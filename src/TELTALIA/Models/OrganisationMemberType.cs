@@ -8,6 +8,7 @@ namespace TELTALIA.Models
         Admin,
         ContentManager,
         ContentProvider,
-        WebmasterAdmin
+        WebmasterAdmin,
+        Member
     }
 }

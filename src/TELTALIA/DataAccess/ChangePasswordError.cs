@@ -1,0 +1,12 @@
+namespace TELTALIA.DataAccess
+{
+    /// <summary>
+    /// Why changing the password failed.
+    /// </summary>
+    public enum ChangePasswordError
+    {
+        UnknownError,
+        InvalidPassword,
+        UserDoesNotExists
+    }
+}

@@ -1,0 +1,12 @@
+namespace TELTALIA.DataAccess
+{
+    /// <summary>
+    /// Why unregistering a device failed.
+    /// </summary>
+    public enum UnregisterDeviceError
+    {
+        UnknownError,
+        NoInternetConnection,
+        NoSuchDevice
+    }
+}

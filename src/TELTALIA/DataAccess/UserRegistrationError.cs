@@ -1,0 +1,12 @@
+namespace TELTALIA.DataAccess
+{
+    /// <summary>
+    /// Why registering a user failed.
+    /// </summary>
+    public enum UserRegistrationError
+    {
+        UnknownError,
+        InvalidEmail,
+        UserAlreadyExists
+    }
+}
