@@ -16,6 +16,7 @@ namespace TELTALIA.Tests
         public string ImportedPackagesFolderRelativePath => "/ImportedPackages";
         public string TemporaryFolderPath => Directory.CreateDirectory(Path.Combine(AppDataFolder, "tmp")).FullName;
         public int Version => 0;
+        public string ApplicationVersion => "0";
         public bool IsMobileVersion => false;
         public string ServerURL => null;
         public IEnumerable<string> FilesFromStreamingFolder => new string[0];
