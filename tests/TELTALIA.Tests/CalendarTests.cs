@@ -13,7 +13,7 @@ namespace TELTALIA.Tests
     /// <summary>
     /// A team's calendar: packages planned on days and notes, as CalendarView drives it.
     /// </summary>
-    public class CalendarTests : IEventLogger
+    public class CalendarTests
     {
         [Theory]
         [InlineData(30, true)]
@@ -33,7 +33,7 @@ namespace TELTALIA.Tests
                 packages.Add(package);
                 var userSettings = new XMLUserSettings(application) { ApplicationType = ApplicationType.Coach, ExpirationDate = DateTime.Now.AddDays(licenceDaysLeft) };
                 var viewModel = new CalendarViewModel(teams, new PackageInCalendarRepository(syncService, teams, packages), packages, notes,
-                    new AttributesStatisticsRepository(syncService), userSettings, new Localizator("Localization/KeyTranslations", "Localization/TextTranslations", "****"), this, syncService);
+                    new AttributesStatisticsRepository(syncService), userSettings, new Localizator("Localization/KeyTranslations", "Localization/TextTranslations", "****"), new EventLogger(Serilog.Core.Logger.None), syncService);
                 var requests = new List<(string Name, object[] Args)>();
                 viewModel.NavigateTo((name, args) => requests.Add((name, args)));
                 var today = viewModel.SelectedCalendarDay.Date;
@@ -62,18 +62,6 @@ namespace TELTALIA.Tests
                 Assert.Equal("Ice booked", day.Notes.Single().Title);
                 Assert.Equal("Ice booked", viewModel.CurrentCalendarDay.Notes.Single().Title);
             }
-        }
-
-        void IEventLogger.Log(string eventName)
-        {
-        }
-
-        void IEventLogger.Log(string eventName, Dictionary<string, string> properties)
-        {
-        }
-
-        void IEventLogger.Log(string eventName, string propertyName, string propertyValue)
-        {
         }
     }
 }
