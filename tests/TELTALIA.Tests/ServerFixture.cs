@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace TELTALIA.Tests
+{
+    /// <summary>
+    /// The backend stand-in (stubs/Server, built with the tests) run as a child process on a free
+    /// loopback port, with a new database and a seed that makes PortalAdmin an ADMIN of organisation 2.
+    /// </summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        public const string PortalAdmin = "admin@portal.test";
+        public const int Organisation = 2;
+
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        private readonly Process _process;
+
+        public string Url { get; }
+
+        public ServerFixture()
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "stubs", "Server", "Server.csproj")))
+            {
+                root = root.Parent ?? throw new FileNotFoundException("stubs/Server not found above " + AppContext.BaseDirectory);
+            }
+            var server = new DirectoryInfo(Path.Combine(root.FullName, "stubs", "Server", "bin")).GetFiles("Server.dll", SearchOption.AllDirectories)
+                .Where(x => x.Directory.Name == "net10.0").OrderByDescending(x => x.LastWriteTimeUtc).First();
+
+            var seed = Path.Combine(_folder, "seed.json");
+            File.WriteAllText(seed, "{\"organisations\":[{\"uid\":" + Organisation + ",\"name\":\"Club\",\"members\":[{\"email\":\"" + PortalAdmin + "\",\"memberType\":\"ADMIN\"}]}],"
+                + "\"configuration\":{\"CoachVersionPrice\":\"49\",\"CoachLimitedConfiguration:MaxNumberOfShares\":\"5\",\"Unknown:Key\":\"1\"}}");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var argument in new[] { server.FullName, "--port", port.ToString(), "--db", Path.Combine(_folder, "server.db"), "--seed", seed })
+            {
+                start.ArgumentList.Add(argument);
+            }
+            _process = Process.Start(start);
+            _process.OutputDataReceived += (sender, e) => { };
+            _process.ErrorDataReceived += (sender, e) => { };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            Url = "http://127.0.0.1:" + port;
+
+            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) })
+            {
+                for (var deadline = DateTime.UtcNow.AddSeconds(30); ; Thread.Sleep(100))
+                {
+                    try
+                    {
+                        client.GetAsync(Url + "/app/articles/shop").Result.EnsureSuccessStatusCode();
+                        break;
+                    }
+                    catch (Exception) when (!_process.HasExited && DateTime.UtcNow < deadline)
+                    {
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            _process.Kill(true);
+            _process.WaitForExit();
+            Directory.Delete(_folder, true);
+        }
+    }
+
+    /// <summary>
+    /// Tests that share process state (TELTALIA_DATA_PATH, the main-thread queue) run one at a time; those
+    /// that talk to the server get it from here.
+    /// </summary>
+    [CollectionDefinition("TELTALIA_DATA_PATH")]
+    public class ProcessStateCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+}
