@@ -9,7 +9,7 @@ namespace GALLANIX.MVVM
     /// </summary>
     public interface IImagePicker
     {
-        void Show(MediaType type, Action<string> _onChooseImage, Action onCancel);
+        void Show(MediaType type, Action<string> _onChooseImage, Action onCancel = null);
         byte[] GetPreviewAsJpeg(string path, int _maxWidth, int _maxHeight);
     }
 }

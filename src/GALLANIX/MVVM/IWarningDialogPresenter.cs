@@ -9,7 +9,7 @@ namespace GALLANIX.MVVM
     public interface IWarningDialogPresenter
     {
         void Show(string title, string text);
-        void ShowTranslated(string title, string text);
+        void ShowTranslated(string titleKey, string messageKey);
         void Show(string title, string text, bool canExit);
         void ShowTranslated(string title, string text, bool canExit);
         void Show(string title, string message, Action discard);

@@ -313,12 +313,12 @@ namespace TELTALIA.ViewModels.Coach
 
         #region Command execution
 
-        private void execute_EditLevel()
+        private void execute_EditLevel(object o)
         {
             _navigateAway.Invoke("EditLevels", Array.Empty<object>());
         }
 
-        private void execute_EditTag()
+        private void execute_EditTag(object o)
         {
             _navigateAway.Invoke("EditTags", Array.Empty<object>());
         }
@@ -751,7 +751,7 @@ namespace TELTALIA.ViewModels.Coach
         /// On Yes the flag is cleared first, so the navigation triggered next is not stopped by a
         /// second discard prompt.
         /// </summary>
-        private void execute_DiscardScene()
+        private void execute_DiscardScene(object o)
         {
             if (_modelHasChanged)
             {

@@ -179,7 +179,7 @@ namespace TELTALIA.ViewModels.Shared
                 Localizator.GetTranslationByKey("Delete_Imported_Files_Message"),
                 Localizator.GetTranslationByKey("Yes_Text"),
                 Localizator.GetTranslationByKey("No_Text"),
-                onConfirmed: () => 
+                leftButtonClick: () => 
                 {
                     // Removes every checked item, then rebuilds the list once after the loop
                     // instead of changing Messages while enumerating it.
@@ -217,7 +217,7 @@ namespace TELTALIA.ViewModels.Shared
                 Localizator.GetTranslationByKey("Delete_Imported_File_Message"),
                 Localizator.GetTranslationByKey("Yes_Text"),
                 Localizator.GetTranslationByKey("No_Text"),
-                onConfirmed: () =>
+                leftButtonClick: () =>
                 {
                     // SelectedMessage is cleared on confirm, deny and cancel alike, so the command
                     // turns off however the dialog closes.
@@ -225,11 +225,11 @@ namespace TELTALIA.ViewModels.Shared
                     UpdateMessageList();
                     SelectedMessage = null;
                 },
-                onDenied: () =>
+                rightButtonClick: () =>
                 {
                     SelectedMessage = null;
                 },
-                onCanceled: () =>
+                discard: () =>
                 {
                     SelectedMessage = null;
                 }
@@ -334,7 +334,7 @@ namespace TELTALIA.ViewModels.Shared
             {
                 // The condition asks for both !HasExpired and HasExpired, so as written this
                 // branch can never run.
-                if (recievedFile.IsDownloaded && !recievedFile.HasExpired && recievedFile.FileType == FileType.ToMe &&
+                if (recievedFile.IsDownloaded && !recievedFile.HasExpired && recievedFile.FileType == RecievedFileType.Package &&
                     recievedFile.HasExpired && recievedFile.IsDownloaded)
                 {
                     _recievedFileRepository.RemoveDownoadedPackage(recievedFile);

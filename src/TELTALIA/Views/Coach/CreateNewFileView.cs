@@ -31,11 +31,9 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public CreateNewFileView(CreateNewFileViewModel viewModel)
         {
-            // The view is loaded before the view model is assigned, but OnInitialized reads
-            // _viewModel. That call must come after this assignment for DataContext to be set.
-            InitializeComponent();
-            
             _viewModel = viewModel;
+
+            InitializeComponent();
         }
 
         private void InitializeComponent()

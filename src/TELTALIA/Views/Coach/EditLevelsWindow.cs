@@ -27,10 +27,8 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public EditLevelsWindow(EditLevelsViewModel viewModel)
         {
-            // DataContext is applied in OnInitialized, which may run during this call, before
-            // _viewModel is assigned, leaving DataContext null in that case.
-            InitializeComponent();
             _viewModel = viewModel;
+            InitializeComponent();
         }
 
         private void InitializeComponent()

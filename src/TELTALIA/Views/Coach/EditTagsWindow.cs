@@ -22,10 +22,8 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public EditTagsWindow(EditTagsViewModel viewModel)
         {
-            // DataContext comes from _viewModel in OnInitialized, which may run here before the
-            // field is set.
-            InitializeComponent();
             _viewModel = viewModel;
+            InitializeComponent();
         }
 
         private void InitializeComponent()

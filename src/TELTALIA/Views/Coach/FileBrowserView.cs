@@ -140,7 +140,7 @@ namespace TELTALIA.Views.Coach
             // Kept so each hide animation can report completion; the caller's navigation is not
             // finished until one of them invokes it.
             _navigationEnded = navigationEnded;
-            _viewModel.NavigateFrom();
+            _viewModel.NavigateFrom(null);
             if (!_viewModel.AnimationChecked && !_viewModel.PictureChecked && !_viewModel.VideoChecked)
             {
                 RunHideAnimation();
@@ -173,7 +173,7 @@ namespace TELTALIA.Views.Coach
                 {
                     // Levels and tags change scene attributes, so they are refreshed before the
                     // dialog closes; Share changes nothing and skips this.
-                    _viewModel.RefreshAttributesCommand.Execute();
+                    _viewModel.RefreshAttributesCommand.Execute(null);
                     _widowContentPresenter.Close();
                 }, args);
             }
@@ -183,7 +183,7 @@ namespace TELTALIA.Views.Coach
                 _widowContentPresenter.Open(view);
                 view.NavigateTo((viewName2, args2) =>
                 {
-                    _viewModel.RefreshAttributesCommand.Execute();
+                    _viewModel.RefreshAttributesCommand.Execute(null);
                     _widowContentPresenter.Close();
                 }, args);
             }

@@ -28,11 +28,9 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public MessageDetailsWindow(MessageDetailsViewModel viewModel)
         {
-            // Unlike LoginView, the view model is set after the XAML loads, so OnInitialized may
-            // assign a null DataContext if it runs during loading.
-            InitializeComponent();
-
             _viewModel = viewModel;
+
+            InitializeComponent();
         }
 
         private void InitializeComponent()

@@ -23,11 +23,11 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public RecievedPackageBrowserView(RecievedPackageBrowserViewModel viewModel)
         {
+            _viewModel = viewModel;
             Initialized += OnInitialized;
             Unloaded += OnUnloaded;
 
             InitializeComponent();
-            _viewModel = viewModel;
         }
 
         private void InitializeComponent()

@@ -102,9 +102,9 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public ShareWindow(ShareViewModel viewModel)
 		{
-			InitializeComponent();
-
 			_viewModel = viewModel;
+
+			InitializeComponent();
 		}
 
 		#endregion // Constructor
