@@ -8,6 +8,6 @@ namespace GALLANIX.MVVM
     /// </summary>
     public interface IOptionDialogPresenter
     {
-        void Show(string title, string message, string leftButtonText, string rightButtonText, Action leftButtonClick, Action rightButtonClick, Action discard);
+        void Show(string title, string message, string leftButtonText, string rightButtonText, Action leftButtonClick, Action rightButtonClick = null, Action discard = null);
     }
 }

@@ -8,7 +8,7 @@ namespace GALLANIX.MVVM
     /// </summary>
     public interface ITextInputDialogPresenter
     {
-        void Show(string message, Action<string> onComplete, Action onCancel);
+        void Show(string message, Action<string> onComplete, Action onCancel = null);
         void Show(TextInputDialogOptions options);
     }
 }
