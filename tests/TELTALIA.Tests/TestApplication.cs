@@ -18,7 +18,7 @@ namespace TELTALIA.Tests
         public int Version => 0;
         public string ApplicationVersion => "0";
         public bool IsMobileVersion => false;
-        public string ServerURL => null;
+        public string ServerURL { get; set; }
         public IEnumerable<string> FilesFromStreamingFolder => new string[0];
         public string EmptyCourtHockeyImagePath => null;
         public string EmptyCourtInlineImagePath => null;

@@ -43,15 +43,11 @@ namespace TELTALIA.Views.Coach
 
         }
 
-        /// <summary>
-        /// InitializeComponent runs before the view model is assigned. That is fine because
-        /// DataContext is set in OnInitialized, which runs after the constructor finishes.
-        /// </summary>
         [ActivatorUtilitiesConstructor]
         public NewsletterConfirmationWindow(NewsletterConfirmationViewModel viewModel)
         {
-            InitializeComponent();
             _viewModel = viewModel;
+            InitializeComponent();
 
         }
 

@@ -20,8 +20,8 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public PurchuaseCoachLicenseWindow(PurchuaseCoachLicenseViewModel viewModel)
         {
-            InitializeComponent();
             _viewModel = viewModel;
+            InitializeComponent();
         }
 
         private void InitializeComponent()
