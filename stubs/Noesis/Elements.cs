@@ -16,6 +16,8 @@ namespace Noesis
 
         public UIElementCollection Children { get; }
 
+        public Brush Background { get; set; }
+
         internal override void CollectChildren(List<UIElement> children)
         {
             children.AddRange(Children.Items);
