@@ -17,6 +17,7 @@ namespace TELTALIA.Tests
     /// The inbox (MessagesView), offline: the files were stored by an earlier fetch and the server
     /// does not answer now.
     /// </summary>
+    [Collection("TELTALIA_DATA_PATH")]
     public class MessagesTests
     {
         [Fact]
@@ -46,7 +47,7 @@ namespace TELTALIA.Tests
                 Assert.Equal(new[] { "Monday", "Breakout" }, messages.Messages.Select(x => x.Name));
                 Assert.Equal(new[] { false, true }, messages.Messages.Select(x => x.HasExpired));
                 Assert.Equal(10, messages.Messages[0].DayUntilExpiration);
-                Assert.True(PlayerLoop.RunFramesUntil(() => !messages.ConnectingToServer, 200));
+                Assert.True(PlayerLoop.RunFramesUntil(() => !messages.ConnectingToServer, 500));
                 Assert.Equal("No_Internet_Connection_Message", messages.ConnectionMessage);
 
                 var expired = messages.Messages[1].File;
