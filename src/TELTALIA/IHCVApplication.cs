@@ -64,5 +64,7 @@ namespace TELTALIA
         string PdfChineseFont { get; }
 
         string PdfChineseFontBold { get; }
+
+        string PrivacyPolicyAndTermsAndConditions { get; }
     }
 }

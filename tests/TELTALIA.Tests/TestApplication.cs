@@ -38,6 +38,7 @@ namespace TELTALIA.Tests
         public string PdfStandardFontBold => null;
         public string PdfChineseFont => null;
         public string PdfChineseFontBold => null;
+        public string PrivacyPolicyAndTermsAndConditions => null;
 
         public void Dispose()
         {

@@ -252,7 +252,7 @@ namespace TELTALIA.Coach
             // Disposes the previous view before it is replaced.
             main.Child?.Dispose();
 
-            var mainView = _userScope.ServiceProvider.GetRequiredService<IView<MainView>>().Create();
+            var mainView = _userScope.ServiceProvider.GetRequiredService<IView<Views.MainView>>().Create();
             main.Child = mainView;
 
             mainView.Start();
@@ -273,8 +273,8 @@ namespace TELTALIA.Coach
                 main.Child.Dispose();
             }
 
-            var loginView = _userScope.ServiceProvider.GetRequiredService<IView<LoginView>>().Create();
-            main.Child = loginView;
+            GALLANIX.MVVM.INavigationAware loginView = mobileVersion ? _userScope.ServiceProvider.GetRequiredService<IView<Views.Mobile.LoginView>>().Create() : _userScope.ServiceProvider.GetRequiredService<IView<Views.Coach.LoginView>>().Create();
+            main.Child = (UIElement)loginView;
 
             // The login view always opens in en_US.
             loginView.NavigateTo(delegate (string s, object[] aaa) {}, LanguageTag.en_US);

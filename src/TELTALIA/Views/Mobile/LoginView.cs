@@ -10,7 +10,7 @@ namespace TELTALIA.Views.Mobile
     /// View in charge of connecting to the server by using the standard functionalities: login, password recovery
     /// and registration.
     /// </summary>
-    public class LoginView: UserControl
+    public class LoginView: UserControl, GALLANIX.MVVM.INavigationAware
     {
         /// <summary>
         /// The view model is injected through the constructor marked ActivatorUtilitiesConstructor;
