@@ -1,0 +1,241 @@
+// Stand-in for the Unity player and the scene that hosts App: the root object with its NoesisView
+// (the root XAML), DragDropManager and App with its serialized fields, then the frames. Standard
+// input stands in for screen, mouse and keyboard; the commands are listed in README.md.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Input;
+using Noesis;
+using UnityEngine;
+using UnityStub;
+
+internal static class Program
+{
+    private static readonly ConcurrentQueue<string> _input = new ConcurrentQueue<string>();
+    private static NoesisView _view;
+    private static bool _quit;
+    private static int _waitFrames;
+
+    private static int Main(string[] args)
+    {
+        var root = new GameObject("Root");
+        _view = root.AddComponent<NoesisView>();
+        _view.XamlPath = "Assets/Manager/Views/Root.xaml";
+        _view.LoadXaml();
+        root.AddComponent<DragDropManager>();
+
+        // The scene names App by its type; its serialized fields hold the scene's values.
+        Type appType = Type.GetType("TELTALIA.Coach.App, TELTALIA");
+        if (appType == null)
+        {
+            Console.WriteLine("error: App is not in the build");
+            return 1;
+        }
+        object app = typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(appType).Invoke(root, null);
+        setField(app, "mobileVersion", args.Contains("--mobile"));
+        setField(app, "applicationVersion", "1.2.0");
+        setField(app, "bundleVersion", 120);
+        setField(app, "portraitModeWidth", 720);
+        setField(app, "landscapeModeHeight", 720);
+
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null)
+            {
+                _input.Enqueue(line);
+            }
+            _input.Enqueue("quit");
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        PlayerLoop.RunFrame();
+        Console.WriteLine("ready");
+        while (!_quit)
+        {
+            // One command at a time, in a frame (as input arrives in Unity), with frames between
+            // them so that animations and answers can come in.
+            if (_waitFrames > 0)
+            {
+                _waitFrames--;
+            }
+            else if (_input.TryDequeue(out string line))
+            {
+                _waitFrames = 5;
+                MainThread.Post(() => execute(line));
+            }
+            PlayerLoop.RunFrame();
+            Thread.Sleep(PlayerLoop.FrameMilliseconds);
+        }
+        return 0;
+    }
+
+    private static void setField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    private static void execute(string line)
+    {
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
+        Console.WriteLine("> " + line.Trim());
+        try
+        {
+            string rest = words.Length > 2 ? words[2] : null;
+            switch (words[0])
+            {
+                case "tree":
+                    printTree(words.Length > 1 ? find(words[1]) : _view.Content, 0);
+                    break;
+                case "click":
+                    if (!((ButtonBase)find(words[1])).PerformClick())
+                    {
+                        throw new InvalidOperationException(words[1] + " is hidden or disabled");
+                    }
+                    break;
+                case "type":
+                    var element = find(words[1]);
+                    if (element is PasswordBox passwordBox)
+                    {
+                        passwordBox.Password = rest ?? "";
+                    }
+                    else
+                    {
+                        ((TextBox)element).Text = rest ?? "";
+                    }
+                    break;
+                case "check":
+                    ((ToggleButton)find(words[1])).IsChecked = true;
+                    break;
+                case "vm":
+                    object dataContext = find(words[1]).DataContext;
+                    foreach (PropertyInfo property in dataContext.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                    {
+                        Console.WriteLine($"{property.Name} = {show(() => property.GetValue(dataContext))}");
+                    }
+                    break;
+                case "set":
+                    string[] propertyAndValue = rest.Split(' ', 2);
+                    object viewModel = find(words[1]).DataContext;
+                    PropertyInfo target = viewModel.GetType().GetProperty(propertyAndValue[0]);
+                    string text = propertyAndValue.Length > 1 ? propertyAndValue[1] : "";
+                    target.SetValue(viewModel, TypeDescriptor.GetConverter(target.PropertyType).ConvertFromInvariantString(text));
+                    break;
+                case "run":
+                    string[] commandAndArgument = rest.Split(' ', 2);
+                    object owner = find(words[1]).DataContext;
+                    var command = (ICommand)owner.GetType().GetProperty(commandAndArgument[0]).GetValue(owner);
+                    object argument = commandAndArgument.Length > 1 ? commandAndArgument[1] : null;
+                    if (!command.CanExecute(argument))
+                    {
+                        throw new InvalidOperationException(commandAndArgument[0] + " cannot execute");
+                    }
+                    command.Execute(argument);
+                    break;
+                case "wait":
+                    _waitFrames = int.Parse(words[1]);
+                    break;
+                case "quit":
+                    PlayerLoop.Quit();
+                    _quit = true;
+                    break;
+                default:
+                    throw new InvalidOperationException("unknown command " + words[0]);
+            }
+            Console.WriteLine("ok");
+        }
+        catch (Exception e)
+        {
+            Exception inner = e is TargetInvocationException ? e.InnerException : e;
+            Console.WriteLine("error: " + inner.Message);
+            Console.Error.WriteLine(inner);
+        }
+    }
+
+    /// <summary>
+    /// The element of that x:Name, or a view of that class, anywhere in the tree (the visible one
+    /// first when there are several).
+    /// </summary>
+    private static FrameworkElement find(string name)
+    {
+        List<FrameworkElement> found = walk(_view.Content)
+            .OfType<FrameworkElement>()
+            .Where(e => e.Name == name || e.GetType().Name == name)
+            .ToList();
+        return found.FirstOrDefault(e => e.IsVisible) ?? found.FirstOrDefault()
+            ?? throw new InvalidOperationException("no element " + name);
+    }
+
+    private static IEnumerable<DependencyObject> walk(DependencyObject element)
+    {
+        yield return element;
+        for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+        {
+            foreach (DependencyObject child in walk(VisualTreeHelper.GetChild(element, i)))
+            {
+                yield return child;
+            }
+        }
+    }
+
+    private static void printTree(DependencyObject element, int depth)
+    {
+        var line = new List<string> { new string(' ', depth * 2) + element.GetType().Name };
+        if (element is FrameworkElement frameworkElement && !string.IsNullOrEmpty(frameworkElement.Name))
+        {
+            line.Add("#" + frameworkElement.Name);
+        }
+        string text = element switch
+        {
+            TextBlock textBlock => textBlock.Text,
+            TextBox textBox => textBox.Text,
+            PasswordBox passwordBox => new string('*', passwordBox.Password?.Length ?? 0),
+            ContentControl contentControl when contentControl.Content is string content => content,
+            _ => null
+        };
+        if (!string.IsNullOrEmpty(text))
+        {
+            line.Add("\"" + text + "\"");
+        }
+        if (element is ToggleButton toggleButton && toggleButton.IsChecked == true)
+        {
+            line.Add("[checked]");
+        }
+        if (element is UIElement uiElement && uiElement.Visibility != Visibility.Visible)
+        {
+            line.Add("(" + uiElement.Visibility + ")");
+        }
+        Console.WriteLine(string.Join(" ", line));
+        for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+        {
+            printTree(VisualTreeHelper.GetChild(element, i), depth + 1);
+        }
+    }
+
+    private static string show(Func<object> getValue)
+    {
+        object value;
+        try
+        {
+            value = getValue();
+        }
+        catch (Exception e)
+        {
+            return "(" + (e.InnerException ?? e).GetType().Name + ")";
+        }
+        if (value is System.Collections.ICollection collection)
+        {
+            return $"{value.GetType().Name} ({collection.Count})";
+        }
+        return value?.ToString() ?? "null";
+    }
+}
