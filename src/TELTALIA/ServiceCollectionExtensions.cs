@@ -102,6 +102,12 @@ namespace TELTALIA
             services.AddTransient<NewsletterConfirmationViewModel>();
             services.AddTransient<VideoTutorialsViewModel>();
             services.AddTransient<RosterViewModel>();
+            services.AddTransient<LineupsViewModel>();
+            services.AddTransient<CalendarViewModel>();
+            services.AddTransient<AddTeamViewModel>();
+            services.AddTransient<EditTeamViewModel>();
+            services.AddTransient<EditNoteViewModel>();
+            services.AddTransient<EditPlayerViewModel>();
             services.AddTransient<CreateNewFileViewModel>();
             services.AddTransient<ShareViewModel>();
             services.AddTransient<MessageDetailsViewModel>();
