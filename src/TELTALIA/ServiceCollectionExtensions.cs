@@ -128,6 +128,10 @@ namespace TELTALIA
             services.AddSingleton<IWindowContentPresenter>(new WindowContentPresenter((ContentControl)view.Content.FindName("WindowContent")));
             services.AddSingleton<IOptionDialogPresenter>((DialogBox)view.Content.FindName("DialogBox"));
             services.AddSingleton<IImagePresenter>((ImageView)view.Content.FindName("ImageView"));
+            services.AddSingleton<IModalViewPresenter>(new ModalViewPresenter((Panel)view.Content.FindName("ModalViews")));
+            services.AddSingleton<IImagePicker>(new ImagePicker((OpenFileDialog)view.Content.FindName("FileDialog")));
+            services.AddSingleton<IVideoPicker>(new VideoPicker((OpenFileDialog)view.Content.FindName("FileDialog")));
+            services.AddSingleton<IPdfPresenter>(new PdfPresenter());
             services.AddSingleton<IWarningDialogPresenter>(serviceProvider =>
             {
                 var dialog = (WarningDialog)view.Content.FindName("WarningDialog");

@@ -52,6 +52,14 @@ namespace Noesis
             Items.Add(element);
             _owner.AttachChild(element);
         }
+
+        public void Remove(UIElement element)
+        {
+            if (Items.Remove(element))
+            {
+                _owner.DetachChild(element);
+            }
+        }
     }
 
     /// <summary>

@@ -205,7 +205,7 @@ namespace TELTALIA.Views.Mobile
         
         private void UserSettings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(UserSettings.ApplicationType))
+            if (e.PropertyName == nameof(IUserSettings.ApplicationType))
                 setupViewforApplicationType();
         }
 
