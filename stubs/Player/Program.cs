@@ -22,6 +22,8 @@ internal static class Program
 
     private static int Main(string[] args)
     {
+        bool mobile = args.Contains("--mobile");
+        buildCreator(mobile);
         var root = new GameObject("Root");
         _view = root.AddComponent<NoesisView>();
         _view.XamlPath = "Assets/Manager/Views/Root.xaml";
@@ -36,7 +38,7 @@ internal static class Program
             return 1;
         }
         object app = typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(appType).Invoke(root, null);
-        setField(app, "mobileVersion", args.Contains("--mobile"));
+        setField(app, "mobileVersion", mobile);
         setField(app, "applicationVersion", "1.2.0");
         setField(app, "bundleVersion", 120);
         setField(app, "portraitModeWidth", 720);
@@ -73,6 +75,80 @@ internal static class Program
             Thread.Sleep(PlayerLoop.FrameMilliseconds);
         }
         return 0;
+    }
+
+    /// <summary>
+    /// The board's part of the scene that App.Start reaches through CreatorControl: the objects its
+    /// Awake finds by path and the references the scene sets. The board is off until a scene opens.
+    /// </summary>
+    private static void buildCreator(bool mobile)
+    {
+        var creator = new GameObject("CREATOR");
+        creator.SetActive(false);
+        var control = creator.AddComponent<CreatorControl>();
+        control.StartWithCreator = false;
+        control.MobileVersion = mobile;
+        creator.AddComponent<LanguageSetter>();
+        creator.AddComponent<AudioSource>();
+        creator.AddComponent<AspectRatioController>();
+        child(creator, "Spielfeld").AddComponent<SpielfeldLogik>();
+        child(creator, "Spielfeld/Leinwand");
+        foreach (string path in new[] { "Sports/Eishockey", "Sports/Inline", "Sports/Ringette", "Sports/Soccer", "Floors/Ice", "Floors/Rubber", "Floors/Gras" })
+        {
+            child(creator, "StadionAlles/" + path);
+        }
+        GameObject gui = child(creator, "GUI");
+        var creatorGui = gui.AddComponent<CreatorGUI>();
+        creatorGui.Logo = child(gui, "Logo");
+        creatorGui.Sponsoren = child(gui, "Sponsoren");
+        foreach (string net in new[] { "LeftUp", "LeftMiddle", "LeftDown", "RightUp", "RightMiddle", "RightDown" })
+        {
+            child(creator, "StadionAlles/Konstruktion/NetzKonstruktionen/Netz_" + net).AddComponent<MeshRenderer>();
+        }
+        creatorGui.Logo.AddComponent<MeshRenderer>();
+        var sponsors = new List<string> { "Eis/Links", "Eis/Rechts", "Netz/Links", "Netz/Rechts" };
+        foreach (string side in new[] { "Links", "Rechts" })
+        {
+            foreach (string row in new[] { "Oben", "Mitte", "Unten" })
+            {
+                sponsors.Add("Banden/" + side + row + "1");
+                sponsors.Add("Banden/" + side + row + "2");
+            }
+        }
+        foreach (string sponsor in sponsors)
+        {
+            child(creatorGui.Sponsoren, sponsor).AddComponent<MeshRenderer>();
+        }
+        GameObject tacticCamera = child(creator, "Kameras/TaktikCam");
+        tacticCamera.AddComponent<Camera>();
+        tacticCamera.AddComponent<TaktikKamera>();
+        GameObject tribuneCamera = child(creator, "Kameras/TribuneCam");
+        tribuneCamera.AddComponent<Camera>();
+        tribuneCamera.AddComponent<TribuneKamera>();
+        gui.AddComponent<PlayAnimationLogic>();
+        gui.AddComponent<PlayVideoLogic>();
+        string mode = mobile ? "MOBILE/" : "NORMAL/";
+        foreach (string playbar in new[] { "DRILL/PLAY_ANIMATION/PLAYBAR/", "VIDEO/PLAY_VIDEO/PLAYBAR/" })
+        {
+            child(gui, mode + playbar + "TimeLine").AddComponent<TimeLine>();
+            child(gui, mode + playbar + "PlayTime/Text").AddComponent<TextMesh>();
+        }
+        creator.SetActive(true);
+    }
+
+    private static GameObject child(GameObject parent, string path)
+    {
+        foreach (string name in path.Split('/'))
+        {
+            UnityEngine.Transform found = parent.transform.Find(name);
+            if (found == null)
+            {
+                found = new GameObject(name).transform;
+                found.SetParent(parent.transform, false);
+            }
+            parent = found.gameObject;
+        }
+        return parent;
     }
 
     private static void setField(object target, string name, object value)

@@ -1,17 +1,17 @@
-using System;
 using GALLANIX.MVVM;
 using UnityEngine;
 
 namespace GALLANIX.UI.UserControls
 {
     /// <summary>
-    /// Hands the PDF to the system's viewer.
+    /// Opens a written PDF with the system's viewer. The file name is what a mobile share sheet
+    /// would offer; a desktop opens the file where it lies.
     /// </summary>
     public class PdfPresenter : IPdfPresenter
     {
         public void Show(string pdfFilePath, string fileName)
         {
-            Application.OpenURL(new Uri(pdfFilePath).AbsoluteUri);
+            Application.OpenURL("file://" + pdfFilePath);
         }
     }
 }

@@ -1,12 +1,12 @@
 using System;
 using GALLANIX.MVVM;
-using Noesis;
 
 namespace GALLANIX.UI.UserControls
 {
     /// <summary>
-    /// Picks a video file through the file dialog. No frame is decoded here, so the chosen video
-    /// comes without a preview image, and its length is not checked against the limit.
+    /// Picks an MP4 or MOV file through the app's open-file dialog. A desktop has no camera and no
+    /// frame grabber, so both media types open the dialog, the duration is not checked, and the
+    /// preview is null (the editor then asks for a thumbnail).
     /// </summary>
     public class VideoPicker : IVideoPicker
     {
@@ -21,9 +21,9 @@ namespace GALLANIX.UI.UserControls
         {
             _fileDialog.AllowedFileExtensions = new[] { "mp4", "mov" };
             _fileDialog.OpenFile = path => onChooseVideo(path, null);
-            _fileDialog.Cancel = () => _fileDialog.Visibility = Visibility.Collapsed;
+            _fileDialog.Cancel = () => _fileDialog.Visibility = Noesis.Visibility.Collapsed;
             _fileDialog.Refresh();
-            _fileDialog.Visibility = Visibility.Visible;
+            _fileDialog.Visibility = Noesis.Visibility.Visible;
         }
     }
 }
