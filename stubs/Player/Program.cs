@@ -29,6 +29,7 @@ internal static class Program
         _view.XamlPath = "Assets/Manager/Views/Root.xaml";
         _view.LoadXaml();
         root.AddComponent<DragDropManager>();
+        root.AddComponent<GALLANIX.MainThreadTaskScheduler>();
 
         // The scene names App by its type; its serialized fields hold the scene's values.
         Type appType = Type.GetType("TELTALIA.Coach.App, TELTALIA");
