@@ -80,6 +80,8 @@ namespace TELTALIA
             services.AddSingleton<IPdfService, PdfService>();
             services.AddSingleton(serviceProvider => Singleton<CreatorControl>.Instance);
             services.AddSingleton<ICreatorPresenter, CreatorPresenter>();
+            services.AddSingleton<ISceneUtilities, SceneUtilities>();
+            services.AddSingleton<IInAppPurchaseStore, InAppPurchaseStore>();
 
             services.AddTransient<SceneFileDownloadProvider>();
             services.AddSingleton<FileContentDownloadProvider>();
@@ -115,6 +117,15 @@ namespace TELTALIA
             services.AddTransient<EditTagsViewModel>();
             services.AddTransient<EditLevelsViewModel>();
             services.AddTransient<ViewModels.Mobile.PortalViewModel>();
+            services.AddTransient<ShopViewModel>();
+            services.AddTransient<PurchuaseCoachLicenseViewModel>();
+            services.AddTransient<ArticleBrowserViewModel>();
+            services.AddTransient<PackageBrowserViewModel>();
+            services.AddTransient<ViewModels.Shared.PackageDetailsViewModel>();
+            services.AddTransient<ViewModels.Mobile.PackageDetailsViewModel>();
+            services.AddTransient<RecievedPackageBrowserViewModel>();
+            services.AddTransient<ViewModels.Shared.FileBrowserViewModel>();
+            services.AddTransient<ViewModels.Mobile.FileBrowserViewModel>();
             return services;
         }
 
