@@ -28,7 +28,7 @@ namespace TELTALIA.Views.Mobile
             services.AddView<TermsAndConditionsView>();
             services.AddView<PortalView>();
             services.AddView<RecievedPackageBrowserView>();
-            services.AddView<TELTALIA.Views.Coach.ArticleBrowserView>();
+            services.AddView<ArticleBrowserView>();
 
             // Add Coach Views
             services.AddView<MessagesView>();
