@@ -126,6 +126,9 @@ namespace TELTALIA
             services.AddTransient<RecievedPackageBrowserViewModel>();
             services.AddTransient<ViewModels.Shared.FileBrowserViewModel>();
             services.AddTransient<ViewModels.Mobile.FileBrowserViewModel>();
+            services.AddTransient<EditFileViewModel>();
+            services.AddTransient<ViewModels.Shared.MessagesViewModel>();
+            services.AddTransient<ViewModels.Mobile.MessagesViewModel>();
             return services;
         }
 
