@@ -63,7 +63,7 @@ namespace TELTALIA.Views.Mobile
             // navigation.
             _viewModel.NavigateTo(navigateAway, parameters);
 
-            if(_viewModel.RecievedFiles.Count == 0)
+            if(_viewModel.RecievedFiles.Count != 0)
             {
                 _emptyListMessageLabel.Visibility = Visibility.Collapsed;
             }
