@@ -14,8 +14,6 @@ namespace TELTALIA.DataAccess
         void Add(Player player);
         void Update(Player player);
         void Remove(Player player);
-        Player GetById(Guid id);
-        List<Player> GetByIds(List<Guid> ids);
         IEnumerable<Player> GetAll();
     }
 }

@@ -13,10 +13,8 @@ namespace TELTALIA.DataAccess
         void Update(RecievedFile file);
         void Remove(RecievedFile file);
         RecievedFile GetById(Guid id);
-        IEnumerable<RecievedFile> GetAllBySentTimeDescending();
         IEnumerable<RecievedFile> GetAllNotDeletedBySentTimeDescending();
         IEnumerable<RecievedFile> GetAllDownloadedPackageBySentTime();
-        IEnumerable<RecievedFile> GetFromTime(DateTime time);
         RecievedFile GetLastRecieved();
 
         /// <summary>
