@@ -108,7 +108,6 @@ namespace Noesis
     /// </summary>
     public class HeaderedContentControl : ContentControl
     {
-        public object Header { get; set; }
     }
 
     /// <summary>
@@ -766,8 +765,6 @@ namespace Noesis
                 }
             }
         }
-
-        public event TextChangedEventHandler TextChanged { add { AddHandler(TextChangedEvent, value); } remove { RemoveHandler(TextChangedEvent, value); } }
     }
 
     /// <summary>

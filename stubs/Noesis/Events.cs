@@ -24,8 +24,6 @@ namespace Noesis
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
-    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
-
     public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
 
     /// <summary>
@@ -109,8 +107,7 @@ namespace Noesis
     /// </summary>
     public enum MouseButtonState
     {
-        Released,
-        Pressed
+        Released
     }
 
     /// <summary>
@@ -165,12 +162,6 @@ namespace Noesis
     /// </summary>
     public class TouchDevice
     {
-        public TouchDevice(int id)
-        {
-            Id = id;
-        }
-
-        public int Id { get; }
     }
 
     /// <summary>

@@ -35,14 +35,6 @@ namespace Noesis
             return XamlLoader.Load(null, xamlPath);
         }
 
-        /// <summary>
-        /// The resources FindResource searches after an element's ancestors. For the host.
-        /// </summary>
-        public static void SetApplicationResources(ResourceDictionary resources)
-        {
-            ApplicationResources = resources;
-        }
-
         public static void SetSoftwareKeyboardCallback(SoftwareKeyboardCallback callback)
         {
             SoftwareKeyboard = callback;

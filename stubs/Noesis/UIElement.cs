@@ -183,27 +183,6 @@ namespace Noesis
         }
 
         /// <summary>
-        /// Raises input on this element as a device would: first the preview event (if any)
-        /// tunnels down to it, then, unless a handler set Handled, the event bubbles up from it.
-        /// Returns whether the input was handled.
-        /// </summary>
-        public bool RaiseInput(RoutedEvent previewEvent, RoutedEvent inputEvent, InputEventArgs e)
-        {
-            _pointerTarget = this;
-            if (previewEvent != null)
-            {
-                e.RoutedEvent = previewEvent;
-                RaiseEvent(e);
-            }
-            if (!e.Handled)
-            {
-                e.RoutedEvent = inputEvent;
-                RaiseEvent(e);
-            }
-            return e.Handled;
-        }
-
-        /// <summary>
         /// Takes the keyboard focus. A text box that gets it calls the software keyboard callback.
         /// </summary>
         public bool Focus()
@@ -462,11 +441,6 @@ namespace Noesis
                 _dataContext = value;
                 _hasDataContext = true;
             }
-        }
-
-        public DependencyObject Parent
-        {
-            get { return VisualParent; }
         }
 
         public bool IsLoaded
