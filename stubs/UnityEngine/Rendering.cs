@@ -231,12 +231,6 @@ namespace UnityEngine
             isPlaying = false;
         }
 
-        public void Stop()
-        {
-            isPlaying = false;
-            time = 0f;
-        }
-
         public bool playOnAwake { get; set; } = true;
 
         public float volume { get; set; } = 1f;

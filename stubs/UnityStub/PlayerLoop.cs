@@ -88,13 +88,6 @@ namespace UnityStub
             return done();
         }
 
-        /// <summary>Sets the size that Screen reports (1920x1080 unless set).</summary>
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
-
         /// <summary>Ends the application: OnApplicationQuit on every script, then every GameObject is destroyed.</summary>
         public static void Quit()
         {
