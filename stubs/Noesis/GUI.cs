@@ -14,8 +14,6 @@ namespace Noesis
     {
         internal static SoftwareKeyboardCallback SoftwareKeyboard { get; private set; }
 
-        internal static ResourceDictionary ApplicationResources { get; private set; }
-
         /// <summary>
         /// Fills component with the XAML file at xamlPath (relative to the application's base
         /// directory): the root element's attributes set its properties, its content becomes the

@@ -512,12 +512,11 @@ namespace Noesis
         }
 
         /// <summary>
-        /// There is no layout to test against: the element hit is the one that last received
-        /// input, when it lies within the reference.
+        /// There is no layout to test against, so nothing is hit.
         /// </summary>
         public static HitTestResult HitTest(Visual reference, Point point)
         {
-            return new HitTestResult(reference is UIElement element ? UIElement.PointerTargetWithin(element) : null);
+            return new HitTestResult(null);
         }
     }
 

@@ -41,7 +41,6 @@ namespace Noesis
 
         private static UIElement _mouseCapture;
         private static UIElement _focused;
-        private static UIElement _pointerTarget;
 
         private readonly Dictionary<RoutedEvent, List<Delegate>> _handlers = new Dictionary<RoutedEvent, List<Delegate>>();
 
@@ -236,22 +235,6 @@ namespace Noesis
         public Point PointFromScreen(Point point)
         {
             return point;
-        }
-
-        /// <summary>
-        /// The element that last received input, when it is this visual or inside it. Stands in for
-        /// hit testing, which needs a layout.
-        /// </summary>
-        internal static DependencyObject PointerTargetWithin(UIElement visual)
-        {
-            for (UIElement e = _pointerTarget; e != null; e = e.VisualParent)
-            {
-                if (e == visual)
-                {
-                    return _pointerTarget;
-                }
-            }
-            return null;
         }
 
         /// <summary>
@@ -491,10 +474,6 @@ namespace Noesis
                 {
                     return fe._resources[key];
                 }
-            }
-            if (GUI.ApplicationResources != null && GUI.ApplicationResources.Contains(key))
-            {
-                return GUI.ApplicationResources[key];
             }
             throw new InvalidOperationException($"Resource '{key}' not found.");
         }
