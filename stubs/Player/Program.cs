@@ -2,16 +2,20 @@
 // (the root XAML), DragDropManager and App with its serialized fields, then the frames. Standard
 // input stands in for screen, mouse and keyboard; the commands are listed in README.md.
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Input;
 using Noesis;
 using UnityEngine;
 using UnityStub;
+using FileDescription = GALLANIX.UI.UserControls.FileDescription;
+using OpenFileDialog = GALLANIX.UI.UserControls.OpenFileDialog;
 
 internal static class Program
 {
@@ -22,6 +26,10 @@ internal static class Program
 
     private static int Main(string[] args)
     {
+        if (args.Contains("--data-upload"))
+        {
+            return dataUpload();
+        }
         bool mobile = args.Contains("--mobile");
         buildCreator(mobile);
         var root = new GameObject("Root");
@@ -137,6 +145,24 @@ internal static class Program
         creator.SetActive(true);
     }
 
+    /// <summary>
+    /// DataUpload's own scene: one object with the component and the Text it writes to. Runs
+    /// frames until it reports the zip written or an error.
+    /// </summary>
+    private static int dataUpload()
+    {
+        var scene = new GameObject("DataUpload");
+        var upload = scene.AddComponent<DataUpload>();
+        upload.text = scene.AddComponent<UnityEngine.UI.Text>();
+        while (!upload.text.text.EndsWith("Zip file created!") && !upload.text.text.Contains("[Error]"))
+        {
+            PlayerLoop.RunFrame();
+            Thread.Sleep(PlayerLoop.FrameMilliseconds);
+        }
+        PlayerLoop.Quit();
+        return upload.text.text.Contains("[Error]") ? 1 : 0;
+    }
+
     private static GameObject child(GameObject parent, string path)
     {
         foreach (string name in path.Split('/'))
@@ -194,7 +220,16 @@ internal static class Program
                     ((ToggleButton)find(words[1])).IsChecked = true;
                     break;
                 case "vm":
-                    object dataContext = find(words[1]).DataContext;
+                    object dataContext = resolve(words[1]);
+                    if (dataContext is IEnumerable items && !(dataContext is string))
+                    {
+                        int index = 0;
+                        foreach (object item in items)
+                        {
+                            Console.WriteLine($"[{index++}] {describe(item)}");
+                        }
+                        break;
+                    }
                     foreach (PropertyInfo property in dataContext.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
                     {
                         Console.WriteLine($"{property.Name} = {show(() => property.GetValue(dataContext))}");
@@ -202,21 +237,29 @@ internal static class Program
                     break;
                 case "set":
                     string[] propertyAndValue = rest.Split(' ', 2);
-                    object viewModel = find(words[1]).DataContext;
-                    PropertyInfo target = viewModel.GetType().GetProperty(propertyAndValue[0]);
+                    object viewModel = resolve(words[1]);
+                    PropertyInfo target = viewModel.GetType().GetProperty(propertyAndValue[0])
+                        ?? throw new InvalidOperationException("no property " + propertyAndValue[0]);
                     string text = propertyAndValue.Length > 1 ? propertyAndValue[1] : "";
-                    target.SetValue(viewModel, TypeDescriptor.GetConverter(target.PropertyType).ConvertFromInvariantString(text));
+                    target.SetValue(viewModel, text.StartsWith("@") ? resolve(text) : TypeDescriptor.GetConverter(target.PropertyType).ConvertFromInvariantString(text));
                     break;
                 case "run":
                     string[] commandAndArgument = rest.Split(' ', 2);
-                    object owner = find(words[1]).DataContext;
+                    object owner = resolve(words[1]);
                     var command = (ICommand)owner.GetType().GetProperty(commandAndArgument[0]).GetValue(owner);
                     object argument = commandAndArgument.Length > 1 ? commandAndArgument[1] : null;
+                    if (argument is string reference && reference.StartsWith("@"))
+                    {
+                        argument = resolve(reference);
+                    }
                     if (!command.CanExecute(argument))
                     {
                         throw new InvalidOperationException(commandAndArgument[0] + " cannot execute");
                     }
                     command.Execute(argument);
+                    break;
+                case "file":
+                    openFile(line.Trim().Substring("file".Length).Trim());
                     break;
                 case "wait":
                     _waitFrames = int.Parse(words[1]);
@@ -239,15 +282,73 @@ internal static class Program
     }
 
     /// <summary>
-    /// The element of that x:Name, or a view of that class, anywhere in the tree (the visible one
-    /// first when there are several).
+    /// Picks a file in the root view's file dialog as a user does: each folder on the path, by the
+    /// name the dialog shows, is selected and expanded, then the file is selected and opened.
+    /// </summary>
+    private static void openFile(string path)
+    {
+        var dialog = (OpenFileDialog)_view.Content.FindName("FileDialog");
+        if (!dialog.IsVisible)
+        {
+            throw new InvalidOperationException("the file dialog is not open");
+        }
+        ItemsControl level = (ItemsControl)dialog.FindName("foldersItem");
+        foreach (string name in path.Split('/'))
+        {
+            List<TreeViewItem> shown = Enumerable.Range(0, level.Items.Count).Select(i => level.Items[i]).OfType<TreeViewItem>().ToList();
+            TreeViewItem item = shown.FirstOrDefault(i => ((FileDescription)i.Header).Name == name)
+                ?? throw new InvalidOperationException($"no {name}; shown: {string.Join(", ", shown.Select(i => ((FileDescription)i.Header).Name))}");
+            item.IsSelected = true;
+            item.IsExpanded = ((FileDescription)item.Header).IsDirectory;
+            level = item;
+        }
+        if (!((Button)dialog.FindName("OpenButton")).PerformClick())
+        {
+            throw new InvalidOperationException("Open is disabled");
+        }
+    }
+
+    /// <summary>
+    /// NAME's DataContext, or for NAME.Prop.Prop[i] (with or without a leading @) the object
+    /// reached from it through those properties and list indexes.
+    /// </summary>
+    private static object resolve(string path)
+    {
+        object value = null;
+        string[] parts = path.TrimStart('@').Split('.');
+        for (int p = 0; p < parts.Length; p++)
+        {
+            Match part = Regex.Match(parts[p], @"^([^\[]+)((\[\d+\])*)$");
+            if (!part.Success)
+            {
+                throw new InvalidOperationException("cannot read " + path);
+            }
+            string name = part.Groups[1].Value;
+            value = p == 0 ? find(name).DataContext : (value.GetType().GetProperty(name) ?? throw new InvalidOperationException("no property " + name)).GetValue(value);
+            foreach (Match index in Regex.Matches(part.Groups[2].Value, @"\d+"))
+            {
+                value = ((IEnumerable)value).Cast<object>().ElementAt(int.Parse(index.Value));
+            }
+            if (value == null)
+            {
+                throw new InvalidOperationException(parts[p] + " is null");
+            }
+        }
+        return value;
+    }
+
+    /// <summary>
+    /// A view (UserControl) of that class, else the element of that x:Name or class, anywhere in
+    /// the tree (the visible one first when there are several).
     /// </summary>
     private static FrameworkElement find(string name)
     {
-        List<FrameworkElement> found = walk(_view.Content)
-            .OfType<FrameworkElement>()
-            .Where(e => e.Name == name || e.GetType().Name == name)
-            .ToList();
+        List<FrameworkElement> all = walk(_view.Content).OfType<FrameworkElement>().ToList();
+        List<FrameworkElement> found = all.Where(e => e is UserControl && e.GetType().Name == name).ToList();
+        if (found.Count == 0)
+        {
+            found = all.Where(e => e.Name == name || e.GetType().Name == name).ToList();
+        }
         return found.FirstOrDefault(e => e.IsVisible) ?? found.FirstOrDefault()
             ?? throw new InvalidOperationException("no element " + name);
     }
@@ -296,6 +397,22 @@ internal static class Program
         {
             printTree(VisualTreeHelper.GetChild(element, i), depth + 1);
         }
+    }
+
+    /// <summary>
+    /// A list item on one line: its text, or its properties of plain values.
+    /// </summary>
+    private static string describe(object item)
+    {
+        if (item == null || item is string || item.GetType().IsPrimitive || item.GetType().IsEnum || item.ToString() != item.GetType().ToString())
+        {
+            return item?.ToString() ?? "null";
+        }
+        IEnumerable<string> values = item.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+            .Where(property => property.GetIndexParameters().Length == 0 && (property.PropertyType == typeof(string) || property.PropertyType.IsPrimitive || property.PropertyType.IsEnum
+                || Nullable.GetUnderlyingType(property.PropertyType) != null || property.PropertyType == typeof(DateTime)))
+            .Select(property => $"{property.Name}={show(() => property.GetValue(item))}");
+        return item.GetType().Name + " { " + string.Join(", ", values) + " }";
     }
 
     private static string show(Func<object> getValue)
