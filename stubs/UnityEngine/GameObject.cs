@@ -33,20 +33,26 @@ namespace UnityEngine
         internal bool activeInHierarchy => _active && !_destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         /// <summary>
-        /// Finds an active GameObject by name, or by a path from a root object when the name holds '/'.
+        /// Finds an active GameObject by name, or by a path of names ("A/B": a B under an A at any depth;
+        /// a leading '/' anchors A at the root).
         /// </summary>
         public static GameObject Find(string name)
         {
-            int slash = name.IndexOf('/');
-            if (slash < 0)
+            string[] path = name.TrimStart('/').Split('/');
+            return _all.FirstOrDefault(g => g.activeInHierarchy && g.EndsWith(path, name.StartsWith("/")));
+        }
+
+        private bool EndsWith(string[] path, bool fromRoot)
+        {
+            Transform current = transform;
+            for (int i = path.Length - 1; i >= 0; i--, current = current.parent)
             {
-                return _all.FirstOrDefault(g => g._name == name && g.activeInHierarchy);
+                if (current == null || current.gameObject._name != path[i])
+                {
+                    return false;
+                }
             }
-            string root = name.Substring(0, slash);
-            string rest = name.Substring(slash + 1);
-            return _all.Where(g => g.transform.parent == null && g._name == root && g.activeInHierarchy)
-                .Select(g => g.transform.Find(rest))
-                .FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy)?.gameObject;
+            return !fromRoot || current == null;
         }
 
         /// <summary>Activating wakes the components below that have not been awake yet.</summary>
