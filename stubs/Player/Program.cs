@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Input;
 using Noesis;
+using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using UnityStub;
 
@@ -79,20 +80,23 @@ internal static class Program
     }
 
     /// <summary>
-    /// The board's part of the scene that App.Start reaches through CreatorControl: the objects its
-    /// Awake finds by path and the references the scene sets. The board is off until a scene opens.
+    /// The board's part of the scene (CREATOR): the objects that the board's code finds by name or
+    /// path and the references the scene sets, as plain objects without art. Both editions' GUIs are
+    /// there, as in the scene; CreatorGUI shows one of them. The board is off until a scene opens.
     /// </summary>
-    private static void buildCreator(bool mobile)
+    internal static void buildCreator(bool mobile)
     {
         var creator = new GameObject("CREATOR");
         creator.SetActive(false);
         var control = creator.AddComponent<CreatorControl>();
         control.StartWithCreator = false;
         control.MobileVersion = mobile;
+        creator.AddComponent<InputHandler>();
+        creator.AddComponent<AppLogic>().DefaultFont = Font.CreateDynamicFontFromOSFont(new[] { "DejaVu Sans" }, 1);
         creator.AddComponent<LanguageSetter>();
         creator.AddComponent<AudioSource>();
         creator.AddComponent<AspectRatioController>();
-        child(creator, "Spielfeld").AddComponent<SpielfeldLogik>();
+        buildPrefabs(child(creator, "Spielfeld").AddComponent<SpielfeldLogik>());
         child(creator, "Spielfeld/Leinwand");
         foreach (string path in new[] { "Sports/Eishockey", "Sports/Inline", "Sports/Ringette", "Sports/Soccer", "Floors/Ice", "Floors/Rubber", "Floors/Gras" })
         {
@@ -106,6 +110,7 @@ internal static class Program
         {
             child(creator, "StadionAlles/Konstruktion/NetzKonstruktionen/Netz_" + net).AddComponent<MeshRenderer>();
         }
+        meshed(creator, "TaktikViewElemente/Ebene");
         creatorGui.Logo.AddComponent<MeshRenderer>();
         var sponsors = new List<string> { "Eis/Links", "Eis/Rechts", "Netz/Links", "Netz/Rechts" };
         foreach (string side in new[] { "Links", "Rechts" })
@@ -122,19 +127,266 @@ internal static class Program
         }
         GameObject tacticCamera = child(creator, "Kameras/TaktikCam");
         tacticCamera.AddComponent<Camera>();
-        tacticCamera.AddComponent<TaktikKamera>();
+        var tactic = tacticCamera.AddComponent<TaktikKamera>();
+        tactic.BlockTouch1 = child(creator, "BlockTouch1");
+        tactic.BlockTouch2 = child(creator, "BlockTouch2");
         GameObject tribuneCamera = child(creator, "Kameras/TribuneCam");
         tribuneCamera.AddComponent<Camera>();
         tribuneCamera.AddComponent<TribuneKamera>();
+        child(creator, "Kameras/CreatorGUICamCustom").AddComponent<Camera>();
+        // PlayVideoLogic has a PlayButton_Select as PlayAnimationLogic has, so it is not on GUI, where
+        // the drill's play button sends.
+        GameObject video = child(creator, "VideoPlayer");
+        video.AddComponent<MediaPlayer>();
+        video.AddComponent<VideoCreatorPlayer_AvPro>();
+        video.AddComponent<PlayVideoLogic>();
         gui.AddComponent<PlayAnimationLogic>();
-        gui.AddComponent<PlayVideoLogic>();
-        string mode = mobile ? "MOBILE/" : "NORMAL/";
-        foreach (string playbar in new[] { "DRILL/PLAY_ANIMATION/PLAYBAR/", "VIDEO/PLAY_VIDEO/PLAYBAR/" })
+        gui.AddComponent<PlayAnimationGUI>().GUI_Background = meshed(gui, "GUI_Background");
+        gui.AddComponent<PlayVideoGUI>();
+        foreach (string mode in new[] { "NORMAL/", "MOBILE/" })
         {
-            child(gui, mode + playbar + "TimeLine").AddComponent<TimeLine>();
-            child(gui, mode + playbar + "PlayTime/Text").AddComponent<TextMesh>();
+            buildBoardGui(child(gui, mode + "DRILL"), child(gui, mode + "VIDEO"), gui, video);
         }
+        GameObject views = button(gui, "NORMAL/DRILL/TAC_VIEWS");
+        tactic.ButtonDefaultGraphic = sprites(views, "DEFAULT/Graphic");
+        tactic.ButtonHalfIceDefGraphic = sprites(views, "HALF_ICE_DEF/Graphic");
+        tactic.ButtonHalfIceOffGraphic = sprites(views, "HALF_ICE_OFF/Graphic");
+        tactic.ButtonPeriodDefGraphic = sprites(views, "PERIOD_DEF/Graphic");
+        tactic.ButtonPeriodNeutGraphic = sprites(views, "PERIOD_NEUT/Graphic");
+        tactic.ButtonPeriodOffGraphic = sprites(views, "PERIOD_OFF/Graphic");
         creator.SetActive(true);
+    }
+
+    /// <summary>
+    /// One edition's board GUI: the drill player's details, perspectives, help, play bar and hide
+    /// button, the video player's, the close buttons and the timing bars. Buttons send to the GUI
+    /// object (CreatorGUI, PlayAnimationGUI, PlayVideoGUI, PlayAnimationLogic) or, for the video's
+    /// play button, to PlayVideoLogic on the video player.
+    /// </summary>
+    private static void buildBoardGui(GameObject drill, GameObject video, GameObject gui, GameObject videoPlayer)
+    {
+        GameObject play = child(drill, "PLAY_ANIMATION");
+        button(play, "SET/PA_DETAILS/STADIUM", gui, "Details_Stadium", true);
+        button(play, "SET/PA_DETAILS/PATH", gui, "Details_Path", true);
+        button(play, "SET/PA_DETAILS/DONE", gui, "Details_Done", true);
+        button(play, "SET/PA_PERSPECTIVES/PERS_OUTSIDE/PERS_TACTIC", gui, "Perspective_Tactic", true);
+        button(play, "SET/PA_PERSPECTIVES/PERS_OUTSIDE/PERS_TRIBUNE", gui, "Perspective_Tribune", true);
+        button(play, "SET/PA_PERSPECTIVES/PERS_PLAYER/PERS_1ST", gui, "Perspective_1st", true);
+        button(play, "SET/PA_PERSPECTIVES/PERS_PLAYER/PERS_3RD", gui, "Perspective_3rd", true);
+        button(play, "SET/PA_PERSPECTIVES/CANCEL", gui, "Perspective_Cancel", true);
+        texts(play, "SET/PA_HELP/Text", "SET/PA_HELP/Title", "SceneName");
+        sprites(play, "SET/PA_HELP/HELP_Area");
+        sprites(button(play, "HIDE", gui, "HideUI", true), "Sprite1", "Sprite2");
+        buildPlayBar(child(play, "PLAYBAR"), gui, false);
+        button(drill, "CRE_CLOSE", gui, "Close", false);
+        buildTimingBar(child(drill, "RECORD_ACTION/TIMINGBAR/TimingLine"));
+        GameObject playVideo = child(video, "PLAY_VIDEO");
+        texts(playVideo, "SET/PV_HELP/Text", "SET/PV_HELP/Title");
+        sprites(playVideo, "SET/PV_HELP/HELP_Area");
+        sprites(button(playVideo, "HIDE", gui, "HideVideoUI", true), "Sprite1", "Sprite2");
+        buildPlayBar(child(playVideo, "PLAYBAR"), videoPlayer, true);
+        button(video, "CRE_CLOSE", gui, "Close", false);
+        buildTimingBar(child(video, "VIDEO_TIMINGS/TIMINGBAR/TimingLine"));
+    }
+
+    /// <summary>
+    /// A play bar: play button with its icons, time line with its knob, times, mute button, area and
+    /// the audio comment's buttons.
+    /// </summary>
+    private static void buildPlayBar(GameObject bar, GameObject playTarget, bool forVideo)
+    {
+        sprites(button(bar, "PlayButton", playTarget, "PlayButton", false), "Record", "Stop", "Pause/Sprite", "Pause/Sprite1", "Rewind/Sprite", "Rewind/Sprite1");
+        button(bar, "TimeLine").AddComponent<TimeLine>().FuerVideo = forVideo;
+        button(bar, "TimeLine/TimePassedButton");
+        button(bar, "PlayTime");
+        button(bar, "MaxTime");
+        texts(button(bar, "MuteButton"), "Text (1)");
+        sprites(bar, "MuteButton/Sprite (1)", "MuteButton/Sprite (2)");
+        child(bar, "Area");
+        button(bar, "AudioComment/MicButton");
+        texts(bar, "AudioComment/Text", "AudioComment/CANCEL/Text");
+        sprites(bar, "AudioComment/Mic/Sprite");
+    }
+
+    /// <summary>
+    /// A timing bar of the recording modes: its knob and the preview icon, which the board sizes
+    /// whenever it opens.
+    /// </summary>
+    private static void buildTimingBar(GameObject line)
+    {
+        line.AddComponent<TimingLine>();
+        child(line, "TimePassedButton").AddComponent<TimingCheckLogic>();
+        child(line, "PreviewIcon").AddComponent<VorschauIcon>();
+    }
+
+    /// <summary>
+    /// SpielfeldLogik's prefabs. They are kept under an inactive root, so that they take no part in
+    /// the scene, as prefabs are assets in Unity: the props, the line pieces, the puck, the four
+    /// drawings and the player figure.
+    /// </summary>
+    private static void buildPrefabs(SpielfeldLogik field)
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        field.GoalPrefab = child(prefabs, "Goal");
+        child(field.GoalPrefab, "Container/ZielOrt");
+        field.GoalTinyPrefab = child(prefabs, "GoalTiny");
+        child(field.GoalTinyPrefab, "Container/ZielOrt");
+        field.ConePrefab = child(prefabs, "Cone");
+        field.TirePrefab = child(prefabs, "Tire");
+        field.TireCartPrefab = child(prefabs, "TireCart");
+        field.StickPrefab = child(prefabs, "Stick");
+        field.RinkDivPrefab = child(prefabs, "RinkDiv");
+        GameObject[] lines = Enum.GetNames(typeof(LinienType)).Select(name => meshed(prefabs, name)).ToArray();
+        field.PuckPrefab = meshed(prefabs, "Puck");
+        field.PuckPrefab.AddComponent<Puck>().LinienPrefabs = lines;
+        field.LiniePrefab = drawing<StraightLine>(prefabs, "Linie", "PfeilStart", "PfeilEnde", "Handle0", "Handle1");
+        field.SquarePrefab = drawing<Square>(prefabs, "Kante0", "Kante1", "Kante2", "Kante3", "Fuellung", "Handle0", "Handle1", "Handle2", "Handle3");
+        field.CirclePrefab = drawing<Circle>(prefabs, "Ring", "Fuellung", "Handle0", "Handle1", "Handle2", "Handle3");
+        field.DrawTextPrefab = drawing<DrawText>(prefabs, "Handle0", "Handle1");
+        texts(field.DrawTextPrefab, "Text", "TextBold");
+        field.SpielerPrefab = buildPlayer(prefabs, lines);
+    }
+
+    private static GameObject drawing<T>(GameObject prefabs, params string[] parts) where T : Zeichnung
+    {
+        GameObject drawing = child(prefabs, typeof(T).Name);
+        drawing.AddComponent<T>();
+        foreach (string part in parts)
+        {
+            meshed(drawing, part).AddComponent<UnityEngine.Collider>();
+        }
+        return drawing;
+    }
+
+    /// <summary>
+    /// The player figure: the parts that Spieler, SpielerAnimation, ModellAnimation, BlickVerhalten,
+    /// FollowHead and Rotator look up, and the three models (player, coach, goalie) with the leaves
+    /// that the player's sport and colour switch.
+    /// </summary>
+    private static GameObject buildPlayer(GameObject prefabs, GameObject[] lines)
+    {
+        GameObject player = child(prefabs, "Spieler");
+        setField(player, "_tag", "Spieler");
+        player.AddComponent<UnityEngine.Collider>();
+        player.AddComponent<Spieler>();
+        var notation = meshed(player, "Animation").AddComponent<SpielerAnimation>();
+        notation.LinienPrefabs = lines;
+        notation.IconPrefab = child(prefabs, "Icon");
+        notation.IconPrefab.AddComponent<SpriteRenderer>();
+        notation.IconSprites = new Sprite[Enum.GetValues(typeof(OnIceEventType)).Length];
+        child(player, "Rotator").AddComponent<Rotator>();
+        sprites(player, "Rotator/Hook").AddComponent<UnityEngine.Collider>();
+        meshed(player, "Delete").AddComponent<UnityEngine.Collider>();
+        meshed(player, "Delete/Tex");
+        GameObject container = child(player, "Container");
+        container.AddComponent<IconScaler>().NormalSize = new Vector3(1f, 1f, 1f);
+        child(container, "Blick").AddComponent<BlickVerhalten>();
+        child(container, "Blick/AussenCamera").AddComponent<Camera>();
+        child(container, "TimingSchatten");
+        child(container, "Position").AddComponent<SpriteRenderer>();
+        texts(container, "Nummer");
+        sprites(container, "Select");
+        child(container, "Body/StockIcon").AddComponent<SpriteRenderer>();
+        child(container, "Body/KellenPosition");
+        const string rollers = "metarig/root/hips_Main/hips_bone/hips/thigh.{0}/shin.{0}/foot.{0}/foot.{0}_end/Rollers{0}";
+        const string stick = "metarig/root/hips_Main/hips_bone/hips/spine/chest/upper_arm.R/forearm.R/hand.R/hockeystick/hockeystick_end/Ringette_Stick";
+        GameObject fieldPlayer = model(container, "hockeyPlayer012x", "typePlayer", rollers, stick);
+        GameObject coach = model(container, "Trainer_Model", "typeTrainer", rollers, stick);
+        GameObject goalie = model(container, "Goalie_Model", "typeGoalie",
+            "null/main/Charakter/Biped_rig/Root_null_jnt/Spine_FK_null/{0}_Leg_null/{0}_Hip_jnt/{0}_Knee_jnt/{0}_Foot_jnt/{0}_Toe_jnt/Rollers{0}",
+            "null/main/player_obj/player", "null/main/Charakter/Biped_rig/Master_con_/Torso_con_/FixSphere");
+        child(fieldPlayer, "Player_Cunucks").AddComponent<SkinnedMeshRenderer>();
+        child(fieldPlayer, "Hockey_Stick").AddComponent<SkinnedMeshRenderer>();
+        child(coach, "Hockey_Stick").AddComponent<SkinnedMeshRenderer>();
+        GameObject headCamera = child(container, "Blick/Camera");
+        headCamera.AddComponent<Camera>();
+        var head = headCamera.AddComponent<FollowHead>();
+        head.head1Player = fieldPlayer;
+        head.head2Goalie = goalie;
+        head.head3Coach = coach;
+        return player;
+    }
+
+    /// <summary>
+    /// A model under Container/Body with its animation, its four wheels on each side (the rollers
+    /// path takes the side, L or R) and further leaves with a renderer.
+    /// </summary>
+    private static GameObject model(GameObject container, string name, string tag, string rollers, params string[] leaves)
+    {
+        GameObject model = child(container, "Body/" + name);
+        setField(model, "_tag", tag);
+        model.AddComponent<UnityEngine.Animation>();
+        model.AddComponent<ModellAnimation>();
+        foreach (string side in new[] { "L", "R" })
+        {
+            foreach (string wheel in new[] { "Rolle", "Rolle (1)", "Rolle (2)", "Rolle (3)" })
+            {
+                meshed(model, string.Format(rollers, side) + "/" + wheel);
+            }
+        }
+        foreach (string leaf in leaves)
+        {
+            meshed(model, leaf);
+        }
+        return model;
+    }
+
+    /// <summary>
+    /// A button of the board: its collider, its ButtonActivator with the Text and Sprite it greys,
+    /// and, when it has a target, the GUI_TouchReceiver that sends METHOD_Select to it on a tap
+    /// (and METHOD_Down and METHOD_Up when the button colours itself while held).
+    /// </summary>
+    private static GameObject button(GameObject parent, string path, GameObject target = null, string method = null, bool pressColours = false)
+    {
+        GameObject button = child(parent, path);
+        button.AddComponent<UnityEngine.Collider>();
+        button.AddComponent<ButtonActivator>();
+        texts(button, "Text");
+        sprites(button, "Sprite");
+        if (target != null)
+        {
+            var receiver = button.AddComponent<GUI_TouchReceiver>();
+            receiver.ReferencedObj = target;
+            receiver.DownMethodName = pressColours ? method + "_Down" : "";
+            receiver.UpMethodName = pressColours ? method + "_Up" : "";
+            receiver.SelectMethodName = method + "_Select";
+        }
+        return button;
+    }
+
+    /// <summary>Labels: a TextMesh with the renderer that draws it and a ColorSetter; returns the last.</summary>
+    private static GameObject texts(GameObject parent, params string[] paths)
+    {
+        GameObject label = null;
+        foreach (string path in paths)
+        {
+            label = meshed(parent, path);
+            label.AddComponent<TextMesh>();
+            label.AddComponent<ColorSetter>();
+        }
+        return label;
+    }
+
+    /// <summary>Sprites with a ColorSetter; returns the last.</summary>
+    private static GameObject sprites(GameObject parent, params string[] paths)
+    {
+        GameObject sprite = null;
+        foreach (string path in paths)
+        {
+            sprite = child(parent, path);
+            sprite.AddComponent<SpriteRenderer>();
+            sprite.AddComponent<ColorSetter>();
+        }
+        return sprite;
+    }
+
+    /// <summary>An object with a mesh renderer.</summary>
+    private static GameObject meshed(GameObject parent, string path)
+    {
+        GameObject shown = child(parent, path);
+        shown.AddComponent<MeshRenderer>();
+        return shown;
     }
 
     private static GameObject child(GameObject parent, string path)
@@ -218,6 +470,9 @@ internal static class Program
                     }
                     command.Execute(argument);
                     break;
+                case "press":
+                    press(words[1]);
+                    break;
                 case "wait":
                     _waitFrames = int.Parse(words[1]);
                     break;
@@ -236,6 +491,23 @@ internal static class Program
             Console.WriteLine("error: " + inner.Message);
             Console.Error.WriteLine(inner);
         }
+    }
+
+    /// <summary>
+    /// A tap on a board button (its object's name or path), as a touch on its collider gives it to
+    /// its GUI_TouchReceiver: the press, then the choice on release. A button greyed out by its
+    /// ButtonActivator has its collider off and takes no touch.
+    /// </summary>
+    private static void press(string name)
+    {
+        GUI_TouchReceiver receiver = GameObject.Find(name)?.GetComponent<GUI_TouchReceiver>()
+            ?? throw new InvalidOperationException("no board button " + name);
+        if (!receiver.GetComponent<UnityEngine.Collider>().enabled)
+        {
+            throw new InvalidOperationException(name + " is disabled");
+        }
+        receiver.SendMessage_DOWN();
+        receiver.SendMessage_SELECT();
     }
 
     /// <summary>
