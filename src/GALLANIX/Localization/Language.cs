@@ -1,7 +1,8 @@
 namespace GALLANIX.Localization
 {
     /// <summary>
-    /// A language the user can pick: its tag and the name it is listed under.
+    /// A language the user can pick: its tag and the name it is listed under. Two languages are
+    /// equal when their tags are.
     /// </summary>
     public class Language
     {
@@ -13,5 +14,15 @@ namespace GALLANIX.Localization
 
         public LanguageTag Tag { get; }
         public string Name { get; }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Language language && language.Tag == Tag;
+        }
+
+        public override int GetHashCode()
+        {
+            return Tag.GetHashCode();
+        }
     }
 }

@@ -527,16 +527,16 @@ namespace TELTALIA.ViewModels.Coach
 
         private void checkForExistingEmails(List<Player> players)
         {
-            // Only non-empty emails are sent to the server; players without one are still looped
-            // over in the callback.
+            // Only non-empty emails are sent to the server, and only players with one are compared
+            // in the callback.
             string[] emails = players.Where(x => !string.IsNullOrEmpty(x.Email)).Select(x => x.Email).ToArray();
 
             _utilityService.GetExistingUsers(emails, delegate (IEnumerable<UtilityService.ExistingUser> response)
             {
                 var existingUsers = new List<UtilityService.ExistingUser>(response);
 
-                // go through all the players in the list
-                foreach (Player p in players)
+                // go through the players in the list that have an e-mail
+                foreach (Player p in players.Where(x => !string.IsNullOrEmpty(x.Email)))
                 {
                     var existingUser = existingUsers.Find(x => x.Email.ToLower().RemoveWhitespace() == p.Email.ToLower().RemoveWhitespace());
 

@@ -27,10 +27,10 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public EditNoteWindow(EditNoteViewModel viewModel)
         {
-            // If OnInitialized runs inside this call, DataContext is set from the still unassigned
-            // _viewModel.
-            InitializeComponent();
+            // Set before loading, because loading the XAML raises OnInitialized, which assigns it as
+            // DataContext.
             _viewModel = viewModel;
+            InitializeComponent();
         }
 
         private void InitializeComponent()

@@ -25,8 +25,8 @@ namespace TELTALIA.Views.Coach
             // Subscribing before loading the XAML ensures the handler sees the Initialized event
             // raised during loading.
             Initialized += OnInitialized;
-            InitializeComponent();
             _viewModel = viewModel;
+            InitializeComponent();
         }
 
         private void InitializeComponent()

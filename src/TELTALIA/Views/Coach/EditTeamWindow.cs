@@ -28,10 +28,10 @@ namespace TELTALIA.Views.Coach
         [ActivatorUtilitiesConstructor]
         public EditTeamWindow(EditTeamViewModel viewModel)
         {
-            // XAML is loaded before _viewModel is set, so an Initialized raised during loading
-            // binds a null DataContext.
-            InitializeComponent();
+            // Set before loading, because loading the XAML raises OnInitialized, which assigns it as
+            // DataContext.
             _viewModel = viewModel;
+            InitializeComponent();
         }
 
         private void InitializeComponent()

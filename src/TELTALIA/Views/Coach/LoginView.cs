@@ -117,9 +117,8 @@ namespace TELTALIA.Views.Coach
 
         public void NavigateTo(Action<string, object[]> navigationRequest, params object[] parameters)
         {
-            // Hidden while the view model is active; requestNavigation makes the view visible
-            // again before passing a request on.
-            Visibility = Visibility.Hidden;
+            // Shown while the view model is active; NavigateFrom hides it again.
+            Visibility = Visibility.Visible;
             _navigationRequest = navigationRequest;
             // The view model receives requestNavigation rather than the caller's delegate, so
             // visibility is restored before every outward navigation.
@@ -135,30 +134,30 @@ namespace TELTALIA.Views.Coach
         public void NavigateFrom(Action navigationEnded)
         {
             // navigationEnded is never invoked here, so a caller that waits for it does not go on.
-            Visibility = Visibility.Visible;
+            Visibility = Visibility.Hidden;
         }
 
 
 
-        private void goToLoginPanel(object sender, RoutedEventArgs args)
+        private void goToResetPasswordPanel(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Hidden;
             _resetPasswordContainer.Visibility = Visibility.Visible;
         }
 
-        private void goToLoginPanelFromRegister(object sender, RoutedEventArgs args)
+        private void goToRegisterPanel(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Hidden;
             _registerContainer.Visibility = Visibility.Visible;
         }
 
-        private void goToResetPasswordPanel(object sender, RoutedEventArgs args)
+        private void goToLoginPanel(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Visible;
             _resetPasswordContainer.Visibility = Visibility.Hidden;
         }
 
-        private void goToRegisterPanel(object sender, RoutedEventArgs args)
+        private void goToLoginPanelFromRegister(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Visible;
             _registerContainer.Visibility = Visibility.Hidden;

@@ -451,11 +451,11 @@ namespace TELTALIA.Views.Coach
 
         public void setupIcon()
         {
-            // The icon element is hidden while a decoded club image is shown; it stays visible
-            // when there is no image or the bytes fail to decode.
+            // The icon element is shown while a decoded club image is set; it is hidden when
+            // there is no image or the bytes fail to decode.
             if (_synchronizedUserSettings.ClubIcon != null)
             {
-                _clubIcon.Visibility = Visibility.Hidden;
+                _clubIcon.Visibility = Visibility.Visible;
 
                 if (ImageConversion.LoadImage(_texture, _synchronizedUserSettings.ClubIcon)) 
                 {
@@ -465,12 +465,12 @@ namespace TELTALIA.Views.Coach
                 }
                 else
                 {
-                    _clubIcon.Visibility = Visibility.Visible;
+                    _clubIcon.Visibility = Visibility.Hidden;
                 }
             }
             else if (_synchronizedUserSettings.ClubIcon == null)
             {
-                _clubIcon.Visibility = Visibility.Visible;
+                _clubIcon.Visibility = Visibility.Hidden;
             }
         }
 

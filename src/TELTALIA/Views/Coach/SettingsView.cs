@@ -101,7 +101,7 @@ namespace TELTALIA.Views.Coach
 
             if (_synchronizedUserSettings.ClubIcon != null)
             {
-                _clubIconDefault.Visibility = Visibility.Visible;
+                _clubIconDefault.Visibility = Visibility.Collapsed;
                 _texture.LoadImage(_synchronizedUserSettings.ClubIcon);
                 var imageSource = new TextureSource(_texture);
                 _clubIcon.Source = imageSource;
@@ -153,17 +153,17 @@ namespace TELTALIA.Views.Coach
             if (!args.PropertyName.Equals(nameof(SynchronizedUserSettings.ClubIcon))) return;
             // Stops a change that arrives before OnInitialized has looked up the named elements.
             if (_clubIcon == null) return;
-            // With no icon, the image is cleared and the default Viewbox is collapsed. When an
-            // icon is present, the default Viewbox is made visible.
+            // With no icon, the image is cleared and the default Viewbox is shown. When an icon is
+            // present, the default Viewbox is collapsed.
             if (_synchronizedUserSettings.ClubIcon == null)
             {
-                _clubIconDefault.Visibility = Visibility.Collapsed;
+                _clubIconDefault.Visibility = Visibility.Visible;
                 _clubIcon.Source = null;
             }
 
             if (_synchronizedUserSettings.ClubIcon != null)
             {
-                _clubIconDefault.Visibility = Visibility.Visible;
+                _clubIconDefault.Visibility = Visibility.Collapsed;
                 _texture.LoadImage(_synchronizedUserSettings.ClubIcon);
                 var imageSource = new TextureSource(_texture);
                 _clubIcon.Source = imageSource;
@@ -219,15 +219,15 @@ namespace TELTALIA.Views.Coach
         private void propertyChanged_WarningMessage(object sender, PropertyChangedEventArgs args)
         {
             if (!args.PropertyName.Equals(nameof(_viewModel.WarningMessage))) return;
-            // The warning text block is visible when the message is null or empty, and collapsed
+            // The warning text block is collapsed when the message is null or empty, and visible
             // when a message is present.
             if (string.IsNullOrEmpty(_viewModel.WarningMessage))
             {
-                _warningMessageTextBlock.Visibility = Visibility.Visible;
+                _warningMessageTextBlock.Visibility = Visibility.Collapsed;
             }
             else
             {
-                _warningMessageTextBlock.Visibility = Visibility.Collapsed;
+                _warningMessageTextBlock.Visibility = Visibility.Visible;
             }
         }
         private void propertyChanged_PasswordLength(object sender, PropertyChangedEventArgs args)

@@ -104,33 +104,25 @@ namespace TELTALIA.Views.Mobile
             navigationEnded?.Invoke();
         }
         
-        /// <summary>
-        /// The name and the visibility changes do not match: this handler runs for BackButton, yet
-        /// it hides the login container and shows the reset panel.
-        /// </summary>
-        private void goToLoginPanel(object sender, RoutedEventArgs args)
+        private void goToResetPasswordPanel(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Collapsed;
             _resetPasswordContainer.Visibility = Visibility.Visible;
         }
 
-        private void goToLoginPanelFromRegister(object sender, RoutedEventArgs args)
+        private void goToRegisterPanel(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Collapsed;
             _registerContainer.Visibility = Visibility.Visible;
         }
 
-        /// <summary>
-        /// This runs for ForgotPasswordButton but shows the login container and hides the reset
-        /// panel, the reverse of goToLoginPanel.
-        /// </summary>
-        private void goToResetPasswordPanel(object sender, RoutedEventArgs args)
+        private void goToLoginPanel(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Visible;
             _resetPasswordContainer.Visibility = Visibility.Collapsed;
         }
 
-        private void goToRegisterPanel(object sender, RoutedEventArgs args)
+        private void goToLoginPanelFromRegister(object sender, RoutedEventArgs args)
         {
             _loginContainer.Visibility = Visibility.Visible;
             _registerContainer.Visibility = Visibility.Collapsed;

@@ -192,11 +192,11 @@ namespace TELTALIA.Views.Mobile
 
             if(string.IsNullOrEmpty(_viewModel.WarningMessage))
             {
-                _warningMessageTextBlock.Visibility = Visibility.Visible;
+                _warningMessageTextBlock.Visibility = Visibility.Collapsed;
             }
             else
             {
-                _warningMessageTextBlock.Visibility = Visibility.Collapsed;
+                _warningMessageTextBlock.Visibility = Visibility.Visible;
             }
         }
 
