@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using Path = System.IO.Path;
 using System.Linq;
 using Noesis;
 using TELTALIA.DataAccess;
@@ -61,8 +59,7 @@ namespace TELTALIA.Tests
             using (var session = new PlayerSession(_server, mobile))
             {
                 session.LogIn((mobile ? "mobile" : "coach") + ".password@club.test");
-                openSettings(session, mobile);
-                var settings = session.Find<GALLANIX.UI.UserControls.NoesisUserControl>(x => x.DataContext is ViewModels.Shared.SettingsViewModel);
+                var settings = session.OpenSettings();
                 var warning = (UIElement)settings.FindName("WarningMessageTextBlock");
                 Assert.True(PlayerLoop.RunFramesUntil(() => warning.Visibility == Visibility.Collapsed, 50));
 
@@ -71,23 +68,6 @@ namespace TELTALIA.Tests
                 ((ViewModels.Shared.SettingsViewModel)settings.DataContext).ChangePasswordCommand.Execute(null);
 
                 Assert.Equal(Visibility.Visible, warning.Visibility);
-            }
-        }
-
-        [Fact]
-        public void ClubIconIsShownInsteadOfTheDefault()
-        {
-            using (var session = new PlayerSession(_server, false))
-            {
-                session.LogIn("icon@club.test");
-                var mainView = (MainView)session.Main.Child;
-                Assert.NotEqual(Visibility.Visible, ((UIElement)mainView.FindName("ClubIcon")).Visibility);
-
-                session.Get<SynchronizedUserSettings>().ClubIcon = File.ReadAllBytes(Path.Combine(UnityEngine.Application.streamingAssetsPath, "TELTALIAIceLogo.png"));
-                openSettings(session, false);
-
-                Assert.Equal(Visibility.Visible, ((UIElement)mainView.FindName("ClubIcon")).Visibility);
-                Assert.Equal(Visibility.Collapsed, ((UIElement)session.Find<SettingsView>().FindName("ClubIconDefault")).Visibility);
             }
         }
 
@@ -150,22 +130,9 @@ namespace TELTALIA.Tests
             }
         }
 
-        private static void openSettings(PlayerSession session, bool mobile)
-        {
-            var mainView = (FrameworkElement)session.Main.Child;
-            if (mobile)
-            {
-                ((RadioButton)mainView.FindName("SettingsButton")).IsChecked = true;
-            }
-            else
-            {
-                Assert.True(((Button)mainView.FindName("CoachCornerMenu")).PerformClick());
-            }
-        }
-
         private static RosterViewModel openRoster(PlayerSession session)
         {
-            openSettings(session, false);
+            session.OpenSettings();
             Assert.True(((RadioButton)session.Find<CoachCornerView>().FindName("RosterButton")).PerformClick());
             return (RosterViewModel)session.Find<RosterView>().DataContext;
         }

@@ -1,14 +1,20 @@
 using System;
 using System.IO;
-using Path = System.IO.Path;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Noesis;
 using TELTALIA.Coach;
+using TELTALIA.DataAccess;
+using TELTALIA.Helpers;
 using UnityEngine;
 using UnityStub;
 using Xunit;
+using Path = System.IO.Path;
+
+// The scene and the player loop are one per process, so tests that run frames must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TELTALIA.Tests
 {
@@ -18,9 +24,12 @@ namespace TELTALIA.Tests
     /// </summary>
     internal sealed class PlayerSession : IDisposable
     {
+        public const string Password = "Puck-2024";
+
         private readonly string _previousData = Environment.GetEnvironmentVariable("TELTALIA_DATA_PATH");
         private readonly string _previousServer = Environment.GetEnvironmentVariable("TELTALIA_SERVER_URL");
         private readonly ServerFixture _server;
+        private readonly bool _mobile;
         private readonly App _app;
 
         public NoesisView View { get; }
@@ -28,7 +37,11 @@ namespace TELTALIA.Tests
 
         public PlayerSession(ServerFixture server, bool mobile)
         {
+            // What an earlier test left in the scene (such as a board singleton made on demand)
+            // would stand in for this session's objects.
+            PlayerLoop.Quit();
             _server = server;
+            _mobile = mobile;
             Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
             Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", server.Url);
             StartTests.addBoard();
@@ -44,20 +57,50 @@ namespace TELTALIA.Tests
         }
 
         /// <summary>
-        /// Registers a coach account on the server, then logs in from the login view as the user types it.
+        /// Registers a coach account on the server: the user id, or the error.
+        /// </summary>
+        public object Register(string email)
+        {
+            object registered = null;
+            using (var application = new TestApplication { ServerURL = _server.Url })
+            {
+                new AuthenticationService(application, NullLogger.Instance).RegisterUser(email, SecurityHelper.EncryptPasswordAsString(Password), Models.ApplicationType.Coach,
+                    id => registered = id, error => registered = error);
+                Assert.True(PlayerLoop.RunFramesUntil(() => registered != null, 500));
+            }
+            return registered;
+        }
+
+        /// <summary>
+        /// Registers a coach account, then logs in from the login view as the user types it.
         /// </summary>
         public void LogIn(string email)
         {
-            using (var application = new TestApplication { ServerURL = _server.Url })
-            {
-                ServerJobTests.Register(application, email, Models.ApplicationType.Coach);
-            }
+            Register(email);
             var login = (UserControl)Main.Child;
             var viewModel = (ViewModels.Shared.LoginViewModel)login.DataContext;
             viewModel.Email = email;
-            ((PasswordBox)login.FindName("PasswordInput")).Password = ServerJobTests.Password;
+            ((PasswordBox)login.FindName("PasswordInput")).Password = Password;
             viewModel.LoginCommand.Execute(null);
             Assert.True(PlayerLoop.RunFramesUntil(() => Main.Child is Views.MainView, 500));
+        }
+
+        /// <summary>
+        /// Opens the settings from the main view's menu, as the user does: the view, with the settings
+        /// view model as its DataContext.
+        /// </summary>
+        public GALLANIX.UI.UserControls.NoesisUserControl OpenSettings()
+        {
+            var mainView = (FrameworkElement)Main.Child;
+            if (_mobile)
+            {
+                ((RadioButton)mainView.FindName("SettingsButton")).IsChecked = true;
+            }
+            else
+            {
+                Assert.True(((Button)mainView.FindName("CoachCornerMenu")).PerformClick());
+            }
+            return Find<GALLANIX.UI.UserControls.NoesisUserControl>(x => x.DataContext is ViewModels.Shared.SettingsViewModel);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace TELTALIA.Tests
     [Collection("TELTALIA_DATA_PATH")]
     public class ServerJobTests
     {
-        internal const string Password = "Puck-2024";
+        private const string Password = "Puck-2024";
 
         private readonly ServerFixture _server;
 
@@ -246,7 +246,7 @@ namespace TELTALIA.Tests
         /// <summary>
         /// LoginViewModel.execute_Registration: the user id, or the error.
         /// </summary>
-        internal static object Register(IHCVApplication application, string email, ApplicationType type)
+        private static object Register(IHCVApplication application, string email, ApplicationType type)
         {
             return Wait(done => new AuthenticationService(application, NullLogger.Instance).RegisterUser(email, SecurityHelper.EncryptPasswordAsString(Password), type,
                 id => done(id), error => done(error)));

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TELTALIA.Models;
 
 namespace TELTALIA.DataAccess
@@ -8,5 +9,6 @@ namespace TELTALIA.DataAccess
     public interface IBackgroundColorRepository
     {
         AppBackgroundColor GetById(int id);
+        IEnumerable<AppBackgroundColor> GetAll();
     }
 }

@@ -25,5 +25,10 @@ namespace TELTALIA.DataAccess.Repositories
         {
             return _colors.FirstOrDefault(x => x.Id == id);
         }
+
+        public IEnumerable<AppBackgroundColor> GetAll()
+        {
+            return _colors;
+        }
     }
 }

@@ -12,14 +12,15 @@ using SqliteExtensions.Synchronization;
 namespace TELTALIA.ViewModels.Mobile
 {
     /// <summary>
-    /// Mobile settings add picker dialogs for language and sport mode on top of the shared
-    /// settings.
+    /// Mobile settings add picker dialogs for language and sport mode, and the way to the terms, on
+    /// top of the shared settings.
     /// </summary>
     public class SettingsViewModel : Shared.SettingsViewModel
     {
 
         public ICommand SelectLanguageCommand { get; private set; }
         public ICommand SelectSportModeCommand { get; private set; }
+        public ICommand ShowTermsAndConditionsCommand { get; private set; }
 
         private readonly ISelectionDialogPresenter selectionDialogPresenter;
         public SettingsViewModel(IImagePicker imagePicker, IBackgroundColorRepository backgroundColorRepositoiry, IUserSettings userSettings,IHCVApplication application,
@@ -32,6 +33,7 @@ namespace TELTALIA.ViewModels.Mobile
             this.selectionDialogPresenter = selectionDialogPresenter;
             SelectLanguageCommand = new BaseCommand(execute_SelectLanguage);
             SelectSportModeCommand = new BaseCommand(execute_SelectSportMode);
+            ShowTermsAndConditionsCommand = new BaseCommand(o => _requestNavigation("TermsAndConditionView", null));
         }
 
         private void execute_SelectLanguage(object o)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using GALLANIX.Localization;
@@ -15,31 +16,46 @@ using SqliteExtensions.Synchronization;
 namespace TELTALIA.ViewModels.Shared
 {
     /// <summary>
-    /// The signed-in user's settings: language, sport mode and background colour (saved in the
-    /// user settings at once), the password change, a synchronization on request, and logging out.
+    /// The signed-in user's settings: language, sport mode, date format, package-list order and
+    /// background colour (saved in the user settings at once), the club icon (synchronized), the
+    /// password change, a synchronization on request, logging out, unregistering this device and
+    /// deleting the account.
     /// </summary>
     public class SettingsViewModel : BaseViewModel, INavigationAware
     {
+        private readonly IImagePicker _imagePicker;
         private readonly IBackgroundColorRepository _backgroundColorRepository;
         private readonly AccountManagmentService _accountManagmentService;
+        private readonly IOptionDialogPresenter _optionDialog;
+        private readonly IWarningDialogPresenter _warningDialog;
+        private readonly SynchronizedUserSettings _synchronizedUserSettings;
         private readonly ILogger _logger;
         private readonly IUserManager _userManager;
         private readonly SynchronizationDialog _synchronizationDialog;
 
         protected List<EnumItem<SportMode>> _sportModes;
+        protected Action<string, object[]> _requestNavigation;
 
         private string _password;
         private string _newPassword;
         private string _confirmPassword;
         private string _warningMessage;
-        private AppBackgroundColor _selectedBackgroundColor;
 
         public IUserSettings UserSettings { get; private set; }
         public Localizator Localizator { get; private set; }
 
+        public List<Language> SupportedLanguages { get; private set; }
+        public List<EnumItem<SportMode>> SportModes => _sportModes;
+        public List<string> DateFormats => Const.SupportedDateFormats;
+        public List<EnumItem<PackageListOrder>> PackageListOrders { get; private set; }
+        public List<AppBackgroundColor> BackgroundColors { get; private set; }
+
         public ICommand ChangePasswordCommand { get; private set; }
         public ICommand SynchronizeCommand { get; private set; }
         public ICommand LogOutCommand { get; private set; }
+        public ICommand ChangeClubIconCommand { get; private set; }
+        public ICommand UnregisterDeviceCommand { get; private set; }
+        public ICommand DeleteAccountCommand { get; private set; }
 
         /// <summary>
         /// Setters notify only on a real change: the views write each password box back here, and
@@ -93,10 +109,11 @@ namespace TELTALIA.ViewModels.Shared
         /// </summary>
         public AppBackgroundColor SelectedBackgroundColor
         {
-            get { return _selectedBackgroundColor; }
-            private set
+            get { return _backgroundColorRepository.GetById(UserSettings.AppBackgroundId); }
+            set
             {
-                _selectedBackgroundColor = value;
+                UserSettings.AppBackgroundId = value?.Id ?? 0;
+                UserSettings.Save();
                 NotifyPropertyChanged(nameof(SelectedBackgroundColor));
             }
         }
@@ -124,32 +141,68 @@ namespace TELTALIA.ViewModels.Shared
             }
         }
 
+        /// <summary>
+        /// One of DateFormats; the PDFs print their dates in it.
+        /// </summary>
+        public string SelectedDateFormat
+        {
+            get { return UserSettings.DateFormat; }
+            set
+            {
+                UserSettings.DateFormat = value;
+                UserSettings.Save();
+                NotifyPropertyChanged(nameof(SelectedDateFormat));
+            }
+        }
+
+        public EnumItem<PackageListOrder> SelectedPackageListOrder
+        {
+            get { return PackageListOrders.FirstOrDefault(x => x.Value == UserSettings.PackageListOrder); }
+            set
+            {
+                UserSettings.PackageListOrder = value.Value;
+                UserSettings.Save();
+                NotifyPropertyChanged(nameof(SelectedPackageListOrder));
+            }
+        }
+
         public SettingsViewModel(IImagePicker imagePicker, IBackgroundColorRepository backgroundColorRepository, IUserSettings userSettings, IHCVApplication application,
             AccountManagmentService registrationService, IOptionDialogPresenter optionDialog, IWarningDialogPresenter warningDialog, IDataAccessSetup dataAccessSetup, IProgressPresenter progressPresenter,
             IOptionDialogPresenter dialogPresenter, SynchronizationService synchronizationService, ILogger logger, Localizator localizator, SynchronizedUserSettings synchronizedUserSettings, EnumUtilities enumUtilities,
             ITextInputDialogPresenter textInputDialogPresenter, IUserManager userManager, PeriodicSyncService periodicSyncService, SynchronizationDialog synchronizationDialog)
         {
+            _imagePicker = imagePicker;
             _backgroundColorRepository = backgroundColorRepository;
             UserSettings = userSettings;
             _accountManagmentService = registrationService;
+            _optionDialog = optionDialog;
+            _warningDialog = warningDialog;
             _logger = logger;
             Localizator = localizator;
+            _synchronizedUserSettings = synchronizedUserSettings;
             _userManager = userManager;
             _synchronizationDialog = synchronizationDialog;
             _sportModes = enumUtilities.GetEnumList<SportMode>();
+            SupportedLanguages = localizator.GetSupportedLanguages();
+            PackageListOrders = enumUtilities.GetEnumList<PackageListOrder>();
+            BackgroundColors = backgroundColorRepository.GetAll().ToList();
 
             ChangePasswordCommand = new BaseCommand(execute_ChangePassword);
             SynchronizeCommand = new BaseCommand(o => _synchronizationDialog.Show());
             LogOutCommand = new BaseCommand(o => _userManager.RequestLogOut());
+            ChangeClubIconCommand = new BaseCommand(o => _imagePicker.Show(MediaType.Library, path => _synchronizedUserSettings.ClubIcon = File.ReadAllBytes(path)));
+            UnregisterDeviceCommand = new BaseCommand(execute_UnregisterDevice);
+            DeleteAccountCommand = new BaseCommand(execute_DeleteAccount);
         }
 
         public void NavigateTo(Action<string, object[]> requestNavigation, params object[] parameters)
         {
+            _requestNavigation = requestNavigation;
             Password = "";
             NewPassword = "";
             ConfirmPassword = "";
             WarningMessage = null;
-            SelectedBackgroundColor = _backgroundColorRepository.GetById(UserSettings.AppBackgroundId);
+            NotifyPropertyChanged(nameof(SelectedBackgroundColor));
         }
 
         public void RequestNavigateFrom(Action navigateFrom)
@@ -197,6 +250,35 @@ namespace TELTALIA.ViewModels.Shared
                     WarningMessage = error == ChangePasswordError.InvalidPassword
                         ? Localizator.GetTranslationByKey("Invalid_Email_Or_Password_Messge")
                         : Localizator.GetTranslationByKey("Unknown_Error_Message");
+                });
+        }
+
+        /// <summary>
+        /// Frees this device (the session id the log-in sends) from the account, then logs out.
+        /// </summary>
+        private void execute_UnregisterDevice(object o)
+        {
+            _accountManagmentService.UnregisterDevice(UserSettings.SessionId, UnityEngine.Application.platform, () => _userManager.RequestLogOut(),
+                (error, message) =>
+                {
+                    _logger.LogWarning("Device not unregistered: {error} {message}", error, message);
+                    _warningDialog.ShowTranslated("Unregister_Device_Title", "Unknown_Error_Message");
+                });
+        }
+
+        /// <summary>
+        /// Once the user confirms, the account is deleted on the server and the user logged out.
+        /// </summary>
+        private void execute_DeleteAccount(object o)
+        {
+            _optionDialog.Show(Localizator.GetTranslationByKey("Delete_Account_Title"), Localizator.GetTranslationByKey("Delete_Account_Message"),
+                Localizator.GetTranslationByKey("Yes_Text"), Localizator.GetTranslationByKey("No_Text"), () =>
+                {
+                    _accountManagmentService.DeleteUser(() => _userManager.RequestLogOut(), (code, message) =>
+                    {
+                        _logger.LogWarning("Account not deleted: {code} {message}", code, message);
+                        _warningDialog.ShowTranslated("Delete_Account_Title", "Unknown_Error_Message");
+                    });
                 });
         }
     }
