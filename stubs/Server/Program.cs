@@ -7,12 +7,15 @@
 // Seed (JSON, applied on every start; rows with the same key are replaced):
 // {
 //   "organisations": [ { "uid": 2, "name": "Club", "members": [ { "email": "a@b.c", "memberType": "ADMIN" } ],
-//                        "tags": [ "Skating" ], "groups": [ { "id": 1, "name": "U12", "parentId": 0 } ] } ],
+//                        "tags": [ "Skating" ], "groups": [ { "id": 1, "name": "U12", "parentId": 0 } ],
+//                        "articles": [ { "uid": 10, "name": "Breakouts", "price": 4.99 } ] } ],
 //   "configuration": { "CoachLimitedConfiguration:MaxNumberOfShares": "5" },
+//   "permissions": { "a@b.c": "CONTENT_MANAGEMENT" },
 //   "versions": [ { "operatingSystem": "WINDOWS", "applicationType": "COACH", "version": "1.2.0", "buildNumber": 120 } ]
 // }
 // memberType: ADMIN, CONTENT_MANAGER, CONTENT_PROVIDER, WEBMASTER_ADMIN or MEMBER. Members are keyed by e-mail, so
-// they may register later. Organisation 1 is the drill store and always exists.
+// they may register later. Organisation 1 is the drill store and always exists. Seeded articles are production-ready
+// (price null: free); permission: NONE (the default) or CONTENT_MANAGEMENT.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,7 +93,7 @@ app.MapPost("/app/sc/4/authorize", async (HttpContext ctx) =>
     {
         ["userId"] = user.Id,
         ["accountConfirmed"] = user.Confirmed,
-        ["permission"] = "NONE",
+        ["permission"] = (string)db.Scalar("SELECT permission FROM Permission WHERE email = $0", user.Email) ?? "NONE",
         ["appVersion"] = user.ApplicationType == "PLAYER" ? "PLAYER" : "COACH",
         ["debugMode"] = 0,
         ["expirationDate"] = user.ExpirationDate,
@@ -113,9 +116,11 @@ app.MapPost("/app/user/register", async (HttpContext ctx) =>
     {
         return Fail(400, "Invalid password or application type");
     }
+    // A limited coach has no running licence: its expiration date (ms) is the registration time.
+    var now = Now();
     var userId = db.Atomic(() => FindUser(email) != null ? 0 : db.Insert(
-        "INSERT INTO User (email, password, application_type, confirmed, expiration_date, created) VALUES ($0, $1, $2, 1, NULL, $3)",
-        email, password, type, Now()));
+        "INSERT INTO User (email, password, application_type, confirmed, expiration_date, created) VALUES ($0, $1, $2, 1, $3, $4)",
+        email, password, type, type == "COACH LIMITED" ? now * 1000 : null, now));
     return userId == 0 ? Fail(409, "User already exists") : Json(new JsonObject { ["userId"] = userId });
 });
 
@@ -334,8 +339,8 @@ authed.MapPost("/organisation/{orgUid:long}/user/{userId:long}/scene/upload", as
     }
 });
 
-app.MapGet("/app/articles/shop", (HttpContext ctx) => DrillStore(ctx, ctx.Request.Query.ContainsKey("user")));
-app.MapGet("/app/articles/shop/player", (HttpContext ctx) => DrillStore(ctx, true));
+app.MapGet("/app/articles/shop", (HttpContext ctx) => DrillStore(ctx, ctx.Request.Query.ContainsKey("user"), false));
+app.MapGet("/app/articles/shop/player", (HttpContext ctx) => DrillStore(ctx, true, true));
 
 authed.MapGet("/organisation/{orgId:long}/articles-grouped-2", (HttpContext ctx, long orgId) =>
 {
@@ -462,9 +467,10 @@ authed.MapGet("/teltalia/1/shop/scene/download/{sceneUid:long}", (HttpContext ct
         : Fail(403, "Scene not available to this user");
 });
 
+// The drill store's tags are readable by every user, as its articles are.
 authed.MapGet("/tags/{organisationId:long}", (HttpContext ctx, long organisationId) =>
 {
-    if (!IsMember(ctx, organisationId, null, out _, out var failure))
+    if (organisationId != 1 && !IsMember(ctx, organisationId, null, out _, out var failure))
     {
         return failure;
     }
@@ -650,7 +656,8 @@ bool CanRead(HttpContext ctx, object[] article)
     return memberType != null ? ready || editors.Contains(memberType) : (long)article[1] == 1 && ready && ((double?)article[5] ?? 0) == 0;
 }
 
-IResult DrillStore(HttpContext ctx, bool withUser)
+// The drill store's catalogue, or with ownedOnly the articles the user has: those bought (never, here) and the free ones.
+IResult DrillStore(HttpContext ctx, bool withUser, bool ownedOnly)
 {
     if (withUser)
     {
@@ -664,7 +671,7 @@ IResult DrillStore(HttpContext ctx, bool withUser)
             return Fail(403, "Not your account");
         }
     }
-    return Json(new JsonArray(db.Query(ArticleSelect + " WHERE a.organisation_uid = 1 AND a.production_ready = 1 ORDER BY a.inner_order, a.uid")
+    return Json(new JsonArray(db.Query(ArticleSelect + " WHERE a.organisation_uid = 1 AND a.production_ready = 1 AND (NOT $0 OR COALESCE(a.price, 0) = 0) ORDER BY a.inner_order, a.uid", ownedOnly)
         .Select(r => (JsonNode)ArticleJson(ctx, r)).ToArray()));
 }
 
@@ -739,6 +746,11 @@ void Seed(JsonNode seed)
             {
                 db.Execute("INSERT OR IGNORE INTO Tag (organisation_uid, name) VALUES ($0, $1)", uid, Str(tag));
             }
+            foreach (var article in org["articles"] as JsonArray ?? new JsonArray())
+            {
+                db.Execute("INSERT OR REPLACE INTO Article (uid, organisation_uid, name, price, production_ready, author_id, created, updated) VALUES ($0, $1, $2, $3, 1, 0, $4, $4)",
+                    AsLong(article["uid"]), uid, Str(article["name"]) ?? "", (double?)article["price"], Now());
+            }
             var order = 0;
             foreach (var group in org["groups"] as JsonArray ?? new JsonArray())
             {
@@ -749,6 +761,10 @@ void Seed(JsonNode seed)
         foreach (var pair in seed?["configuration"] as JsonObject ?? new JsonObject())
         {
             db.Execute("INSERT OR REPLACE INTO Configuration (key, value) VALUES ($0, $1)", pair.Key, Str(pair.Value));
+        }
+        foreach (var pair in seed?["permissions"] as JsonObject ?? new JsonObject())
+        {
+            db.Execute("INSERT OR REPLACE INTO Permission (email, permission) VALUES ($0, $1)", pair.Key, Str(pair.Value));
         }
         foreach (var version in seed?["versions"] as JsonArray ?? new JsonArray())
         {

@@ -12,12 +12,14 @@ namespace TELTALIA.Tests
 {
     /// <summary>
     /// The backend stand-in (stubs/Server, built with the tests) run as a child process on a free
-    /// loopback port, with a new database and a seed that makes PortalAdmin an ADMIN of organisation 2.
+    /// loopback port, with a new database and a seed that makes PortalAdmin an ADMIN of organisation 2,
+    /// gives ContentManager the permission CONTENT_MANAGEMENT and puts a priced and a free package in the drill store.
     /// </summary>
     public sealed class ServerFixture : IDisposable
     {
         public const string PortalAdmin = "admin@portal.test";
         public const int Organisation = 2;
+        public const string ContentManager = "content@manager.test";
 
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
         private readonly Process _process;
@@ -35,7 +37,9 @@ namespace TELTALIA.Tests
                 .Where(x => x.Directory.Name == "net10.0").OrderByDescending(x => x.LastWriteTimeUtc).First();
 
             var seed = Path.Combine(_folder, "seed.json");
-            File.WriteAllText(seed, "{\"organisations\":[{\"uid\":" + Organisation + ",\"name\":\"Club\",\"members\":[{\"email\":\"" + PortalAdmin + "\",\"memberType\":\"ADMIN\"}]}],"
+            File.WriteAllText(seed, "{\"organisations\":[{\"uid\":" + Organisation + ",\"name\":\"Club\",\"members\":[{\"email\":\"" + PortalAdmin + "\",\"memberType\":\"ADMIN\"}]},"
+                + "{\"uid\":1,\"name\":\"Drill store\",\"articles\":[{\"uid\":1001,\"name\":\"Breakouts\",\"price\":4.99},{\"uid\":1002,\"name\":\"Warm-ups\"}]}],"
+                + "\"permissions\":{\"" + ContentManager + "\":\"CONTENT_MANAGEMENT\"},"
                 + "\"configuration\":{\"CoachVersionPrice\":\"49\",\"CoachLimitedConfiguration:MaxNumberOfShares\":\"5\",\"Unknown:Key\":\"1\"}}");
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -25,7 +25,7 @@ namespace TELTALIA.Tests
     /// step as the view model behind it takes it.
     /// </summary>
     [Collection("TELTALIA_DATA_PATH")]
-    public class ServerJobTests
+    public partial class ServerJobTests
     {
         private const string Password = "Puck-2024";
 
@@ -70,7 +70,7 @@ namespace TELTALIA.Tests
                 Assert.Equal("limited@club.test", stored.Email);
                 Assert.Equal(SecurityHelper.EncryptPasswordAsString(Password), stored.Password);
                 Assert.Equal(ApplicationType.Coach, stored.ApplicationType);
-                Assert.Null(stored.ExpirationDate);
+                Assert.True(stored.ExpirationDate <= DateTime.Now);
                 Assert.Equal(UserRight.ExpiredCoach, stored.UserRight);
             }
         }

@@ -63,7 +63,7 @@ namespace TELTALIA.Tests
         /// <summary>
         /// The board objects that App.Start reaches through CreatorControl, as the scene holds them.
         /// </summary>
-        private static void addBoard()
+        internal static void addBoard()
         {
             var creator = new GameObject("CREATOR");
             creator.SetActive(false);

@@ -397,7 +397,7 @@ namespace TELTALIA.ViewModels.Coach
             var localArticle = parameter != null ? _articleRepository.GetByUid(parameter.ArticleItem.Article.Uid) : null;
             if (parameter != null && CanEditArticles)
             {
-                if (parameter.Scene.OrganisationUid == 0 || parameter.Scene.OrganisationUid == _organisation.OrganisationUid)
+                if ((parameter.Scene.OrganisationUid ?? 0) == 0 || parameter.Scene.OrganisationUid == _organisation.OrganisationUid)
                 {
                     if (localArticle != null && localArticle.LastUpdated >= parameter.ArticleItem.Article.LastUpdated)
                     {

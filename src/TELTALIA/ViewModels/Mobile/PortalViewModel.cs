@@ -158,11 +158,19 @@ namespace TELTALIA.ViewModels.Mobile
             if (SelectedOrganisation != null)
             {
                 ConnectingToServer = true;
-                // The success callback throws instead of filling the list, so only the error path
-                // updates the view state.
                 _shopService.GetAvailableArticlesInOrganisation(SelectedOrganisation.OrganisationUid, results =>
                 {
-                    throw new NotImplementedException("After the migration to the new Api this needs to be re-implemented.");
+                    // Each group gets its articles in order, and the open group is taken from this
+                    // answer; the list shows the root entries in order.
+                    var groups = results.Where(x => x.articleOrGroup.IsT1).Select(x => x.articleOrGroup.AsT1).ToList();
+                    foreach (var group in groups)
+                    {
+                        group.Articles = results.Where(x => x.groupId == group.Uid && x.articleOrGroup.IsT0).OrderBy(x => x.orderInGroup).Select(x => x.articleOrGroup.AsT0).ToList();
+                    }
+                    SelectedGroup = groups.FirstOrDefault(x => x.Uid == SelectedGroup?.Uid);
+                    _articlesForSelectedOrganisation = results.Where(x => x.groupId == 0).OrderBy(x => x.orderInGroup).Select(x => x.articleOrGroup).ToList();
+                    UpdateArticles(_articlesForSelectedOrganisation);
+                    ConnectingToServer = false;
                 }, (code, message) =>
                 {
                     ConnectingToServer = false;

@@ -179,6 +179,7 @@ namespace TELTALIA.ViewModels.Shared
                         userSettings.SelectedLanguageTag = SelectedLanguage.Tag;
                         userSettings.ApplicationType = response.AppVersion;
                         userSettings.UserId = response.UserId;
+                        userSettings.Permission = response.Permission;
                         userSettings.Email = Email;
                         userSettings.Password = encryptedPassword;
                         // Only the length of the plain password is kept, next to the hash.

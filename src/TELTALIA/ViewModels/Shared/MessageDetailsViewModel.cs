@@ -107,6 +107,7 @@ namespace TELTALIA.ViewModels.Shared
 
             switch (recievedFile.FileType)
             {
+                case RecievedFileType.Package:
                 case RecievedFileType.SessionPackage: 
                 {
                     dialogTitle = Localizator.GetTranslationByKey("Download_Recieved_Package_Title");
@@ -145,6 +146,7 @@ namespace TELTALIA.ViewModels.Shared
 
                             switch (recievedFile.FileType)
                             {
+                                case RecievedFileType.Package:
                                 case RecievedFileType.SessionPackage:
                                 {
                                     _warningDialog.Show(Localizator.GetTranslationByKey("Imported_Sucesfully_Title").ToUpper(), string.Format(Localizator.GetTranslationByKey("Imported_Package_Sucesfully_Message"), recievedFile.FileName.ToUpper()), () =>

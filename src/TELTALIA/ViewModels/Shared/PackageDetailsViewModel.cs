@@ -532,8 +532,8 @@ namespace TELTALIA.ViewModels.Shared
 
         /// <summary>
         /// Handlers are detached before saving, so clearing the data afterwards does not mark
-        /// anything as changed. Only editable packages are saved, and navigation ends in the save
-        /// continuation.
+        /// anything as changed. Only packages the user may edit or set production-ready are saved,
+        /// and navigation ends in the save continuation.
         /// </summary>
         public void NavigateFrom(Action navigationEnded)
         {
@@ -544,7 +544,7 @@ namespace TELTALIA.ViewModels.Shared
             this.PropertyChanged -= productionreadyChangedHandler;
 
             // save package if user may have rights to do so
-            if (CanEditPackage)
+            if (CanEditPackage || CanSetArticleToProductionReady)
             {
                 savePackage(() =>
                 {
