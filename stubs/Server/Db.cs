@@ -43,6 +43,8 @@ CREATE TABLE IF NOT EXISTS SharedFile (id TEXT PRIMARY KEY COLLATE NOCASE, user_
 CREATE TABLE IF NOT EXISTS Message (id INTEGER PRIMARY KEY AUTOINCREMENT, recipient_id INTEGER NOT NULL, file_id TEXT NOT NULL,
     title TEXT, file_type TEXT, sender_email TEXT, sender_id INTEGER, message TEXT, sent_date INTEGER, expiration_date INTEGER);
 CREATE TABLE IF NOT EXISTS Invitation (user_id INTEGER NOT NULL, email TEXT NOT NULL, sent INTEGER NOT NULL);
+CREATE TABLE IF NOT EXISTS SponsorImage (organisation_uid INTEGER NOT NULL, location TEXT NOT NULL, name TEXT NOT NULL,
+    updated INTEGER NOT NULL, PRIMARY KEY (organisation_uid, location));
 CREATE TABLE IF NOT EXISTS Permission (email TEXT PRIMARY KEY COLLATE NOCASE, permission TEXT NOT NULL);
 CREATE TABLE IF NOT EXISTS Configuration (key TEXT PRIMARY KEY, value TEXT NOT NULL);
 CREATE TABLE IF NOT EXISTS Version (operating_system TEXT NOT NULL, application_type TEXT NOT NULL, version TEXT NOT NULL,

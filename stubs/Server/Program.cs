@@ -8,14 +8,16 @@
 // {
 //   "organisations": [ { "uid": 2, "name": "Club", "members": [ { "email": "a@b.c", "memberType": "ADMIN" } ],
 //                        "tags": [ "Skating" ], "groups": [ { "id": 1, "name": "U12", "parentId": 0 } ],
-//                        "articles": [ { "uid": 10, "name": "Breakouts", "price": 4.99 } ] } ],
+//                        "articles": [ { "uid": 10, "name": "Breakouts", "price": 4.99 } ],
+//                        "sponsorImages": [ { "location": "2_1", "name": "bank.png", "updated": 1700000000 } ] } ],
 //   "configuration": { "CoachLimitedConfiguration:MaxNumberOfShares": "5" },
 //   "permissions": { "a@b.c": "CONTENT_MANAGEMENT" },
 //   "versions": [ { "operatingSystem": "WINDOWS", "applicationType": "COACH", "version": "1.2.0", "buildNumber": 120 } ]
 // }
 // memberType: ADMIN, CONTENT_MANAGER, CONTENT_PROVIDER, WEBMASTER_ADMIN or MEMBER. Members are keyed by e-mail, so
 // they may register later. Organisation 1 is the drill store and always exists. Seeded articles are production-ready
-// (price null: free); permission: NONE (the default) or CONTENT_MANAGEMENT.
+// (price null: free); permission: NONE (the default) or CONTENT_MANAGEMENT. A sponsor image's file lies in
+// images/organisations_{uid}/{name}; location: 1, 2_1, 2_2, 3, 4_1, 4_2, 5_1 or 5_2. The drill store's are the global ones.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,7 +89,7 @@ app.MapPost("/app/sc/4/authorize", async (HttpContext ctx) =>
     var organisations = new JsonArray();
     foreach (var row in db.Query("SELECT o.uid, o.name, m.member_type FROM Member m JOIN Organisation o ON o.uid = m.organisation_uid WHERE m.email = $0 ORDER BY o.uid", user.Email))
     {
-        organisations.Add(new JsonObject { ["organisationUid"] = (long)row[0], ["organisationName"] = (string)row[1], ["memberType"] = (string)row[2], ["sponsorImages"] = new JsonArray() });
+        organisations.Add(new JsonObject { ["organisationUid"] = (long)row[0], ["organisationName"] = (string)row[1], ["memberType"] = (string)row[2], ["sponsorImages"] = SponsorImages((long)row[0]) });
     }
     return Json(new JsonObject
     {
@@ -98,7 +100,7 @@ app.MapPost("/app/sc/4/authorize", async (HttpContext ctx) =>
         ["debugMode"] = 0,
         ["expirationDate"] = user.ExpirationDate,
         ["organisations"] = organisations,
-        ["globalSponsorImages"] = new JsonArray()
+        ["globalSponsorImages"] = SponsorImages(1)
     });
 });
 
@@ -698,6 +700,13 @@ JsonObject ArticleJson(HttpContext ctx, object[] a)
     };
 }
 
+// An organisation's sponsor images as E1 lists them; their files are images/organisations_{uid}/{name} (E28).
+JsonArray SponsorImages(long organisationUid)
+{
+    return new JsonArray(db.Query("SELECT location, name, updated FROM SponsorImage WHERE organisation_uid = $0 ORDER BY location", organisationUid)
+        .Select(r => (JsonNode)new JsonObject { ["portalId"] = organisationUid, ["location"] = (string)r[0], ["name"] = (string)r[1], ["updated"] = (long)r[2] }).ToArray());
+}
+
 // Reads the optional syncId of a sync request into the position after which logs are wanted.
 bool LogsAfter(HttpContext ctx, out long after, out IResult failure)
 {
@@ -745,6 +754,11 @@ void Seed(JsonNode seed)
             foreach (var tag in org["tags"] as JsonArray ?? new JsonArray())
             {
                 db.Execute("INSERT OR IGNORE INTO Tag (organisation_uid, name) VALUES ($0, $1)", uid, Str(tag));
+            }
+            foreach (var image in org["sponsorImages"] as JsonArray ?? new JsonArray())
+            {
+                db.Execute("INSERT OR REPLACE INTO SponsorImage (organisation_uid, location, name, updated) VALUES ($0, $1, $2, $3)",
+                    uid, Str(image["location"]), Str(image["name"]), AsLong(image["updated"]) ?? 0);
             }
             foreach (var article in org["articles"] as JsonArray ?? new JsonArray())
             {

@@ -248,14 +248,13 @@ namespace TELTALIA.Tests
 
         /// <summary>
         /// The program as the scene hosts it (App on the root object with the root view, as in StartTests),
-        /// with a data folder of its own, signed in through its login view's model as the given user, who
-        /// is registered first when new. Get resolves from App's user scope.
+        /// in a scene of its own and with a data folder of its own, signed in through its login view's model
+        /// as the given user, who is registered first when new. Get resolves from App's user scope.
         /// </summary>
         private sealed class AppRun : IDisposable
         {
             private readonly string _previousData = Environment.GetEnvironmentVariable("TELTALIA_DATA_PATH");
             private readonly string _previousServer = Environment.GetEnvironmentVariable("TELTALIA_SERVER_URL");
-            private readonly GameObject _root = new GameObject("Root");
             private readonly App _app;
 
             public Border Main { get; }
@@ -268,12 +267,15 @@ namespace TELTALIA.Tests
                 }
                 Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
                 Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", serverUrl);
+                // The objects that earlier tests left in the scene (board singletons among them) go first.
+                PlayerLoop.Quit();
                 StartTests.addBoard();
-                var view = _root.AddComponent<NoesisView>();
+                var root = new GameObject("Root");
+                var view = root.AddComponent<NoesisView>();
                 view.XamlPath = "Assets/Manager/Views/Root.xaml";
                 view.LoadXaml();
-                _root.AddComponent<MainThreadTaskScheduler>();
-                _app = _root.AddComponent<App>();
+                root.AddComponent<MainThreadTaskScheduler>();
+                _app = root.AddComponent<App>();
                 typeof(App).GetField("applicationVersion", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_app, "1.2.0");
                 Main = (Border)view.Content.FindName("Main");
                 Assert.True(PlayerLoop.RunFramesUntil(() => (Main.Child as FrameworkElement)?.DataContext is LoginViewModel, 10));
@@ -292,12 +294,11 @@ namespace TELTALIA.Tests
             }
 
             /// <summary>
-            /// Quits the program as the player does, removes its scene and gives the tests after a new scheduler.
+            /// Quits the program as the player does and gives the tests after a new scheduler.
             /// </summary>
             public void Dispose()
             {
-                typeof(App).GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_app, null);
-                UnityEngine.Object.Destroy(_root);
+                PlayerLoop.Quit();
                 new GameObject("MainThreadTaskScheduler").AddComponent<MainThreadTaskScheduler>();
                 Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", _previousData);
                 Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", _previousServer);

@@ -256,6 +256,11 @@ namespace TELTALIA.Coach
             main.Child = mainView;
 
             mainView.Start();
+
+            // The user's background work: the check for changes made on other devices, and the
+            // sponsor images that the stored log-in answer lists.
+            _userScope.ServiceProvider.GetService<Services.PeriodicSyncService>().Start();
+            _userScope.ServiceProvider.GetService<Sponsors>().DownloadSponsorImages();
         }
 
         private void SetUpLogin()
