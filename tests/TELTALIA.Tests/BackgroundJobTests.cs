@@ -23,8 +23,9 @@ namespace TELTALIA.Tests
                 var scene = tablet.AddPicture("Backcheck", new byte[] { 5 });
                 Assert.Equal(SynchronizationResult.Succes, tablet.Synchronize().Result);
 
-                using (var laptop = new AppRun(_server.Url, "other.device@club.test"))
+                using (var laptop = new PlayerSession(_server, false))
                 {
+                    laptop.LogIn("other.device@club.test");
                     var main = (MainViewModel)((FrameworkElement)laptop.Main.Child).DataContext;
                     Assert.True(PlayerLoop.RunFramesUntil(() => main.HasDataChanges, 500));
                     Assert.Null(laptop.Get<ISceneRepository>().GetById(scene.Id));
@@ -35,8 +36,9 @@ namespace TELTALIA.Tests
         [Fact]
         public void SeededSponsorImagesAreStoredForTheBoardAfterALogIn()
         {
-            using (var app = new AppRun(_server.Url, ServerFixture.PortalAdmin))
+            using (var app = new PlayerSession(_server, false))
             {
+                app.LogIn(ServerFixture.PortalAdmin);
                 var sponsors = app.Get<Sponsors>();
                 var global = Encoding.UTF8.GetBytes(ServerFixture.GlobalSponsorImage);
                 var club = Encoding.UTF8.GetBytes(ServerFixture.ClubSponsorImage);

@@ -13,9 +13,6 @@ using UnityStub;
 using Xunit;
 using Path = System.IO.Path;
 
-// The scene and the player loop are one per process, so tests that run frames must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace TELTALIA.Tests
 {
     /// <summary>
@@ -44,7 +41,7 @@ namespace TELTALIA.Tests
             _mobile = mobile;
             Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
             Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", server.Url);
-            StartTests.addBoard();
+            Program.buildCreator(mobile);
             var root = new GameObject("Root");
             View = root.AddComponent<NoesisView>();
             View.XamlPath = "Assets/Manager/Views/Root.xaml";
@@ -122,9 +119,13 @@ namespace TELTALIA.Tests
             return found;
         }
 
+        /// <summary>
+        /// Quits the program as the player does and gives the tests after a new scheduler.
+        /// </summary>
         public void Dispose()
         {
             PlayerLoop.Quit();
+            new GameObject("MainThreadTaskScheduler").AddComponent<GALLANIX.MainThreadTaskScheduler>();
             Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", _previousData);
             Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", _previousServer);
         }

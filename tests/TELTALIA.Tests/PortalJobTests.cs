@@ -85,8 +85,9 @@ namespace TELTALIA.Tests
         [Fact]
         public void AdminSetsAPortalPackageProductionReady()
         {
-            using (var app = new AppRun(_server.Url, ServerFixture.PortalAdmin))
+            using (var app = new PlayerSession(_server, false))
             {
+                app.LogIn(ServerFixture.PortalAdmin);
                 var settings = app.Get<IUserSettings>();
                 var browser = app.Get<ArticleBrowserViewModel>();
                 var item = createPortalPackage(browser, (TextInputDialog)app.Get<ITextInputDialogPresenter>(), settings, "Penalty kill");
@@ -145,8 +146,9 @@ namespace TELTALIA.Tests
         [Fact]
         public void ContentManagerUnlocksAPurchasedScene()
         {
-            using (var app = new AppRun(_server.Url, ServerFixture.ContentManager))
+            using (var app = new PlayerSession(_server, false))
             {
+                app.LogIn(ServerFixture.ContentManager);
                 var scenes = app.Get<ISceneRepository>();
                 var scene = new Scene { Name = "Bought drill", Flags = SceneFlags.Purchased };
                 scenes.Add(scene);
@@ -162,8 +164,9 @@ namespace TELTALIA.Tests
         [Fact]
         public void DrillStorePackageIsDownloadedByAUserOfNoOrganisation()
         {
-            using (var app = new AppRun(_server.Url, "store.user@club.test"))
+            using (var app = new PlayerSession(_server, false))
             {
+                app.LogIn("store.user@club.test");
                 var browser = app.Get<ArticleBrowserViewModel>();
                 object[] details = null;
                 browser.NavigateTo((name, args) => details = args);
@@ -244,65 +247,6 @@ namespace TELTALIA.Tests
             Assert.True(((Button)nameDialog.FindName("LeftButton")).PerformClick());
             Assert.True(PlayerLoop.RunFramesUntil(() => browser.Articles.Any(x => x.AsT0.Article.Name == name), 500));
             return browser.Articles.Select(x => x.AsT0).Single(x => x.Article.Name == name);
-        }
-
-        /// <summary>
-        /// The program as the scene hosts it (App on the root object with the root view, as in StartTests),
-        /// in a scene of its own and with a data folder of its own, signed in through its login view's model
-        /// as the given user, who is registered first when new. Get resolves from App's user scope.
-        /// </summary>
-        private sealed class AppRun : IDisposable
-        {
-            private readonly string _previousData = Environment.GetEnvironmentVariable("TELTALIA_DATA_PATH");
-            private readonly string _previousServer = Environment.GetEnvironmentVariable("TELTALIA_SERVER_URL");
-            private readonly App _app;
-
-            public Border Main { get; }
-
-            public AppRun(string serverUrl, string email)
-            {
-                using (var application = new TestApplication { ServerURL = serverUrl })
-                {
-                    ServerJobTests.Register(application, email, ApplicationType.Coach);
-                }
-                Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
-                Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", serverUrl);
-                // The objects that earlier tests left in the scene (board singletons among them) go first.
-                PlayerLoop.Quit();
-                StartTests.addBoard();
-                var root = new GameObject("Root");
-                var view = root.AddComponent<NoesisView>();
-                view.XamlPath = "Assets/Manager/Views/Root.xaml";
-                view.LoadXaml();
-                root.AddComponent<MainThreadTaskScheduler>();
-                _app = root.AddComponent<App>();
-                typeof(App).GetField("applicationVersion", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_app, "1.2.0");
-                Main = (Border)view.Content.FindName("Main");
-                Assert.True(PlayerLoop.RunFramesUntil(() => (Main.Child as FrameworkElement)?.DataContext is LoginViewModel, 10));
-
-                var login = (LoginViewModel)((FrameworkElement)Main.Child).DataContext;
-                login.Email = email;
-                login.Password = Password;
-                login.LoginCommand.Execute(null);
-                Assert.True(PlayerLoop.RunFramesUntil(() => Main.Child is Views.MainView, 500));
-            }
-
-            public T Get<T>()
-            {
-                var scope = (UserScope)typeof(App).GetField("_userScope", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app);
-                return scope.ServiceProvider.GetRequiredService<T>();
-            }
-
-            /// <summary>
-            /// Quits the program as the player does and gives the tests after a new scheduler.
-            /// </summary>
-            public void Dispose()
-            {
-                PlayerLoop.Quit();
-                new GameObject("MainThreadTaskScheduler").AddComponent<MainThreadTaskScheduler>();
-                Environment.SetEnvironmentVariable("TELTALIA_DATA_PATH", _previousData);
-                Environment.SetEnvironmentVariable("TELTALIA_SERVER_URL", _previousServer);
-            }
         }
     }
 }
