@@ -139,7 +139,7 @@ namespace TELTALIA
 
             _creatorInUse = true;
 
-            _mainPanel.Content.Visibility = Noesis.Visibility.Visible;
+            _mainPanel.Content.Visibility = Noesis.Visibility.Hidden;
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace TELTALIA
         /// </summary>
         private void exitEditorDelegate(CreatorState state)
         {
-            _mainPanel.Content.Visibility = Noesis.Visibility.Hidden;
+            _mainPanel.Content.Visibility = Noesis.Visibility.Visible;
 
             if (CreatorControl.Instance.GetFileCanBeEdited())
             {
@@ -235,7 +235,7 @@ namespace TELTALIA
 
         private void exitPlayerDelegate(CreatorState state)
         {
-            _mainPanel.Content.Visibility = Noesis.Visibility.Hidden;
+            _mainPanel.Content.Visibility = Noesis.Visibility.Visible;
 
             exitCreator();
         }

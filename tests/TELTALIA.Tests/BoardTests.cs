@@ -55,6 +55,7 @@ namespace TELTALIA.Tests
                     editor.OpenPreviewCommand.Execute(null);
                     GameObject.Find("CRE_CLOSE").GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
                     Assert.True(PlayerLoop.RunFramesUntil(() => editor.Preview != null, 10));
+                    Assert.Equal(Noesis.Visibility.Visible, view.Content.Visibility);
                     editor.SaveCommand.Execute(null);
 
                     var drill = scenes.GetFiltered(new SceneFilter(), 7).Single();

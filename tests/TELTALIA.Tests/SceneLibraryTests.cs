@@ -59,7 +59,10 @@ namespace TELTALIA.Tests
                 var fileDialog = new OpenFileDialog();
                 var editor = new EditFileViewModel(scenes, new LevelRepository(syncService), new TagRepository(syncService), userSettings, null, null,
                     new ImagePicker(fileDialog), null, new DialogBox(), new WarningDialog(), _localizator, application, new EventLogger(Serilog.Core.Logger.None));
+                var view = new TELTALIA.Views.Coach.EditFileView(editor, _localizator, null, null, null);
                 editor.NavigateTo(navigate, requests.Single().Args);
+                Assert.Equal(Visibility.Visible, ((FrameworkElement)view.FindName("ImportPictureButtonsContainer")).Visibility);
+                Assert.Equal(Visibility.Collapsed, ((FrameworkElement)view.FindName("ImportVideoButtonsContainer")).Visibility);
                 editor.ImportImageFromGalleryCommand.Execute(null);
                 fileDialog.OpenFile(writeJpg(application));
                 editor.Scene.Name = "Breakout 2-1";

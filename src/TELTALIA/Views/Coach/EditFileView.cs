@@ -337,8 +337,8 @@ namespace TELTALIA.Views.Coach
         }
 
         /// <summary>
-        /// Pictures get the video import container and videos the picture container, as the code
-        /// stands; the camera button is shown only on desktop and WSA x64 platforms.
+        /// Pictures get the picture import container and videos the video container; the camera
+        /// button is shown only on desktop and WSA x64 platforms.
         /// </summary>
         private void setButtonForFileImport()
         {
@@ -360,8 +360,8 @@ namespace TELTALIA.Views.Coach
                     _importImageFromCameraButton.Visibility = Visibility.Collapsed;
                 }
                 
-                _importVideoButtonsContainer.Visibility = Visibility.Visible;
-                _importPicturesButtonContainer.Visibility = Visibility.Collapsed;
+                _importVideoButtonsContainer.Visibility = Visibility.Collapsed;
+                _importPicturesButtonContainer.Visibility = Visibility.Visible;
                 
                 return;
             }
@@ -377,8 +377,8 @@ namespace TELTALIA.Views.Coach
                     _importVideoFromCameraButton.Visibility = Visibility.Collapsed;
                 }
                 
-                _importVideoButtonsContainer.Visibility = Visibility.Collapsed;
-                _importPicturesButtonContainer.Visibility = Visibility.Visible;
+                _importVideoButtonsContainer.Visibility = Visibility.Visible;
+                _importPicturesButtonContainer.Visibility = Visibility.Collapsed;
                 
                 return;
             }
