@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -151,11 +152,18 @@ internal static class Program
         gui.AddComponent<PlayAnimationLogic>();
         gui.AddComponent<PlayAnimationGUI>().GUI_Background = meshed(gui, "GUI_Background");
         gui.AddComponent<PlayVideoGUI>();
+        gui.AddComponent<ObjectCreatorLogic>();
+        gui.AddComponent<RecordActionGUI>();
         foreach (string mode in new[] { "NORMAL/", "MOBILE/" })
         {
             buildBoardGui(child(gui, mode + "DRILL"), child(gui, mode + "VIDEO"), gui, video);
         }
+        buildEditor(child(gui, "NORMAL/DRILL"), gui);
         GameObject views = button(gui, "NORMAL/DRILL/TAC_VIEWS");
+        foreach (string view in new[] { "DEFAULT", "HALF_ICE_DEF", "HALF_ICE_OFF", "PERIOD_DEF", "PERIOD_NEUT", "PERIOD_OFF" })
+        {
+            button(views, view, gui, "View_" + pascal(view));
+        }
         tactic.ButtonDefaultGraphic = sprites(views, "DEFAULT/Graphic");
         tactic.ButtonHalfIceDefGraphic = sprites(views, "HALF_ICE_DEF/Graphic");
         tactic.ButtonHalfIceOffGraphic = sprites(views, "HALF_ICE_OFF/Graphic");
@@ -185,46 +193,97 @@ internal static class Program
         texts(play, "SET/PA_HELP/Text", "SET/PA_HELP/Title", "SceneName");
         sprites(play, "SET/PA_HELP/HELP_Area");
         sprites(button(play, "HIDE", gui, "HideUI", true), "Sprite1", "Sprite2");
-        buildPlayBar(child(play, "PLAYBAR"), gui, false);
+        buildPlayBar(child(play, "PLAYBAR"), gui, gui, false);
         button(drill, "CRE_CLOSE", gui, "Close", false);
         buildTimingBar(child(drill, "RECORD_ACTION/TIMINGBAR/TimingLine"));
         GameObject playVideo = child(video, "PLAY_VIDEO");
         texts(playVideo, "SET/PV_HELP/Text", "SET/PV_HELP/Title");
         sprites(playVideo, "SET/PV_HELP/HELP_Area");
         sprites(button(playVideo, "HIDE", gui, "HideVideoUI", true), "Sprite1", "Sprite2");
-        buildPlayBar(child(playVideo, "PLAYBAR"), videoPlayer, true);
+        buildPlayBar(child(playVideo, "PLAYBAR"), gui, videoPlayer, true);
         button(video, "CRE_CLOSE", gui, "Close", false);
         buildTimingBar(child(video, "VIDEO_TIMINGS/TIMINGBAR/TimingLine"));
     }
 
     /// <summary>
-    /// A play bar: play button with its icons, time line with its knob, times, mute button, area and
-    /// the audio comment's buttons.
+    /// The desktop edition's editing buttons, which send to the GUI object: the modes, the object
+    /// creator's buttons (one for a value carries it at the end of its name, as OC_BLOCK_3) and the
+    /// recording buttons with the icons that RecordActionGUI shows.
     /// </summary>
-    private static void buildPlayBar(GameObject bar, GameObject playTarget, bool forVideo)
+    private static void buildEditor(GameObject drill, GameObject gui)
+    {
+        foreach (string mode in new[] { "OBJECT_CREATOR", "RECORD_ACTION", "PLAY_ANIMATION" })
+        {
+            button(drill, "MODES/MODE_" + mode, gui, "Mode_" + pascal(mode));
+        }
+        string[] positions = Enum.GetNames(typeof(SpielerPosition));
+        IEnumerable<string> numbers(int from, int count) => Enumerable.Range(from, count).Select(i => i.ToString());
+        var valued = new (string Kind, IEnumerable<string> Values)[]
+        {
+            ("PLAYER", positions), ("OBJECT", new[] { "puck", "cone", "tire", "cart tire", "stick", "rink divider", "goal", "tiny goal" }),
+            ("DRAWING", new[] { "Line", "Square", "Circle", "Text" }), ("POSITION", positions), ("BLOCK", numbers(1, 6)),
+            ("NUMBER", numbers(-10, 110)), ("COLOR", numbers(1, 3)), ("SIZE", numbers(1, 3))
+        };
+        foreach ((string kind, IEnumerable<string> values) in valued)
+        {
+            foreach (string value in values)
+            {
+                button(drill, "OBJECT_CREATOR/OC_" + kind + "_" + value, gui, "OC_" + pascal(kind));
+            }
+        }
+        foreach (string action in new[] { "ROTATE", "DELETE", "UNDO", "CLEAR_FIELD", "STICK_SIDE", "FILL", "ARROW_START", "ARROW_END", "BOLD", "SHOW_ON_EXIT" })
+        {
+            button(drill, "OBJECT_CREATOR/OC_" + action, gui, "OC_" + pascal(action));
+        }
+        foreach (string action in new[] { "TURN", "DONE", "SPEED", "TAKE", "TIME", "PASS", "SHOOT", "DUMP", "UNDO", "CANCEL", "OK" })
+        {
+            button(drill, "RECORD_ACTION/BUTTONS/RA_" + action, gui, "RA_" + (action == "OK" ? action : pascal(action)));
+        }
+        meshed(drill, "RECORD_ACTION/BUTTONS/RA_TURN/Vorwaerts");
+        meshed(drill, "RECORD_ACTION/BUTTONS/RA_TURN/Rueckwaerts");
+        foreach (string speed in Enum.GetNames(typeof(SpeedSetting)))
+        {
+            meshed(drill, "RECORD_ACTION/BUTTONS/RA_SPEED/" + speed);
+        }
+    }
+
+    /// <summary>"HALF_ICE_DEF" as "HalfIceDef".</summary>
+    private static string pascal(string name)
+    {
+        return string.Concat(name.Split('_').Select(word => word[0] + word.Substring(1).ToLowerInvariant()));
+    }
+
+    /// <summary>
+    /// A play bar: play button with its icons, time line with its knob, times, mute button, area and
+    /// the audio comment's buttons. Mute and the microphone send to the GUI object.
+    /// </summary>
+    private static void buildPlayBar(GameObject bar, GameObject gui, GameObject playTarget, bool forVideo)
     {
         sprites(button(bar, "PlayButton", playTarget, "PlayButton", false), "Record", "Stop", "Pause/Sprite", "Pause/Sprite1", "Rewind/Sprite", "Rewind/Sprite1");
         button(bar, "TimeLine").AddComponent<TimeLine>().FuerVideo = forVideo;
         button(bar, "TimeLine/TimePassedButton");
         button(bar, "PlayTime");
         button(bar, "MaxTime");
-        texts(button(bar, "MuteButton"), "Text (1)");
+        string video = forVideo ? "Video" : "";
+        texts(button(bar, "MuteButton", gui, "Mute" + video), "Text (1)");
         sprites(bar, "MuteButton/Sprite (1)", "MuteButton/Sprite (2)");
         child(bar, "Area");
-        button(bar, "AudioComment/MicButton");
+        button(bar, "AudioComment/MicButton", gui, "MicOn" + video, true);
         texts(bar, "AudioComment/Text", "AudioComment/CANCEL/Text");
         sprites(bar, "AudioComment/Mic/Sprite");
     }
 
     /// <summary>
     /// A timing bar of the recording modes: its knob and the preview icon, which the board sizes
-    /// whenever it opens.
+    /// whenever it opens, the red zone over the selected time and the selected icon's marker.
     /// </summary>
     private static void buildTimingBar(GameObject line)
     {
         line.AddComponent<TimingLine>();
         child(line, "TimePassedButton").AddComponent<TimingCheckLogic>();
         child(line, "PreviewIcon").AddComponent<VorschauIcon>();
+        child(line, "RedZone");
+        child(line, "Select");
     }
 
     /// <summary>
@@ -514,7 +573,17 @@ internal static class Program
                     openFile(line.Trim().Substring("file".Length).Trim());
                     break;
                 case "press":
-                    press(words[1]);
+                    press(line.Trim().Substring("press".Length).Trim());
+                    break;
+                case "pointer":
+                    HostInput.MousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture), 0f);
+                    break;
+                case "down":
+                case "up":
+                    HostInput.SetLeftButton(words[0] == "down");
+                    break;
+                case "key":
+                    HostInput.HoldKey(words[1]);
                     break;
                 case "wait":
                     _waitFrames = int.Parse(words[1]);

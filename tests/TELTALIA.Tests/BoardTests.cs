@@ -22,6 +22,49 @@ namespace TELTALIA.Tests
         [Fact]
         public void NewDrillOpenedOnTheBoardAndClosedIsStoredWithItsModelAndThumbnail()
         {
+            storeNewDrillFromTheBoard(() => { }, (view, scenes, drill) =>
+            {
+                Assert.Equal(Noesis.Visibility.Visible, view.Content.Visibility);
+                Assert.Equal(2, scenes.GetAnimation(drill).GoalListe.Count);
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, scenes.GetPreview(drill).Take(2));
+            });
+        }
+
+        [Fact]
+        public void ConePlacedAndLineDrawnWithThePointerAreSavedInTheDrillsModel()
+        {
+            storeNewDrillFromTheBoard(() =>
+            {
+                // A tap on the cone button, then a click on the ice; the line is dragged out.
+                GameObject.Find("OC_OBJECT_cone").GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
+                HostInput.MousePosition = new Vector3(700f, 400f, 0f);
+                HostInput.SetLeftButton(true);
+                PlayerLoop.RunFrame();
+                HostInput.SetLeftButton(false);
+                PlayerLoop.RunFramesUntil(() => false, 5);
+                GameObject.Find("OC_DRAWING_Line").GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
+                HostInput.MousePosition = new Vector3(600f, 300f, 0f);
+                HostInput.SetLeftButton(true);
+                PlayerLoop.RunFramesUntil(() => false, 40);
+                HostInput.MousePosition = new Vector3(1300f, 300f, 0f);
+                PlayerLoop.RunFramesUntil(() => false, 5);
+                HostInput.SetLeftButton(false);
+                PlayerLoop.RunFramesUntil(() => false, 5);
+            }, (view, scenes, drill) =>
+            {
+                Spielfeld_DataModel model = scenes.GetAnimation(drill);
+                Assert.Single(model.ConeListe);
+                StraightLine_DataModel line = Assert.Single(model.LinieListe);
+                Assert.True(line.EndX - line.StartX > 20f);
+            });
+        }
+
+        /// <summary>
+        /// A new animation drill opened on the board from the editor, worked on there, closed and
+        /// saved; the check gets the root view, the scenes and the stored drill.
+        /// </summary>
+        private static void storeNewDrillFromTheBoard(Action onTheBoard, Action<NoesisView, SceneRepository, Scene> check)
+        {
             using (var database = new TestDatabase())
             using (database.Migrate())
             using (var application = new TestApplication())
@@ -53,14 +96,11 @@ namespace TELTALIA.Tests
                     editor.NavigateTo((name, args) => { }, arguments);
 
                     editor.OpenPreviewCommand.Execute(null);
+                    onTheBoard();
                     GameObject.Find("CRE_CLOSE").GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
                     Assert.True(PlayerLoop.RunFramesUntil(() => editor.Preview != null, 10));
-                    Assert.Equal(Noesis.Visibility.Visible, view.Content.Visibility);
                     editor.SaveCommand.Execute(null);
-
-                    var drill = scenes.GetFiltered(new SceneFilter(), 7).Single();
-                    Assert.Equal(2, scenes.GetAnimation(drill).GoalListe.Count);
-                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, scenes.GetPreview(drill).Take(2));
+                    check(view, scenes, scenes.GetFiltered(new SceneFilter(), 7).Single());
                 }
                 finally
                 {
