@@ -25,6 +25,7 @@ internal static class Program
     private static NoesisView _view;
     private static bool _quit;
     private static int _waitFrames;
+    private static GameObject _creator, _eventIconPrefab, _explosionPrefab;
 
     private static int Main(string[] args)
     {
@@ -95,7 +96,7 @@ internal static class Program
     /// </summary>
     internal static void buildCreator(bool mobile)
     {
-        var creator = new GameObject("CREATOR");
+        var creator = _creator = new GameObject("CREATOR");
         creator.SetActive(false);
         var control = creator.AddComponent<CreatorControl>();
         control.StartWithCreator = false;
@@ -274,56 +275,103 @@ internal static class Program
     }
 
     /// <summary>
-    /// A timing bar of the recording modes: its knob and the preview icon, which the board sizes
-    /// whenever it opens, the red zone over the selected time and the selected icon's marker.
+    /// A timing bar of the recording modes: its knob and the preview icon (with the icons that its
+    /// IconSetter sets), which the board sizes whenever it opens, the red zone over the selected
+    /// time, the selected icon's marker, and the prefabs of its event icons and explosion.
     /// </summary>
     private static void buildTimingBar(GameObject line)
     {
-        line.AddComponent<TimingLine>();
+        var timing = line.AddComponent<TimingLine>();
+        timing.EventIconPrefab = _eventIconPrefab;
+        timing.ExplosionPrefab = _explosionPrefab;
         child(line, "TimePassedButton").AddComponent<TimingCheckLogic>();
-        child(line, "PreviewIcon").AddComponent<VorschauIcon>();
+        GameObject preview = child(line, "PreviewIcon");
+        preview.AddComponent<VorschauIcon>();
+        var iconSetter = preview.AddComponent<IconSetter>();
+        iconSetter.stockIconTr = sprites(preview, "StockIcon").transform;
+        iconSetter.positionIconTr = sprites(preview, "Position").transform;
+        iconSetter.nummerIconTr = texts(preview, "Nummer").transform;
         child(line, "RedZone");
         child(line, "Select");
     }
 
     /// <summary>
-    /// SpielfeldLogik's prefabs. They are kept under an inactive root, so that they take no part in
-    /// the scene, as prefabs are assets in Unity: the props, the line pieces, the puck, the four
-    /// drawings and the player figure.
+    /// SpielfeldLogik's prefabs, and the timing bars' event icon and explosion. They are kept under
+    /// an inactive root, so that they take no part in the scene, as prefabs are assets in Unity: the
+    /// props, the line pieces, the puck, the four drawings and the player figure. What a tap on the
+    /// ice can hit has a collider box of roughly its real size in metres.
     /// </summary>
     private static void buildPrefabs(SpielfeldLogik field)
     {
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        field.GoalPrefab = child(prefabs, "Goal");
+        field.GoalPrefab = box(child(prefabs, "Goal"), 1.83f, 1.22f, 1.1f, 0.61f);
         child(field.GoalPrefab, "Container/ZielOrt");
-        field.GoalTinyPrefab = child(prefabs, "GoalTiny");
+        field.GoalTinyPrefab = box(child(prefabs, "GoalTiny"), 1.2f, 0.8f, 0.7f, 0.4f);
         child(field.GoalTinyPrefab, "Container/ZielOrt");
-        field.ConePrefab = child(prefabs, "Cone");
-        field.TirePrefab = child(prefabs, "Tire");
-        field.TireCartPrefab = child(prefabs, "TireCart");
-        field.StickPrefab = child(prefabs, "Stick");
-        field.RinkDivPrefab = child(prefabs, "RinkDiv");
+        field.ConePrefab = box(child(prefabs, "Cone"), 0.3f, 0.45f, 0.3f, 0.225f);
+        field.TirePrefab = box(child(prefabs, "Tire"), 0.6f, 0.2f, 0.6f);
+        field.TireCartPrefab = box(child(prefabs, "TireCart"), 1f, 0.6f, 1f, 0.3f);
+        field.StickPrefab = box(child(prefabs, "Stick"), 1.6f, 0.05f, 0.1f);
+        field.RinkDivPrefab = box(child(prefabs, "RinkDiv"), 4f, 1f, 0.5f, 0.5f);
         GameObject[] lines = Enum.GetNames(typeof(LinienType)).Select(name => meshed(prefabs, name)).ToArray();
-        field.PuckPrefab = meshed(prefabs, "Puck");
+        field.PuckPrefab = box(meshed(prefabs, "Puck"), 0.2f, 0.05f, 0.2f);
         field.PuckPrefab.AddComponent<Puck>().LinienPrefabs = lines;
         field.LiniePrefab = drawing<StraightLine>(prefabs, "Linie", "PfeilStart", "PfeilEnde", "Handle0", "Handle1");
         field.SquarePrefab = drawing<Square>(prefabs, "Kante0", "Kante1", "Kante2", "Kante3", "Fuellung", "Handle0", "Handle1", "Handle2", "Handle3");
         field.CirclePrefab = drawing<Circle>(prefabs, "Ring", "Fuellung", "Handle0", "Handle1", "Handle2", "Handle3");
         field.DrawTextPrefab = drawing<DrawText>(prefabs, "Handle0", "Handle1");
-        texts(field.DrawTextPrefab, "Text", "TextBold");
+        box(texts(field.DrawTextPrefab, "Text"), 2f, 0.6f, 0.05f);
+        box(texts(field.DrawTextPrefab, "TextBold"), 2f, 0.6f, 0.05f);
         field.SpielerPrefab = buildPlayer(prefabs, lines);
+        _eventIconPrefab = buildEventIcon(prefabs);
+        _explosionPrefab = sprites(prefabs, "Explosion");
+        var explosion = _explosionPrefab.AddComponent<IconScaler>();
+        explosion.NormalSize = new Vector3(1f, 1f, 1f);
+        explosion.DragSize = new Vector3(3f, 3f, 3f);
+        explosion.DestroyWhenFinished = true;
     }
 
+    /// <summary>
+    /// A drawing with its parts, the pieces of unit size that it stretches and the handles (cubes,
+    /// as the handles turn with the view).
+    /// </summary>
     private static GameObject drawing<T>(GameObject prefabs, params string[] parts) where T : Zeichnung
     {
         GameObject drawing = child(prefabs, typeof(T).Name);
         drawing.AddComponent<T>();
         foreach (string part in parts)
         {
-            meshed(drawing, part).AddComponent<UnityEngine.Collider>();
+            float size = part.StartsWith("Handle") ? 0.6f : 1f;
+            box(meshed(drawing, part), size, part.StartsWith("Handle") ? size : 0.05f, size);
         }
         return drawing;
+    }
+
+    /// <summary>
+    /// The timing bar's icon of an event: the parts that EventIcon looks up (icon, time, number,
+    /// frame and tip of the selection), its speed label, and the details with a button for each
+    /// option and the arrows to the neighbours, which send to EventIconDetails.
+    /// </summary>
+    private static GameObject buildEventIcon(GameObject prefabs)
+    {
+        GameObject icon = child(prefabs, "EventIcon");
+        var eventIcon = icon.AddComponent<EventIcon>();
+        eventIcon.SpeedIcon = child(prefabs, "SpeedIcon");
+        texts(eventIcon.SpeedIcon, "Text");
+        GameObject details = child(icon, "Details");
+        var detailsScript = details.AddComponent<EventIconDetails>();
+        foreach (string option in Enum.GetNames(typeof(OptionType)).Concat(new[] { "NaviBack", "NaviForward" }))
+        {
+            button(details, option, details, option.StartsWith("Navi") ? option : pascal(option));
+        }
+        texts(details, "Type");
+        sprites(icon, "Frame", "Spitz");
+        var scaler = sprites(icon, "Icon").AddComponent<IconScaler>();
+        scaler.NormalSize = new Vector3(1f, 1f, 1f);
+        scaler.DragSize = new Vector3(1.5f, 1.5f, 1.5f);
+        texts(icon, "Icon/Time", "Nummer");
+        return icon;
     }
 
     /// <summary>
@@ -335,21 +383,27 @@ internal static class Program
     {
         GameObject player = child(prefabs, "Spieler");
         setField(player, "_tag", "Spieler");
-        player.AddComponent<UnityEngine.Collider>();
+        box(player, 0.8f, 1.9f, 0.8f, 0.95f);
         player.AddComponent<Spieler>();
         var notation = meshed(player, "Animation").AddComponent<SpielerAnimation>();
         notation.LinienPrefabs = lines;
         notation.IconPrefab = child(prefabs, "Icon");
         notation.IconPrefab.AddComponent<SpriteRenderer>();
         notation.IconSprites = new Sprite[Enum.GetValues(typeof(OnIceEventType)).Length];
-        child(player, "Rotator").AddComponent<Rotator>();
-        sprites(player, "Rotator/Hook").AddComponent<UnityEngine.Collider>();
-        meshed(player, "Delete").AddComponent<UnityEngine.Collider>();
+        // The hook lies in front of the figure, the handle turned away from the body as Rotator
+        // keeps it, and the delete sign beside it; their colliders are on while it is selected.
+        var rotator = child(player, "Rotator").AddComponent<Rotator>();
+        rotator.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
+        GameObject hook = box(sprites(player, "Rotator/Hook"), 0.6f, 0.1f, 0.6f);
+        hook.transform.localPosition = new Vector3(0f, 0f, 1.5f);
+        GameObject delete = box(meshed(player, "Delete"), 0.6f, 0.1f, 0.6f);
+        delete.transform.localPosition = new Vector3(1.2f, 0f, 1.2f);
+        hook.GetComponent<UnityEngine.Collider>().enabled = delete.GetComponent<UnityEngine.Collider>().enabled = false;
         meshed(player, "Delete/Tex");
         GameObject container = child(player, "Container");
         container.AddComponent<IconScaler>().NormalSize = new Vector3(1f, 1f, 1f);
         child(container, "Blick").AddComponent<BlickVerhalten>();
-        child(container, "Blick/AussenCamera").AddComponent<Camera>();
+        child(container, "Blick/AussenCamera").AddComponent<Camera>().enabled = false;
         child(container, "TimingSchatten");
         child(container, "Position").AddComponent<SpriteRenderer>();
         texts(container, "Nummer");
@@ -366,8 +420,9 @@ internal static class Program
         child(fieldPlayer, "Player_Cunucks").AddComponent<SkinnedMeshRenderer>();
         child(fieldPlayer, "Hockey_Stick").AddComponent<SkinnedMeshRenderer>();
         child(coach, "Hockey_Stick").AddComponent<SkinnedMeshRenderer>();
+        rotator.transformToRotate = child(container, "Body").transform;
         GameObject headCamera = child(container, "Blick/Camera");
-        headCamera.AddComponent<Camera>();
+        headCamera.AddComponent<Camera>().enabled = false;
         var head = headCamera.AddComponent<FollowHead>();
         head.head1Player = fieldPlayer;
         head.head2Goalie = goalie;
@@ -446,6 +501,15 @@ internal static class Program
             sprite.AddComponent<ColorSetter>();
         }
         return sprite;
+    }
+
+    /// <summary>A collider box of the given size, its centre at the given height over the object's origin.</summary>
+    private static GameObject box(GameObject target, float x, float y, float z, float centreY = 0f)
+    {
+        var collider = target.GetComponent<UnityEngine.Collider>() ?? target.AddComponent<UnityEngine.Collider>();
+        collider.size = new Vector3(x, y, z);
+        collider.center = new Vector3(0f, centreY, 0f);
+        return target;
     }
 
     /// <summary>An object with a mesh renderer.</summary>
@@ -575,6 +639,9 @@ internal static class Program
                 case "press":
                     press(line.Trim().Substring("press".Length).Trim());
                     break;
+                case "look":
+                    look(line.Trim().Substring("look".Length).Trim());
+                    break;
                 case "pointer":
                     HostInput.MousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture), 0f);
                     break;
@@ -620,6 +687,35 @@ internal static class Program
         }
         receiver.SendMessage_DOWN();
         receiver.SendMessage_SELECT();
+    }
+
+    /// <summary>
+    /// Prints each board object whose path ends with the given names, active or not: whether it is
+    /// active, its world position, its world rotation (Euler angles), whether its camera or renderer
+    /// is on, and its text.
+    /// </summary>
+    private static void look(string path)
+    {
+        string[] names = path.Split('/');
+        IEnumerable<UnityEngine.Transform> below(UnityEngine.Transform parent) =>
+            parent.Cast<UnityEngine.Transform>().SelectMany(item => below(item).Prepend(item));
+        bool named(UnityEngine.Transform item, int i) => i < 0 || item != null && item.name == names[i] && named(item.parent, i - 1);
+        List<UnityEngine.Transform> found = below(_creator.transform).Where(item => named(item, names.Length - 1)).ToList();
+        if (found.Count == 0)
+        {
+            throw new InvalidOperationException("no board object " + path);
+        }
+        foreach (UnityEngine.Transform item in found)
+        {
+            Vector3 forward = item.forward, right = item.right;
+            const double degrees = 180.0 / Math.PI;
+            double upY = forward.z * right.x - forward.x * right.z;
+            var rotation = (x: -Math.Asin(forward.y) * degrees + 0.0, y: (Math.Atan2(forward.x, forward.z) * degrees + 360.0) % 360.0, z: Math.Atan2(right.y, upY) * degrees + 0.0);
+            bool? on = item.GetComponent<Camera>()?.enabled ?? item.GetComponent<Renderer>()?.enabled;
+            Console.WriteLine(FormattableString.Invariant(
+                $"{item.name}: active {item.gameObject.GetComponentInChildren<UnityEngine.Transform>() != null}, position ({item.position.x:0.00}, {item.position.y:0.00}, {item.position.z:0.00}), rotation ({rotation.x:0}, {rotation.y:0}, {rotation.z:0})")
+                + (on == null ? "" : ", enabled " + on) + (item.GetComponent<TextMesh>() == null ? "" : $", text \"{item.GetComponent<TextMesh>().text}\""));
+        }
     }
 
     /// <summary>

@@ -98,10 +98,14 @@ namespace UnityEngine
         public Font font { get; set; }
     }
 
-    /// <summary>Shape for hit tests.</summary>
+    /// <summary>Shape for hit tests: a box in its object's local space, as the host sets it (Physics).</summary>
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+
+        public Vector3 center { get; set; }
+
+        public Vector3 size { get; set; }
     }
 
     /// <summary>Shader values by property name; color is "_Color" and mainTexture is "_MainTex".</summary>

@@ -36,20 +36,10 @@ namespace TELTALIA.Tests
             storeNewDrillFromTheBoard(() =>
             {
                 // A tap on the cone button, then a click on the ice; the line is dragged out.
-                GameObject.Find("OC_OBJECT_cone").GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
-                HostInput.MousePosition = new Vector3(700f, 400f, 0f);
-                HostInput.SetLeftButton(true);
-                PlayerLoop.RunFrame();
-                HostInput.SetLeftButton(false);
-                PlayerLoop.RunFramesUntil(() => false, 5);
-                GameObject.Find("OC_DRAWING_Line").GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
-                HostInput.MousePosition = new Vector3(600f, 300f, 0f);
-                HostInput.SetLeftButton(true);
-                PlayerLoop.RunFramesUntil(() => false, 40);
-                HostInput.MousePosition = new Vector3(1300f, 300f, 0f);
-                PlayerLoop.RunFramesUntil(() => false, 5);
-                HostInput.SetLeftButton(false);
-                PlayerLoop.RunFramesUntil(() => false, 5);
+                press("OC_OBJECT_cone");
+                drag(700f, 400f, 700f, 400f, 1);
+                press("OC_DRAWING_Line");
+                drag(600f, 300f, 1300f, 300f, 40);
             }, (view, scenes, drill) =>
             {
                 Spielfeld_DataModel model = scenes.GetAnimation(drill);
@@ -57,6 +47,65 @@ namespace TELTALIA.Tests
                 StraightLine_DataModel line = Assert.Single(model.LinieListe);
                 Assert.True(line.EndX - line.StartX > 20f);
             });
+        }
+
+        [Fact]
+        public void ObjectMovedByATapAndADragIsSavedAtItsNewPlace()
+        {
+            storeNewDrillFromTheBoard(() =>
+            {
+                // In the top view a pixel is 0.0429 m from the centre (960, 527): the cone goes
+                // to (0, -5), then is dragged to (2, -8).
+                press("OC_OBJECT_cone");
+                drag(960f, 410f, 960f, 410f, 1);
+                drag(960f, 410f, 1007f, 340f, 40);
+            }, (view, scenes, drill) =>
+            {
+                Cone_DataModel cone = Assert.Single(scenes.GetAnimation(drill).ConeListe);
+                Assert.Equal(2f, cone.StartX, 0);
+                Assert.Equal(-8f, cone.StartZ, 0);
+            });
+        }
+
+        [Fact]
+        public void SkatingPathRecordedWithThePointerIsSavedAsThePlayersWaypoints()
+        {
+            storeNewDrillFromTheBoard(() =>
+            {
+                // A player at (-10, 0); in record mode a tap selects it and a drag from it skates
+                // it to (-10, -5).
+                press("OC_PLAYER_STURM");
+                drag(727f, 527f, 727f, 527f, 1);
+                press("MODE_RECORD_ACTION");
+                drag(727f, 527f, 727f, 527f, 1);
+                drag(727f, 527f, 727f, 410f, 40);
+            }, (view, scenes, drill) =>
+            {
+                Spieler_DataModel player = Assert.Single(scenes.GetAnimation(drill).SpielerListe);
+                Assert.Equal(0f, player.SpielerWegpunkte[0].Position.z, 0);
+                Assert.Equal(-5f, player.GetLetzterWegpunkt().Position.z, 0);
+                Assert.True(player.GetLetzterWegpunkt().Timing > 0f);
+            });
+        }
+
+        private static void press(string button)
+        {
+            GameObject.Find(button).GetComponent<GUI_TouchReceiver>().SendMessage_SELECT();
+        }
+
+        /// <summary>
+        /// The left button pressed at one screen point, held there for some frames (a drag starts
+        /// after 0.3 s), moved to another and released there.
+        /// </summary>
+        private static void drag(float x, float y, float toX, float toY, int holdFrames)
+        {
+            HostInput.MousePosition = new Vector3(x, y, 0f);
+            HostInput.SetLeftButton(true);
+            PlayerLoop.RunFramesUntil(() => false, holdFrames);
+            HostInput.MousePosition = new Vector3(toX, toY, 0f);
+            PlayerLoop.RunFramesUntil(() => false, 5);
+            HostInput.SetLeftButton(false);
+            PlayerLoop.RunFramesUntil(() => false, 5);
         }
 
         /// <summary>
