@@ -112,7 +112,10 @@ internal static class Program
         {
             child(creator, "StadionAlles/" + path);
         }
+        // The GUI lies above the ice and the cameras that look down on it, before its own camera,
+        // so that neither camera's rays meet the other's objects.
         GameObject gui = child(creator, "GUI");
+        gui.transform.localPosition = new Vector3(0f, 100f, 0f);
         var creatorGui = gui.AddComponent<CreatorGUI>();
         creatorGui.Logo = child(gui, "Logo");
         creatorGui.Sponsoren = child(gui, "Sponsoren");
@@ -143,7 +146,7 @@ internal static class Program
         GameObject tribuneCamera = child(creator, "Kameras/TribuneCam");
         tribuneCamera.AddComponent<Camera>();
         tribuneCamera.AddComponent<TribuneKamera>();
-        child(creator, "Kameras/CreatorGUICamCustom").AddComponent<Camera>();
+        child(creator, "Kameras/CreatorGUICamCustom").AddComponent<Camera>().transform.localPosition = new Vector3(0f, 100f, -10f);
         // PlayVideoLogic has a PlayButton_Select as PlayAnimationLogic has, so it is not on GUI, where
         // the drill's play button sends.
         GameObject video = child(creator, "VideoPlayer");
@@ -261,8 +264,9 @@ internal static class Program
     private static void buildPlayBar(GameObject bar, GameObject gui, GameObject playTarget, bool forVideo)
     {
         sprites(button(bar, "PlayButton", playTarget, "PlayButton", false), "Record", "Stop", "Pause/Sprite", "Pause/Sprite1", "Rewind/Sprite", "Rewind/Sprite1");
-        button(bar, "TimeLine").AddComponent<TimeLine>().FuerVideo = forVideo;
-        button(bar, "TimeLine/TimePassedButton");
+        GameObject line = button(bar, "TimeLine");
+        line.AddComponent<TimeLine>().FuerVideo = forVideo;
+        timeLine(line, button(bar, "TimeLine/TimePassedButton"), 0f);
         button(bar, "PlayTime");
         button(bar, "MaxTime");
         string video = forVideo ? "Video" : "";
@@ -284,7 +288,9 @@ internal static class Program
         var timing = line.AddComponent<TimingLine>();
         timing.EventIconPrefab = _eventIconPrefab;
         timing.ExplosionPrefab = _explosionPrefab;
-        child(line, "TimePassedButton").AddComponent<TimingCheckLogic>();
+        GameObject knob = child(line, "TimePassedButton");
+        knob.AddComponent<TimingCheckLogic>();
+        timeLine(line, knob, 0.5f);
         GameObject preview = child(line, "PreviewIcon");
         preview.AddComponent<VorschauIcon>();
         var iconSetter = preview.AddComponent<IconSetter>();
@@ -293,6 +299,21 @@ internal static class Program
         iconSetter.nummerIconTr = texts(preview, "Nummer").transform;
         child(line, "RedZone");
         child(line, "Select");
+    }
+
+    /// <summary>
+    /// A time line of a bar along the bottom of the screen, for the GUI camera: its knob goes from
+    /// -5 to 5, in front of the line (and above it on a timing bar, clear of the event icons). The
+    /// line and the knob take a tap.
+    /// </summary>
+    private static void timeLine(GameObject line, GameObject knob, float knobY)
+    {
+        line.transform.parent.localPosition = new Vector3(0f, -4.45f, 0f);
+        var bounds = line.GetComponent<TimeLine>();
+        bounds.TimeButtonStartPos = -5f;
+        bounds.TimeButtonEndPos = 5f;
+        box(line, 10.4f, 0.3f, 0.1f);
+        box(knob, 0.4f, 0.4f, 0.1f).transform.localPosition = new Vector3(0f, knobY, -0.2f);
     }
 
     /// <summary>
@@ -355,7 +376,7 @@ internal static class Program
     /// </summary>
     private static GameObject buildEventIcon(GameObject prefabs)
     {
-        GameObject icon = child(prefabs, "EventIcon");
+        GameObject icon = box(child(prefabs, "EventIcon"), 0.4f, 0.4f, 0.4f);
         var eventIcon = icon.AddComponent<EventIcon>();
         eventIcon.SpeedIcon = child(prefabs, "SpeedIcon");
         texts(eventIcon.SpeedIcon, "Text");
@@ -643,7 +664,12 @@ internal static class Program
                     look(line.Trim().Substring("look".Length).Trim());
                     break;
                 case "pointer":
-                    HostInput.MousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture), 0f);
+                    bool pixels = float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x);
+                    HostInput.MousePosition = pixels ? new Vector3(x, float.Parse(rest, CultureInfo.InvariantCulture), 0f) : onScreen(words[1], rest == null ? 0 : int.Parse(rest));
+                    if (!pixels)
+                    {
+                        Console.WriteLine(FormattableString.Invariant($"at {HostInput.MousePosition.x:0} {HostInput.MousePosition.y:0}"));
+                    }
                     break;
                 case "down":
                 case "up":
@@ -696,26 +722,52 @@ internal static class Program
     /// </summary>
     private static void look(string path)
     {
-        string[] names = path.Split('/');
-        IEnumerable<UnityEngine.Transform> below(UnityEngine.Transform parent) =>
-            parent.Cast<UnityEngine.Transform>().SelectMany(item => below(item).Prepend(item));
-        bool named(UnityEngine.Transform item, int i) => i < 0 || item != null && item.name == names[i] && named(item.parent, i - 1);
-        List<UnityEngine.Transform> found = below(_creator.transform).Where(item => named(item, names.Length - 1)).ToList();
-        if (found.Count == 0)
+        List<UnityEngine.Transform> found = boardObjects(path);
+        for (int index = 0; index < found.Count; index++)
         {
-            throw new InvalidOperationException("no board object " + path);
-        }
-        foreach (UnityEngine.Transform item in found)
-        {
+            UnityEngine.Transform item = found[index];
             Vector3 forward = item.forward, right = item.right;
             const double degrees = 180.0 / Math.PI;
             double upY = forward.z * right.x - forward.x * right.z;
             var rotation = (x: -Math.Asin(forward.y) * degrees + 0.0, y: (Math.Atan2(forward.x, forward.z) * degrees + 360.0) % 360.0, z: Math.Atan2(right.y, upY) * degrees + 0.0);
             bool? on = item.GetComponent<Camera>()?.enabled ?? item.GetComponent<Renderer>()?.enabled;
             Console.WriteLine(FormattableString.Invariant(
-                $"{item.name}: active {item.gameObject.GetComponentInChildren<UnityEngine.Transform>() != null}, position ({item.position.x:0.00}, {item.position.y:0.00}, {item.position.z:0.00}), rotation ({rotation.x:0}, {rotation.y:0}, {rotation.z:0})")
+                $"[{index}] {item.name}: active {item.gameObject.GetComponentInChildren<UnityEngine.Transform>() != null}, position ({item.position.x:0.00}, {item.position.y:0.00}, {item.position.z:0.00}), rotation ({rotation.x:0}, {rotation.y:0}, {rotation.z:0})")
                 + (on == null ? "" : ", enabled " + on) + (item.GetComponent<TextMesh>() == null ? "" : $", text \"{item.GetComponent<TextMesh>().text}\""));
         }
+    }
+
+    /// <summary>The board objects whose path ends with the given names, in the order of the tree.</summary>
+    private static List<UnityEngine.Transform> boardObjects(string path)
+    {
+        string[] names = path.Split('/');
+        IEnumerable<UnityEngine.Transform> below(UnityEngine.Transform parent) =>
+            parent.Cast<UnityEngine.Transform>().SelectMany(item => below(item).Prepend(item));
+        bool named(UnityEngine.Transform item, int i) => i < 0 || item != null && item.name == names[i] && named(item.parent, i - 1);
+        List<UnityEngine.Transform> found = below(_creator.transform).Where(item => named(item, names.Length - 1)).ToList();
+        return found.Count > 0 ? found : throw new InvalidOperationException("no board object " + path);
+    }
+
+    /// <summary>
+    /// The screen point of a board object's centre (the one of that index, as `look` counts them),
+    /// as the camera that shows it sees it: the GUI camera for the board's GUI, else the tactic
+    /// camera.
+    /// </summary>
+    private static Vector3 onScreen(string path, int index)
+    {
+        UnityEngine.Transform item = boardObjects(path)[index];
+        bool inGui = false;
+        for (UnityEngine.Transform above = item; above != null; above = above.parent)
+        {
+            inGui |= above.GetComponent<CreatorGUI>() != null;
+        }
+        Camera camera = GameObject.Find(inGui ? "CreatorGUICamCustom" : "TaktikCam").GetComponent<Camera>();
+        Vector3 offset = item.position - camera.transform.position, right = camera.transform.right, forward = camera.transform.forward;
+        var up = new Vector3(forward.y * right.z - forward.z * right.y, forward.z * right.x - forward.x * right.z, forward.x * right.y - forward.y * right.x);
+        Rect pixels = camera.pixelRect;
+        float u = (offset.x * right.x + offset.y * right.y + offset.z * right.z) / (camera.orthographicSize * pixels.width / pixels.height);
+        float v = (offset.x * up.x + offset.y * up.y + offset.z * up.z) / camera.orthographicSize;
+        return new Vector3(pixels.x + (u + 1f) / 2f * pixels.width, pixels.y + (v + 1f) / 2f * pixels.height, 0f);
     }
 
     /// <summary>

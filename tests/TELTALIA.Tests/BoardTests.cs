@@ -70,22 +70,42 @@ namespace TELTALIA.Tests
         [Fact]
         public void SkatingPathRecordedWithThePointerIsSavedAsThePlayersWaypoints()
         {
-            storeNewDrillFromTheBoard(() =>
-            {
-                // A player at (-10, 0); in record mode a tap selects it and a drag from it skates
-                // it to (-10, -5).
-                press("OC_PLAYER_STURM");
-                drag(727f, 527f, 727f, 527f, 1);
-                press("MODE_RECORD_ACTION");
-                drag(727f, 527f, 727f, 527f, 1);
-                drag(727f, 527f, 727f, 410f, 40);
-            }, (view, scenes, drill) =>
+            storeNewDrillFromTheBoard(skateAPlayer, (view, scenes, drill) =>
             {
                 Spieler_DataModel player = Assert.Single(scenes.GetAnimation(drill).SpielerListe);
                 Assert.Equal(0f, player.SpielerWegpunkte[0].Position.z, 0);
                 Assert.Equal(-5f, player.GetLetzterWegpunkt().Position.z, 0);
                 Assert.True(player.GetLetzterWegpunkt().Timing > 0f);
             });
+        }
+
+        [Fact]
+        public void EventIconDraggedLaterRetimesItsWaypoint()
+        {
+            storeNewDrillFromTheBoard(() =>
+            {
+                skateAPlayer();
+                // The start icon lies at the left end of the timing bar at the bottom of the
+                // screen; it is dragged a quarter along the bar.
+                drag(235f, 61f, 600f, 61f, 40);
+            }, (view, scenes, drill) =>
+            {
+                Spieler_DataModel player = Assert.Single(scenes.GetAnimation(drill).SpielerListe);
+                Assert.True(player.SpielerWegpunkte[0].Timing > 0.1f);
+            });
+        }
+
+        /// <summary>
+        /// A player placed at (-10, 0); in record mode a tap selects it and a drag from it skates
+        /// it to (-10, -5).
+        /// </summary>
+        private static void skateAPlayer()
+        {
+            press("OC_PLAYER_STURM");
+            drag(727f, 527f, 727f, 527f, 1);
+            press("MODE_RECORD_ACTION");
+            drag(727f, 527f, 727f, 527f, 1);
+            drag(727f, 527f, 727f, 410f, 40);
         }
 
         private static void press(string button)
