@@ -381,7 +381,7 @@ internal static class Program
         eventIcon.SpeedIcon = child(prefabs, "SpeedIcon");
         texts(eventIcon.SpeedIcon, "Text");
         GameObject details = child(icon, "Details");
-        var detailsScript = details.AddComponent<EventIconDetails>();
+        details.AddComponent<EventIconDetails>();
         foreach (string option in Enum.GetNames(typeof(OptionType)).Concat(new[] { "NaviBack", "NaviForward" }))
         {
             button(details, option, details, option.StartsWith("Navi") ? option : pascal(option));
