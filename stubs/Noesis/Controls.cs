@@ -337,7 +337,8 @@ namespace Noesis
 
     /// <summary>
     /// A control that shows a list of items: Items, or ItemsSource when set. Items that are not
-    /// elements get a generated container (with ItemTemplate) as visual child.
+    /// elements get a generated container (with ItemTemplate) as visual child. ItemsSource bound in
+    /// XAML is read from the DataContext each time the items are needed.
     /// </summary>
     public class ItemsControl : Control
     {
@@ -352,9 +353,11 @@ namespace Noesis
 
         public ItemCollection Items { get; }
 
+        internal string ItemsSourcePath { get; set; }
+
         public IEnumerable ItemsSource
         {
-            get { return _itemsSource; }
+            get { return _itemsSource ?? ReadPath(DataContext, ItemsSourcePath) as IEnumerable; }
             set
             {
                 _itemsSource = value;
@@ -380,6 +383,18 @@ namespace Noesis
         internal virtual void OnItemsChanged()
         {
             SyncContainers();
+        }
+
+        /// <summary>
+        /// The value that a dotted property path reaches from source, or null.
+        /// </summary>
+        private static object ReadPath(object source, string path)
+        {
+            foreach (string name in path?.Split('.') ?? new string[0])
+            {
+                source = source?.GetType().GetProperty(name)?.GetValue(source);
+            }
+            return path == null ? null : source;
         }
 
         internal virtual FrameworkElement CreateContainer()
@@ -625,6 +640,20 @@ namespace Noesis
     /// </summary>
     public class ListBoxItem : ContentControl
     {
+        /// <summary>
+        /// A press on the item selects it in its list.
+        /// </summary>
+        public ListBoxItem()
+        {
+            MouseDown += (sender, e) =>
+            {
+                if (VisualParent is Selector owner)
+                {
+                    owner.SelectedIndex = owner.IndexOfContainer(this);
+                }
+            };
+        }
+
         public bool IsSelected
         {
             get

@@ -1,5 +1,6 @@
 // Stand-in for NoesisGUI's events: routed events (direct, bubbling from the source up to the
-// root, or tunnelling down to it), their argument classes and handler delegates.
+// root, or tunnelling down to it), their argument classes and handler delegates. Mouse and touch
+// points are kept in screen coordinates and given relative to an element as its box places it.
 using System.Collections;
 
 namespace Noesis
@@ -107,12 +108,12 @@ namespace Noesis
     /// </summary>
     public enum MouseButtonState
     {
-        Released
+        Released,
+        Pressed
     }
 
     /// <summary>
-    /// Data of a mouse event. Nothing is laid out, so the position is the same relative to every
-    /// element.
+    /// Data of a mouse event: a point on the screen, given relative to an element's coordinates.
     /// </summary>
     public class MouseEventArgs : InputEventArgs
     {
@@ -128,7 +129,7 @@ namespace Noesis
 
         public Point GetPosition(UIElement relativeTo)
         {
-            return _position;
+            return relativeTo == null ? _position : relativeTo.PointFromScreen(_position);
         }
     }
 
@@ -165,8 +166,7 @@ namespace Noesis
     }
 
     /// <summary>
-    /// Data of a touch event. Like the mouse position, the touch point is the same relative to
-    /// every element.
+    /// Data of a touch event; like the mouse position, the point is on the screen.
     /// </summary>
     public class TouchEventArgs : InputEventArgs
     {
@@ -182,7 +182,7 @@ namespace Noesis
 
         public Point GetTouchPoint(UIElement relativeTo)
         {
-            return _point;
+            return relativeTo == null ? _point : relativeTo.PointFromScreen(_point);
         }
     }
 

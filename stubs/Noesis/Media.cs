@@ -1,6 +1,7 @@
 // Stand-in for NoesisGUI's value types, brushes, geometry, transforms, images, templates,
 // resources, animation timelines and VisualTreeHelper. Nothing is drawn or animated: a begun
-// Storyboard completes in the next frame, its animations jumping to their end values.
+// Storyboard completes in the next frame, its animations jumping to their end values. The hit test
+// finds elements by the screen boxes that the host sets (UIElement.ScreenBox).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -512,11 +513,32 @@ namespace Noesis
         }
 
         /// <summary>
-        /// There is no layout to test against, so nothing is hit.
+        /// The deepest visible element under reference (or reference itself) whose box holds the
+        /// point, given in reference's coordinates. Of overlapping children the one drawn later
+        /// wins; an element with no box is never hit, but its children are searched.
         /// </summary>
         public static HitTestResult HitTest(Visual reference, Point point)
         {
-            return new HitTestResult(null);
+            UIElement element = (UIElement)reference;
+            return new HitTestResult(element.IsVisible ? Hit(element, element.PointToScreen(point)) : null);
+        }
+
+        internal static UIElement Hit(UIElement element, Point screen)
+        {
+            if (element.Visibility != Visibility.Visible || element is Popup popup && !popup.IsOpen)
+            {
+                return null;
+            }
+            List<UIElement> children = element.GetChildren();
+            for (int i = children.Count - 1; i >= 0; i--)
+            {
+                UIElement hit = Hit(children[i], screen);
+                if (hit != null)
+                {
+                    return hit;
+                }
+            }
+            return element.ScreenBox is System.Drawing.RectangleF box && box.Contains(screen.X, screen.Y) ? element : null;
         }
     }
 

@@ -1,6 +1,9 @@
 // Stand-in for NoesisGUI's element base classes (Noesis.Visual, UIElement, FrameworkElement):
 // the element tree with Loaded/Unloaded, routed events, inherited DataContext, name scopes and
-// resources. Nothing is drawn or laid out; sizes are the stored Width and Height.
+// resources. Nothing is drawn or laid out. The host may give any element a box on the screen
+// (ScreenBox, in pixels from the top left): element coordinates are then relative to the box, or
+// to the nearest boxed ancestor's, and the box's size stands in for an unset Width and Height. An
+// element with no box and no boxed ancestor has the screen's coordinates and no size.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -79,6 +82,16 @@ namespace Noesis
         }
 
         public Transform RenderTransform { get; set; }
+
+        /// <summary>
+        /// Where the host has placed this element on the screen (pixels, y down), or null.
+        /// </summary>
+        public System.Drawing.RectangleF? ScreenBox { get; set; }
+
+        internal static UIElement MouseCaptured
+        {
+            get { return _mouseCapture; }
+        }
 
         public bool IsMouseCaptured
         {
@@ -225,16 +238,31 @@ namespace Noesis
         }
 
         /// <summary>
-        /// Nothing is laid out, so element and screen coordinates are the same.
+        /// Element coordinates are relative to the top left of this element's box, or its nearest
+        /// boxed ancestor's, else to the screen's.
         /// </summary>
         public Point PointToScreen(Point point)
         {
-            return point;
+            Point origin = ScreenOrigin();
+            return new Point(point.X + origin.X, point.Y + origin.Y);
         }
 
         public Point PointFromScreen(Point point)
         {
-            return point;
+            Point origin = ScreenOrigin();
+            return new Point(point.X - origin.X, point.Y - origin.Y);
+        }
+
+        private Point ScreenOrigin()
+        {
+            for (UIElement e = this; e != null; e = e.VisualParent)
+            {
+                if (e.ScreenBox is System.Drawing.RectangleF box)
+                {
+                    return new Point(box.X, box.Y);
+                }
+            }
+            return new Point();
         }
 
         /// <summary>
@@ -391,16 +419,16 @@ namespace Noesis
         }
 
         /// <summary>
-        /// Width when it is set, else 0: there is no layout.
+        /// Width when it is set, else the width of the element's box, else 0: there is no layout.
         /// </summary>
         public float ActualWidth
         {
-            get { return float.IsNaN(Width) ? 0 : Width; }
+            get { return float.IsNaN(Width) ? ScreenBox?.Width ?? 0 : Width; }
         }
 
         public float ActualHeight
         {
-            get { return float.IsNaN(Height) ? 0 : Height; }
+            get { return float.IsNaN(Height) ? ScreenBox?.Height ?? 0 : Height; }
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for NoesisGUI's XAML parser: builds elements from a XAML file with System.Xml.
 // Presentation elements are Noesis types; clr-namespace prefixes name project types. Markup
-// extensions ({Binding}, {StaticResource}...) are not evaluated and are skipped.
+// extensions ({Binding}, {StaticResource}...) are not evaluated and are skipped, except an
+// ItemsControl's ItemsSource="{Binding Path}", which reads that path of its DataContext.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -126,6 +127,11 @@ namespace Noesis
             if (value.StartsWith("{}"))
             {
                 value = value.Substring(2);
+            }
+            else if (value.StartsWith("{Binding") && name == "ItemsSource" && instance is ItemsControl itemsControl)
+            {
+                itemsControl.ItemsSourcePath = BindingPart(value, "Path");
+                return;
             }
             else if (value.StartsWith("{"))
             {
@@ -286,6 +292,22 @@ namespace Noesis
             {
                 textElement.Name = name;
             }
+        }
+
+        /// <summary>
+        /// A part of a {Binding ...} markup: "Name=value", or the first part for Path.
+        /// </summary>
+        private static string BindingPart(string markup, string name)
+        {
+            string[] parts = markup.Substring("{Binding".Length).TrimEnd('}').Split(',');
+            foreach (string part in parts.Select(p => p.Trim()))
+            {
+                if (part.StartsWith(name + "="))
+                {
+                    return part.Substring(name.Length + 1).Trim();
+                }
+            }
+            return name == "Path" && parts[0].Trim().Length > 0 && !parts[0].Contains('=') ? parts[0].Trim() : null;
         }
 
         private static string Key(XElement element)

@@ -1,6 +1,7 @@
 // Stand-in for the NoesisGUI Unity plugin's NoesisView component: it holds the root element
-// loaded from a XAML file. Nothing is rendered.
+// loaded from a XAML file and hands the host's mouse to it. Nothing is rendered.
 using Noesis;
+using UnityEngine;
 
 /// <summary>
 /// The UI root on a Unity object. The host sets XamlPath and calls LoadXaml, as the scene would.
@@ -12,6 +13,9 @@ public class NoesisView : UnityEngine.MonoBehaviour
     /// </summary>
     public string XamlPath;
 
+    private Vector3 _mouse;
+    private bool _held;
+
     public FrameworkElement Content { get; private set; }
 
     /// <summary>
@@ -21,7 +25,53 @@ public class NoesisView : UnityEngine.MonoBehaviour
     public void LoadXaml()
     {
         Content?.SetLoaded(false);
-        Content = (FrameworkElement)GUI.LoadXaml(XamlPath);
+        Content = (FrameworkElement)Noesis.GUI.LoadXaml(XamlPath);
         Content.SetLoaded(true);
+    }
+
+    /// <summary>
+    /// Each frame, a press, a move and a release of the mouse become the Preview event and then
+    /// the bubbling one, on the element that holds the mouse capture or else the one under the
+    /// pointer (none while nothing with a box is there).
+    /// </summary>
+    private void Update()
+    {
+        if (Content == null)
+        {
+            return;
+        }
+        var point = new Point(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+        if (Input.GetMouseButtonDown(0))
+        {
+            _held = true;
+            raise(UIElement.PreviewMouseDownEvent, UIElement.MouseDownEvent, point, true);
+        }
+        if (!Input.mousePosition.Equals(_mouse))
+        {
+            _mouse = Input.mousePosition;
+            raise(UIElement.PreviewMouseMoveEvent, UIElement.MouseMoveEvent, point, false);
+        }
+        if (Input.GetMouseButtonUp(0))
+        {
+            _held = false;
+            raise(UIElement.PreviewMouseUpEvent, UIElement.MouseUpEvent, point, true);
+        }
+    }
+
+    private void raise(RoutedEvent preview, RoutedEvent bubble, Point point, bool button)
+    {
+        UIElement target = UIElement.MouseCaptured ?? VisualTreeHelper.Hit(Content, point);
+        if (target == null)
+        {
+            return;
+        }
+        MouseButtonState left = _held ? MouseButtonState.Pressed : MouseButtonState.Released;
+        MouseEventArgs args(RoutedEvent routedEvent) => button ? new MouseButtonEventArgs(routedEvent, point, left) : new MouseEventArgs(routedEvent, point, left);
+        MouseEventArgs previewArgs = args(preview);
+        target.RaiseEvent(previewArgs);
+        if (!previewArgs.Handled)
+        {
+            target.RaiseEvent(args(bubble));
+        }
     }
 }

@@ -26,6 +26,7 @@ internal static class Program
     private static bool _quit;
     private static int _waitFrames;
     private static GameObject _creator, _eventIconPrefab, _explosionPrefab;
+    private static readonly Dictionary<string, System.Drawing.RectangleF> _boxes = new Dictionary<string, System.Drawing.RectangleF>();
 
     private static int Main(string[] args)
     {
@@ -83,6 +84,7 @@ internal static class Program
                 _waitFrames = 5;
                 MainThread.Post(() => execute(line));
             }
+            layOut();
             PlayerLoop.RunFrame();
             Thread.Sleep(PlayerLoop.FrameMilliseconds);
         }
@@ -671,6 +673,16 @@ internal static class Program
                         Console.WriteLine(FormattableString.Invariant($"at {HostInput.MousePosition.x:0} {HostInput.MousePosition.y:0}"));
                     }
                     break;
+                case "box":
+                    UIElement boxed = elementAt(words[1]);
+                    if (rest != null)
+                    {
+                        float[] xywh = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+                        boxed.ScreenBox = _boxes[words[1]] = new System.Drawing.RectangleF(xywh[0], Screen.height - xywh[1] - xywh[3], xywh[2], xywh[3]);
+                    }
+                    System.Drawing.RectangleF shown = boxed.ScreenBox ?? throw new InvalidOperationException(words[1] + " has no box");
+                    Console.WriteLine(FormattableString.Invariant($"box {shown.X:0} {Screen.height - shown.Bottom:0} {shown.Width:0} {shown.Height:0}"));
+                    break;
                 case "down":
                 case "up":
                     HostInput.SetLeftButton(words[0] == "down");
@@ -842,6 +854,47 @@ internal static class Program
             ?? throw new InvalidOperationException("no element " + name);
     }
 
+    /// <summary>
+    /// Gives each element that `box` placed its box again, as a layout pass would: an item
+    /// container that a list makes anew sits where the old one sat.
+    /// </summary>
+    private static void layOut()
+    {
+        foreach (KeyValuePair<string, System.Drawing.RectangleF> box in _boxes)
+        {
+            try
+            {
+                elementAt(box.Key).ScreenBox = box.Value;
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// An element by a path as `tree` names them: a view or element (as find takes it), then [i]
+    /// for a list's i-th item container and /Name for the element of that name inside.
+    /// </summary>
+    private static UIElement elementAt(string path)
+    {
+        UIElement current = null;
+        foreach (string segment in path.Split('/'))
+        {
+            Match part = Regex.Match(segment, @"^([^\[]+)((\[\d+\])*)$");
+            string name = part.Groups[1].Value;
+            current = current == null ? find(name) : walk(current).Skip(1).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name)
+                ?? throw new InvalidOperationException($"no {name} in {path}");
+            foreach (Match index in Regex.Matches(part.Groups[2].Value, @"\d+"))
+            {
+                var list = (ItemsControl)current;
+                int count = VisualTreeHelper.GetChildrenCount(list), i = int.Parse(index.Value);
+                current = i < list.Items.Count ? (UIElement)VisualTreeHelper.GetChild(list, count - list.Items.Count + i) : throw new InvalidOperationException($"{name} has {list.Items.Count} items");
+            }
+        }
+        return current;
+    }
+
     private static IEnumerable<DependencyObject> walk(DependencyObject element)
     {
         yield return element;
@@ -876,6 +929,10 @@ internal static class Program
         if (element is ToggleButton toggleButton && toggleButton.IsChecked == true)
         {
             line.Add("[checked]");
+        }
+        if (element is ListBoxItem listBoxItem && listBoxItem.IsSelected)
+        {
+            line.Add("[selected]");
         }
         if (element is UIElement uiElement && uiElement.Visibility != Visibility.Visible)
         {

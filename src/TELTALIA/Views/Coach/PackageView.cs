@@ -325,16 +325,16 @@ namespace TELTALIA.Views.Coach
             }
             else
             {
-                // Every inner container is made visible first; the branch below then collapses
-                // only the one that applies.
-                _articleBrowserViewContainer.Visibility = Noesis.Visibility.Visible;
-                _recievedPackageBrowserViewContainer.Visibility = Noesis.Visibility.Visible;
-                _detailsView.Visibility = Noesis.Visibility.Visible;
+                // Every inner container is collapsed first; the branch below then shows only the
+                // one that applies.
+                _articleBrowserViewContainer.Visibility = Noesis.Visibility.Collapsed;
+                _recievedPackageBrowserViewContainer.Visibility = Noesis.Visibility.Collapsed;
+                _detailsView.Visibility = Noesis.Visibility.Collapsed;
 
                 if (viewName.Equals("PackageBrowser"))
                 {
                     _lastListRequest = new Tuple<string, object[]>(viewName, args);
-                    _browserViewContainer.Visibility = Noesis.Visibility.Collapsed;
+                    _browserViewContainer.Visibility = Noesis.Visibility.Visible;
                     _browserView.NavigateTo(requestNavigationDelegate, args);
                     // Leaving Details for a list plays the hide-details animation, whose
                     // completion navigates the browser again.
@@ -349,7 +349,7 @@ namespace TELTALIA.Views.Coach
                 }
                 if (viewName.Equals("PackageDetails"))
                 {
-                    _detailsView.Visibility = Noesis.Visibility.Collapsed;
+                    _detailsView.Visibility = Noesis.Visibility.Visible;
                     _visibility = PackageViewVisibility.Details;
                     _showPackageDetailsAnimation.Begin();
                     // Stored after Begin; this still works because the Completed handler reads the
@@ -359,9 +359,9 @@ namespace TELTALIA.Views.Coach
                 if (viewName.Equals("ArticleBrowser"))
                 {
                     _lastListRequest = new Tuple<string, object[]>(viewName, args);
-                    _browserViewContainer.Visibility = Noesis.Visibility.Visible;
+                    _browserViewContainer.Visibility = Noesis.Visibility.Collapsed;
                     _articleBrowserView.NavigateTo(requestNavigationDelegate, args);
-                    _articleBrowserViewContainer.Visibility = Noesis.Visibility.Collapsed;
+                    _articleBrowserViewContainer.Visibility = Noesis.Visibility.Visible;
                     if (_visibility == PackageViewVisibility.Details)
                     {
                         _hidePackageDetailsAnimation.Begin();
@@ -373,8 +373,8 @@ namespace TELTALIA.Views.Coach
                 {
                     _lastListRequest = new Tuple<string, object[]>(viewName, args);
                     _recievedPackageBrowserView.NavigateTo(requestNavigationDelegate, args);
-                    _recievedPackageBrowserViewContainer.Visibility = Noesis.Visibility.Collapsed;
-                    _browserViewContainer.Visibility = Noesis.Visibility.Visible;
+                    _recievedPackageBrowserViewContainer.Visibility = Noesis.Visibility.Visible;
+                    _browserViewContainer.Visibility = Noesis.Visibility.Collapsed;
 
                     if (_visibility == PackageViewVisibility.Details)
                     {
