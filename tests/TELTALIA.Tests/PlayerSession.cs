@@ -46,6 +46,7 @@ namespace TELTALIA.Tests
             View = root.AddComponent<NoesisView>();
             View.XamlPath = "Assets/Manager/Views/Root.xaml";
             View.LoadXaml();
+            root.AddComponent<DragDropManager>();
             root.AddComponent<GALLANIX.MainThreadTaskScheduler>();
             _app = root.AddComponent<App>();
             typeof(App).GetField("mobileVersion", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_app, mobile);

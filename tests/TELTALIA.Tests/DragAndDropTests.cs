@@ -1,0 +1,100 @@
+using System.Drawing;
+using System.Linq;
+using Noesis;
+using TELTALIA.DataAccess;
+using TELTALIA.Models;
+using TELTALIA.ViewModels.Coach;
+using TELTALIA.ViewModels.Shared;
+using UnityStub;
+using Xunit;
+
+namespace TELTALIA.Tests
+{
+    /// <summary>
+    /// Drags in the app's views with the host's mouse, the elements laid out in boxes on the screen.
+    /// </summary>
+    public partial class ServerJobTests
+    {
+        [Fact]
+        public void SceneDraggedOntoAPackageIsStoredInThatPackage()
+        {
+            using (var app = new PlayerSession(_server, false))
+            {
+                app.LogIn("drag.scene@club.test");
+                app.Get<ISceneRepository>().Add(new Scene { Name = "Breakout", Type = SceneType.Picture });
+                var packages = app.Get<IPackageRepository>();
+                var package = new Package { Name = "Powerplay", Type = PackageType.Single };
+                packages.Add(package);
+                Assert.True(app.Find<Button>(x => x.Name == "FilesMenu").PerformClick());
+                ((FileBrowserViewModel)app.Find<Views.Coach.FileBrowserView>().DataContext).PictureChecked = true;
+                Assert.True(app.Find<Button>(x => x.Name == "PackageButton").PerformClick());
+                // The list reloads its scenes for the checked type.
+                PlayerLoop.RunFramesUntil(() => false, 10);
+                app.Find<ItemsControl>(x => x.Name == "PackageList").ScreenBox = new RectangleF(100, 100, 400, 700);
+                app.Find<ListBoxItem>(x => ((Scene)x.Content).Name == "Breakout").ScreenBox = new RectangleF(700, 200, 600, 60);
+
+                // A press selects the row; a press on the selected row and a move start the drag.
+                mouse(900, 230, true);
+                mouse(900, 230, false);
+                mouse(900, 230, true);
+                mouse(910, 230, null);
+                app.Find<ContentPresenter>(x => x.DataContext is Package shown && shown.Id == package.Id).ScreenBox = new RectangleF(100, 200, 400, 60);
+                mouse(300, 230, null);
+                mouse(300, 230, false);
+
+                Assert.Equal("Breakout", packages.GetAllScenesInPackage(package).Single().Name);
+            }
+        }
+
+        [Fact]
+        public void PlayerDraggedOntoALineupPositionIsStoredInTheLine()
+        {
+            using (var app = new PlayerSession(_server, false))
+            {
+                app.LogIn("drag.player@club.test");
+                var teams = app.Get<ITeamRepository>();
+                var team = new Team { Name = "U12" };
+                teams.Add(team);
+                var lines = new System.Collections.Generic.List<Line> { new Line() };
+                app.Get<ILineRepository>().Add(lines);
+                teams.UpdateLinesInTeam(team, lines);
+                var player = new Player { FirstName = "Ana", Number = 30 };
+                app.Get<IPlayerRepository>().Add(player);
+                teams.UpdatePlayersInTeam(team, new System.Collections.Generic.List<Player> { player });
+                Assert.True(app.Find<Button>(x => x.Name == "CoachCornerMenu").PerformClick());
+                Assert.True(app.Find<RadioButton>(x => x.Name == "RosterButton").PerformClick());
+                var roster = (RosterViewModel)app.Find<Views.Coach.RosterView>().DataContext;
+                roster.SelectedTeam = roster.Teams.Single(x => x.Id == team.Id);
+                roster.GoToLineupsCommand.Execute(null);
+                var lineups = (LineupsViewModel)app.Find<Views.Coach.LineupsView>().DataContext;
+                lineups.EditLineCommand.Execute(lineups.Lines[0]);
+                app.Find<ListBoxItem>(x => ((Player)x.Content).FirstName == "Ana").ScreenBox = new RectangleF(100, 200, 400, 60);
+                app.Find<Border>(x => x.Name == "GoaltenderPlaceholder").ScreenBox = new RectangleF(900, 800, 200, 150);
+
+                mouse(300, 230, true);
+                mouse(310, 230, null);
+                mouse(320, 230, null);
+                mouse(1000, 875, null);
+                mouse(1000, 875, false);
+
+                Assert.Equal("Ana", teams.GetAllLinesInTeam(team).Single().Goaltender.FirstName);
+            }
+        }
+
+        /// <summary>
+        /// Moves the mouse to a screen point (pixels from the top left), then presses or releases its
+        /// button when one is given, and lets the frames pass in which the view sees it.
+        /// </summary>
+        private static void mouse(float x, float y, bool? down)
+        {
+            HostInput.MousePosition = new UnityEngine.Vector3(x, UnityEngine.Screen.height - y, 0f);
+            PlayerLoop.RunFrame();
+            if (down != null)
+            {
+                HostInput.SetLeftButton(down.Value);
+                PlayerLoop.RunFrame();
+                PlayerLoop.RunFrame();
+            }
+        }
+    }
+}
