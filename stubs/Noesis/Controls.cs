@@ -189,11 +189,36 @@ namespace Noesis
     }
 
     /// <summary>
-    /// Base of buttons: a click raises Click and then runs Command with CommandParameter.
+    /// Base of buttons: a click raises Click and then runs Command with CommandParameter. A press
+    /// of the mouse on the button and its release over it click it.
     /// </summary>
     public class ButtonBase : ContentControl
     {
         public static readonly RoutedEvent ClickEvent = new RoutedEvent("Click", RoutingStrategy.Bubble);
+
+        /// <summary>
+        /// The button holds the mouse from the press to the release, and a release over it clicks it.
+        /// </summary>
+        public ButtonBase()
+        {
+            MouseDown += (sender, e) =>
+            {
+                CaptureMouse();
+                e.Handled = true;
+            };
+            MouseUp += (sender, e) =>
+            {
+                if (IsMouseCaptured)
+                {
+                    ReleaseMouseCapture();
+                    e.Handled = true;
+                    if (VisualTreeHelper.HitTest(this, e.GetPosition(this)).VisualHit != null)
+                    {
+                        PerformClick();
+                    }
+                }
+            };
+        }
 
         public ICommand Command { get; set; }
 

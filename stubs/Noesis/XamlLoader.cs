@@ -1,7 +1,8 @@
 // Stand-in for NoesisGUI's XAML parser: builds elements from a XAML file with System.Xml.
 // Presentation elements are Noesis types; clr-namespace prefixes name project types. Markup
 // extensions ({Binding}, {StaticResource}...) are not evaluated and are skipped, except an
-// ItemsControl's ItemsSource="{Binding Path}", which reads that path of its DataContext.
+// ItemsControl's ItemsSource="{Binding Path}", which reads that path of its DataContext, and
+// {Binding ElementName=X} on a property that takes an element, which is set to the element X.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,6 +26,7 @@ namespace Noesis
 
         private readonly string _path;
         private readonly Dictionary<string, object> _nameScope = new Dictionary<string, object>();
+        private readonly List<Action> _elementBindings = new List<Action>();
 
         private XamlLoader(string path)
         {
@@ -97,6 +99,10 @@ namespace Noesis
                     AddText(instance, text.Value.Trim(), element);
                 }
             }
+            if (isRoot)
+            {
+                _elementBindings.ForEach(bind => bind());
+            }
             (instance as FrameworkElement)?.RaiseInitialized();
             return instance;
         }
@@ -131,6 +137,13 @@ namespace Noesis
             else if (value.StartsWith("{Binding") && name == "ItemsSource" && instance is ItemsControl itemsControl)
             {
                 itemsControl.ItemsSourcePath = BindingPart(value, "Path");
+                return;
+            }
+            else if (value.StartsWith("{Binding") && BindingPart(value, "ElementName") is string elementName
+                && typeof(UIElement).IsAssignableFrom(FindProperty(instance.GetType(), name)?.PropertyType ?? typeof(object)))
+            {
+                // Set once the whole file is read, as the element may come later in it.
+                _elementBindings.Add(() => SetMember(instance, name, _nameScope.TryGetValue(elementName, out object target) ? target : throw Error(attribute, $"no element {elementName}"), attribute));
                 return;
             }
             else if (value.StartsWith("{"))

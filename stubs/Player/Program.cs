@@ -810,7 +810,7 @@ internal static class Program
     }
 
     /// <summary>
-    /// NAME's DataContext, or for NAME.Prop.Prop[i] (with or without a leading @) the object
+    /// NAME's DataContext (NAME as find takes it, or a path of names as box takes it), or for NAME.Prop.Prop[i] (with or without a leading @) the object
     /// reached from it through those properties and list indexes.
     /// </summary>
     private static object resolve(string path)
@@ -825,7 +825,7 @@ internal static class Program
                 throw new InvalidOperationException("cannot read " + path);
             }
             string name = part.Groups[1].Value;
-            value = p == 0 ? find(name).DataContext : (value.GetType().GetProperty(name) ?? throw new InvalidOperationException("no property " + name)).GetValue(value);
+            value = p == 0 ? ((FrameworkElement)elementAt(name)).DataContext : (value.GetType().GetProperty(name) ?? throw new InvalidOperationException("no property " + name)).GetValue(value);
             foreach (Match index in Regex.Matches(part.Groups[2].Value, @"\d+"))
             {
                 value = ((IEnumerable)value).Cast<object>().ElementAt(int.Parse(index.Value));
@@ -874,7 +874,7 @@ internal static class Program
 
     /// <summary>
     /// An element by a path as `tree` names them: a view or element (as find takes it), then [i]
-    /// for a list's i-th item container and /Name for the element of that name inside.
+    /// for a list's i-th item container and /Name for the element of that name (or type) inside.
     /// </summary>
     private static UIElement elementAt(string path)
     {
@@ -883,7 +883,7 @@ internal static class Program
         {
             Match part = Regex.Match(segment, @"^([^\[]+)((\[\d+\])*)$");
             string name = part.Groups[1].Value;
-            current = current == null ? find(name) : walk(current).Skip(1).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name)
+            current = current == null ? find(name) : walk(current).Skip(1).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name || e.GetType().Name == name)
                 ?? throw new InvalidOperationException($"no {name} in {path}");
             foreach (Match index in Regex.Matches(part.Groups[2].Value, @"\d+"))
             {
@@ -933,6 +933,10 @@ internal static class Program
         if (element is ListBoxItem listBoxItem && listBoxItem.IsSelected)
         {
             line.Add("[selected]");
+        }
+        if (element is Popup popup && popup.IsOpen)
+        {
+            line.Add("[open]");
         }
         if (element is UIElement uiElement && uiElement.Visibility != Visibility.Visible)
         {

@@ -81,6 +81,57 @@ namespace TELTALIA.Tests
             }
         }
 
+        [Fact]
+        public void PackageDroppedOnTheDayCanvasOpensTheLicenceWindowAndOneDroppedOutsideTheCalendarDoesNot()
+        {
+            using (var app = new PlayerSession(_server, false))
+            {
+                app.LogIn("drag.calendar@club.test");
+                app.Get<IPackageRepository>().Add(new Package { Name = "Powerplay", Type = PackageType.Single });
+                Assert.True(app.Find<Button>(x => x.Name == "CalendarMenu").PerformClick());
+                var calendar = app.Find<Views.Coach.CalendarView>();
+                ((FrameworkElement)calendar.FindName("Container")).ScreenBox = new RectangleF(600, 100, 1200, 900);
+                ((FrameworkElement)calendar.FindName("DayCanvas")).ScreenBox = new RectangleF(1300, 100, 400, 800);
+                var window = (ContentControl)app.View.Content.FindName("WindowContent");
+                foreach (var (x, y, opened) in new[] { (300f, 1050f, false), (1500f, 400f, true) })
+                {
+                    Assert.True(app.Find<Button>(b => b.Name == "PackageButton").PerformClick());
+                    app.Find<ItemsControl>(b => b.Name == "PackageList").ScreenBox = new RectangleF(100, 100, 400, 700);
+                    var dragIcon = app.Find<Border>(b => b.Name == "DragIcon" && b.IsVisible);
+                    dragIcon.ScreenBox = new RectangleF(440, 200, 40, 40);
+
+                    mouse(460, 220, true);
+                    mouse(1000, 600, null);
+                    mouse(x, y, null);
+                    mouse(x, y, false);
+
+                    Assert.Equal(opened, PlayerLoop.RunFramesUntil(() => window.IsVisible && ((ContentControl)window.Content).Content is Views.Coach.PurchuaseCoachLicenseWindow, 20));
+                }
+            }
+        }
+
+        [Fact]
+        public void HelpToggleShowsTheHelpButtonOverAVisibleTargetOnly()
+        {
+            using (var app = new PlayerSession(_server, false))
+            {
+                app.LogIn("help.toggle@club.test");
+                var files = app.Find<Button>(x => x.Name == "FilesMenu");
+                var help = app.Find<ToggleButton>(x => x.Name == "HelpMenu");
+                var button = (Popup)app.Find<GALLANIX.UI.UserControls.HelpButton>().FindName("Popup");
+                files.ScreenBox = new RectangleF(100, 20, 200, 60);
+
+                help.IsChecked = true;
+                Assert.True(button.IsOpen);
+                help.IsChecked = false;
+                Assert.False(button.IsOpen);
+
+                files.ScreenBox = new RectangleF(2000, 20, 200, 60);
+                help.IsChecked = true;
+                Assert.False(button.IsOpen);
+            }
+        }
+
         /// <summary>
         /// Moves the mouse to a screen point (pixels from the top left), then presses or releases its
         /// button when one is given, and lets the frames pass in which the view sees it.
