@@ -196,8 +196,7 @@ namespace TELTALIA.Views.Coach
                 };
                 _hideAnimation.Begin();
 
-                // Restores containers the list states collapsed, so they are visible the next time
-                // the panel opens.
+                // Leaves the open list's container visible for the next time the panel opens.
                 if(_visibility == PackageViewVisibility.Articles)
                 {
                     _articleBrowserViewContainer.Visibility = Noesis.Visibility.Visible;
