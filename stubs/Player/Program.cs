@@ -819,7 +819,7 @@ internal static class Program
         string[] parts = path.TrimStart('@').Split('.');
         for (int p = 0; p < parts.Length; p++)
         {
-            Match part = Regex.Match(parts[p], @"^([^\[]+)((\[\d+\])*)$");
+            Match part = Regex.Match(parts[p], p == 0 ? @"^(.+)()$" : @"^([^\[]+)((\[\d+\])*)$");
             if (!part.Success)
             {
                 throw new InvalidOperationException("cannot read " + path);

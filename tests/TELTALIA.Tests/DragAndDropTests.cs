@@ -111,6 +111,36 @@ namespace TELTALIA.Tests
         }
 
         [Fact]
+        public void PlannedPackageMovedOnTheDayCanvasBeforeThePackageBarWasOpenedShowsItsTimeAndOpensTheLicenceWindow()
+        {
+            using (var app = new PlayerSession(_server, false))
+            {
+                app.LogIn("move.planned@club.test");
+                var package = new Package { Name = "Powerplay", Type = PackageType.Single };
+                app.Get<IPackageRepository>().Add(package);
+                Assert.True(app.Find<Button>(x => x.Name == "CalendarMenu").PerformClick());
+                var calendar = app.Find<Views.Coach.CalendarView>();
+                app.Get<IPackageInCalendarRepository>().AddFromExistingPackage(package, System.DateTime.Today.AddHours(18), ((CalendarViewModel)calendar.DataContext).SelectedTeam);
+                Assert.True(app.Find<Button>(x => x.Name == "FilesMenu").PerformClick());
+                Assert.True(app.Find<Button>(x => x.Name == "CalendarMenu").PerformClick());
+                ((FrameworkElement)calendar.FindName("Container")).ScreenBox = new RectangleF(600, 100, 1200, 900);
+                ((FrameworkElement)calendar.FindName("DayCanvas")).ScreenBox = new RectangleF(1300, 100, 400, 800);
+                var dayPackages = calendar.FindName("DayPackages");
+                app.Find<Button>(x => x.DataContext is PackageInCalendar && VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(x)) == dayPackages).ScreenBox = new RectangleF(1350, 500, 300, 60);
+                var window = (ContentControl)app.View.Content.FindName("WindowContent");
+
+                mouse(1500, 530, true);
+                mouse(1505, 530, null);
+                mouse(1515, 530, null);
+                mouse(1500, 400, null);
+                Assert.Equal("14:00", ((TextBlock)calendar.FindName("TimeText")).Text);
+                mouse(1500, 400, false);
+
+                Assert.True(PlayerLoop.RunFramesUntil(() => window.IsVisible && ((ContentControl)window.Content).Content is Views.Coach.PurchuaseCoachLicenseWindow, 20));
+            }
+        }
+
+        [Fact]
         public void HelpToggleShowsTheHelpButtonOverAVisibleTargetOnly()
         {
             using (var app = new PlayerSession(_server, false))

@@ -309,7 +309,7 @@ namespace TELTALIA.Views.Coach
                     // Once a package drag moves more than 30 units from where it started, the
                     // browser navigates away so the package can be dropped on a workout. This
                     // fires again on every move past that distance.
-                    _requestNavigation("AnyView", null);
+                    _requestNavigation?.Invoke("AnyView", null);
                 }
             }
         }
