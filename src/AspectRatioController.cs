@@ -506,11 +506,11 @@ public class AspectRatioController : Singleton<AspectRatioController>
             case CreatorState.VIDEO_TIMINGS:
             case CreatorState.PLAY_VIDEO: //identischer Bedienungsablauf
 
-                // The video editing states only refresh the timelines and always return false.
-                // Update therefore shows the too narrow or too wide help for these states.
+                // The video editing states only refresh the timelines and report success.
                 transform.Find("GUI/NORMAL/VIDEO/PLAY_VIDEO/PLAYBAR/TimeLine").GetComponent<TimeLine>().InitializeTimeLineBounds();
                 transform.Find("GUI/NORMAL/VIDEO/VIDEO_TIMINGS/TIMINGBAR/TimingLine").GetComponent<TimeLine>().InitializeTimeLineBounds();
 
+                success = true;
                 break;
 
             case CreatorState.VIDEO_PLAYER:
