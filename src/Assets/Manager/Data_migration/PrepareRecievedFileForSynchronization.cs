@@ -48,8 +48,9 @@ namespace Assets.Manager.Data_migration
                 while (reader.Read())
                 {
                     // GetInt32 would throw on a null server_file_id, and the dedupe above leaves
-                    // at most one such row.
-                    ids.Add(reader.GetInt32(0));
+                    // at most one such row; it gets the uuid of server id 0 below.
+                    if (!reader.IsDBNull(0))
+                        ids.Add(reader.GetInt32(0));
                 }
             }
 
@@ -62,6 +63,11 @@ namespace Assets.Manager.Data_migration
                 cmd.ExecuteNonQuery();
                 cmd.Parameters.Clear();
             }
+
+            cmd.CommandText = "UPDATE _RecievedFiles SET uuid = @uuid WHERE server_file_id IS NULL";
+            cmd.Parameters.Add(new SqliteParameter("@uuid", RecievedFileMapper.UidToId(0).ToString()));
+            cmd.ExecuteNonQuery();
+            cmd.Parameters.Clear();
 
             // directory_path moves to its own table, and only rows with a non-empty path count as
             // downloaded.
