@@ -72,7 +72,8 @@ public class BlickVerhalten : MonoBehaviour
 					else
 					{
 						// Without a third person camera the view may turn at most 160 degrees away
-						// from the body.
+						// from the body, the offset taken the short way round.
+						rotationDifference = Mathf.DeltaAngle(0f, rotationDifference);
 						if(Mathf.Abs(rotationDifference) > 160f)
 						{
 							rotationDifference = Mathf.Sign(rotationDifference) * 160f;

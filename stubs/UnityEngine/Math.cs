@@ -123,6 +123,13 @@ namespace UnityEngine
 
         public static float Min(float a, float b) => a < b ? a : b;
 
+        /// <summary>The shortest signed turn from current to target, in degrees (-180 to 180).</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (float)((target - current) % 360.0 + 360.0) % 360f;
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         internal static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
     }
 }
