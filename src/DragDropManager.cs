@@ -4,6 +4,7 @@ using System.Linq;
 using NoesisExtensions.Utilities;
 using Noesis;
 using UnityEngine;
+using Canvas = Noesis.Canvas;
 
 /// <summary>
 /// Shows one floating Border on a named Canvas while dragging. A drag counts as in progress while
