@@ -47,8 +47,14 @@ namespace GALLANIX
 
             // Only one queued action runs per frame, so a burst of queued actions is spread over
             // that many frames.
-            if (_executionQueue.Count > 0)
-                _executionQueue.Dequeue().Invoke();
+            Action next = null;
+            lock (_executionQueue)
+            {
+                if (_executionQueue.Count > 0)
+                    next = _executionQueue.Dequeue();
+            }
+            if (next != null)
+                next.Invoke();
 
             var currentTime = Time.realtimeSinceStartup;
             // This loop stops at the first task that is not yet due. It relies on _timeLines
@@ -63,7 +69,7 @@ namespace GALLANIX
         }
 
         /// <summary>
-        /// The queue is not locked, so this relies on calls not overlapping with Update's Dequeue.
+        /// The queue is locked, so this may be called from any thread while Update dequeues.
         /// </summary>
         public static void RunOnMainThread(Action task)
         {
@@ -72,7 +78,10 @@ namespace GALLANIX
                 throw new InvalidOperationException("The scene does not containe a MainThreadTaskScheduler, add the component to the scene");
             }
 
+            lock (_instance._executionQueue)
+            {
                 _instance._executionQueue.Enqueue(task);
+            }
         }
 
         public static void ScheduleTask(Action task, int timeInMiliseconds)
