@@ -34,7 +34,7 @@ namespace GALLANIX.UI.UserControls
 
         private void InitializeComponent()
         {
-            GUI.LoadComponent(this, "Assets/GALLANIX/UserControls/DialogBox/DialogBox.xaml");
+            Noesis.GUI.LoadComponent(this, "Assets/GALLANIX/UserControls/DialogBox/DialogBox.xaml");
         }
 
         public void OnInitialized(object sender, EventArgs args)
