@@ -47,8 +47,8 @@ namespace GALLANIX.UI.UserControls
         public static readonly DependencyProperty VerticalOffsetProperty = DependencyProperty.Register(nameof(VerticalOffset), typeof(float), typeof(DropDown), new PropertyMetadata());
         public static readonly DependencyProperty HorizontalOffsetProperty = DependencyProperty.Register(nameof(HorizontalOffset), typeof(float), typeof(DropDown), new PropertyMetadata());
         /// <summary>
-        /// Changing IsOpen drives the popup through isOpenChanged, which assumes OnLoaded has
-        /// already found the popup.
+        /// Changing IsOpen drives the popup through isOpenChanged once OnLoaded has found the
+        /// popup; OnLoaded applies any earlier value.
         /// </summary>
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(DropDown), new PropertyMetadata(false, isOpenChanged));
 
@@ -70,6 +70,11 @@ namespace GALLANIX.UI.UserControls
         {
             _popup = FindName("Popup") as Popup;
             _container = FindName("Container") as FrameworkElement;
+            _popup.IsOpen = IsOpen;
+            if (IsOpen)
+            {
+                _container.CaptureMouse();
+            }
             // Listens to MouseUp despite the handler's name. With mouse capture the release
             // arrives even outside the container.
             _container.MouseUp += mouseDownHandler;
@@ -96,7 +101,7 @@ namespace GALLANIX.UI.UserControls
 	        IsOpen = true;
 	        // Capture makes releases outside the container come here, so a click elsewhere can
 	        // close the drop-down.
-	        _container.CaptureMouse();
+	        _container?.CaptureMouse();
         }
 
         /// <summary>
@@ -199,8 +204,11 @@ namespace GALLANIX.UI.UserControls
         {
             var dropDown = sender as DropDown;
             var newValue = (bool) args.NewValue;
-            // Throws before OnLoaded because _popup is still null.
-            dropDown._popup.IsOpen = newValue;
+            // Before OnLoaded _popup is still null; OnLoaded applies the value then.
+            if (dropDown._popup != null)
+            {
+                dropDown._popup.IsOpen = newValue;
+            }
         }
     }
 }
