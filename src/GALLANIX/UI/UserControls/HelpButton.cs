@@ -320,19 +320,19 @@ namespace GALLANIX.UI.UserControls
                 case PlacementPosition.RightBottom:
                     _toggleButton.HorizontalAlignment = HorizontalAlignment.Right;
                     _toggleButton.VerticalAlignment = VerticalAlignment.Bottom;
-                    _toggleButton.RenderTransform = new TranslateTransform(16f + xOffset, -16f + yOffset);
+                    _toggleButton.RenderTransform = new TranslateTransform(16f + xOffset, 16f + yOffset);
                     break;
 
                 case PlacementPosition.CenterBottom:
                     _toggleButton.HorizontalAlignment = HorizontalAlignment.Center;
                     _toggleButton.VerticalAlignment = VerticalAlignment.Bottom;
-                    _toggleButton.RenderTransform = new TranslateTransform(0f + xOffset, -16f + yOffset);
+                    _toggleButton.RenderTransform = new TranslateTransform(0f + xOffset, 16f + yOffset);
                     break;
 
                 case PlacementPosition.LeftBottom:
                     _toggleButton.HorizontalAlignment = HorizontalAlignment.Left;
                     _toggleButton.VerticalAlignment = VerticalAlignment.Bottom;
-                    _toggleButton.RenderTransform = new TranslateTransform(-16f + xOffset, -16f + yOffset);
+                    _toggleButton.RenderTransform = new TranslateTransform(-16f + xOffset, 16f + yOffset);
                     break;
 
                 case PlacementPosition.LeftCenter:
