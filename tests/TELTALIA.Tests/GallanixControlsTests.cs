@@ -81,6 +81,8 @@ namespace TELTALIA.Tests
                 dialog.OpenFile = path => opened = path;
                 var homeItem = (TreeViewItem)((TreeView)dialog.FindName("foldersItem")).Items[0];
 
+                // Refreshed before it is shown, as the pickers do, then expanded by the user.
+                dialog.Refresh();
                 homeItem.IsExpanded = true;
                 var items = Enumerable.Range(0, homeItem.Items.Count).Select(i => (TreeViewItem)homeItem.Items[i]).ToList();
                 Assert.Equal(new[] { "data", "clip.mp4" }, items.Select(x => ((FileDescription)x.Header).Name));

@@ -108,6 +108,7 @@ namespace TELTALIA.Tests
                 File.Copy(Path.Combine(UnityEngine.Application.streamingAssetsPath, "TELTALIAIceLogo.png"), picture);
 
                 settings.ChangeClubIconCommand.Execute(null);
+                home.IsExpanded = true;
                 Enumerable.Range(0, home.Items.Count).Select(i => home.Items[i]).OfType<TreeViewItem>().Single(x => ((FileDescription)x.Header).Path == picture).IsSelected = true;
                 Assert.True(((Button)dialog.FindName("OpenButton")).PerformClick());
                 settings.SelectedBackgroundColor = settings.BackgroundColors.Last();

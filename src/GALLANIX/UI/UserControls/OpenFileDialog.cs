@@ -122,8 +122,8 @@ namespace GALLANIX.UI.UserControls
         private static FileDescription dummyNode = new FileDescription();
         
         /// <summary>
-        /// Keeps placeholders and still-existing subfolders (refreshed recursively), drops file
-        /// items and re-reads the directory's allowed files. Any IO error leaves the node
+        /// A node still holding its placeholder is left as is; otherwise keeps still-existing subfolders
+        /// (refreshed recursively), drops file items and re-reads the directory's allowed files. Any IO error leaves the node
         /// unchanged, because Clear runs only after a successful read.
         /// </summary>
         private void refrehRecursively(TreeViewItem item)
@@ -149,7 +149,7 @@ namespace GALLANIX.UI.UserControls
                     if (fileItem == null) // Adding dummy file description - for folder expanding purposes
                     {
                         itemsToKeep.Add(object_);
-                        continue;
+                        return;
                     }
                     
                     var fileDescription = fileItem.Header as FileDescription;
