@@ -106,6 +106,11 @@ namespace GALLANIX.UI.UserControls
                 throw new InvalidCastException();
             }
 
+            if (item.Items.Count == 1 && dummyNode.Equals(item.Items[0] as string))
+            {
+                return;
+            }
+
             var itemsToKeep = new List<object>();
 
             try
@@ -220,6 +225,10 @@ namespace GALLANIX.UI.UserControls
         private void openButton_Click(object sender, RoutedEventArgs args)
         {
             TreeViewItem selectedItem = foldersItem.SelectedItem as TreeViewItem;
+            if (selectedItem == null)
+            {
+                return;
+            }
             var header = selectedItem.Header as FileDescription;
 
             // A folder is expanded, not returned. A file's path goes to OpenFile and the dialog
