@@ -100,7 +100,7 @@ namespace GALLANIX.UI.UserControls
             // passed to the latest Show.
             _onComplete = () =>
             {
-                if (onComplete != null)
+                if (onComplete != null && _items.SelectedIndex >= 0)
                 {
                     onComplete(items[_items.SelectedIndex]);
                 }
