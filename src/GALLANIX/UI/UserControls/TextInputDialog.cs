@@ -147,7 +147,7 @@ namespace GALLANIX.UI.UserControls
             }
             else
             {
-                _leftButton.Content = options.LeftCommandDescription.Text.ToUpper();
+                _leftButton.Content = (options.LeftCommandDescription.Text ?? "").ToUpper();
             }
             if (string.IsNullOrEmpty(options.RightCommandDescription.Text) && Localizator != null)
             {
@@ -155,7 +155,7 @@ namespace GALLANIX.UI.UserControls
             }
             else
             {
-                _rightButton.Content = options.RightCommandDescription.Text.ToUpper();
+                _rightButton.Content = (options.RightCommandDescription.Text ?? "").ToUpper();
 
             }
 
