@@ -41,7 +41,9 @@ namespace GALLANIX
                 texture.LoadImage(image);
                 ApplyWhiteOnTransparentArea(texture);
                 texture.Apply();
-                return texture.EncodeToJPG();
+                byte[] jpg = texture.EncodeToJPG();
+                UnityEngine.Object.Destroy(texture);
+                return jpg;
             }
             return null;
         }
