@@ -66,6 +66,14 @@ namespace GALLANIX
                         {
                             fieldOrProperty.SetValue(model, ushort.Parse(xmlReader.ReadString()));
                         }
+                        else if (fieldOrProperty.PropertyType.Equals(typeof(int)))
+                        {
+                            fieldOrProperty.SetValue(model, int.Parse(xmlReader.ReadString()));
+                        }
+                        else if (fieldOrProperty.PropertyType.Equals(typeof(long)))
+                        {
+                            fieldOrProperty.SetValue(model, long.Parse(xmlReader.ReadString()));
+                        }
                         else if (fieldOrProperty.PropertyType.Equals(typeof(bool)))
                         {
                             fieldOrProperty.SetValue(model, bool.Parse(xmlReader.ReadString()));
@@ -109,9 +117,24 @@ namespace GALLANIX
                                 // is how Write tags them. Other child elements are ignored.
                                 if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == itemType.Name)
                                 {
-                                    var newModel = Activator.CreateInstance(itemType);
-                                    Read(newModel, xmlReader, ResolveFieldsOrPropertiesFromType(itemType), itemType.Name);
-                                    list.Add(newModel);
+                                    if (itemType == typeof(string))
+                                    {
+                                        list.Add(xmlReader.ReadString().Trim());
+                                    }
+                                    else if (itemType == typeof(int))
+                                    {
+                                        list.Add(int.Parse(xmlReader.ReadString()));
+                                    }
+                                    else if (itemType == typeof(long))
+                                    {
+                                        list.Add(long.Parse(xmlReader.ReadString()));
+                                    }
+                                    else
+                                    {
+                                        var newModel = Activator.CreateInstance(itemType);
+                                        Read(newModel, xmlReader, ResolveFieldsOrPropertiesFromType(itemType), itemType.Name);
+                                        list.Add(newModel);
+                                    }
                                 }
                             }
 
@@ -131,8 +154,8 @@ namespace GALLANIX
                         else
                         {
                             // Any other type is treated as a nested model with a parameterless
-                            // constructor. Types such as int or long fall here and are not parsed
-                            // as values.
+                            // constructor. Value types not handled above fall here and are not
+                            // parsed as values.
                             var newModel = Activator.CreateInstance(fieldOrProperty.PropertyType);
                             Read(newModel, xmlReader, ResolveFieldsOrPropertiesFromType(fieldOrProperty.PropertyType), propertyName);
                             fieldOrProperty.SetValue(model, newModel);
@@ -237,9 +260,14 @@ namespace GALLANIX
             // otherwise recursively itirate public properties
             foreach (PropertyInfo property in model.GetType().GetProperties())
             {
+                // A null property value is not written, so it keeps its default when read.
+                object value = property.GetGetMethod().Invoke(model, null);
+                if (value == null)
+                {
+                    continue;
+                }
                 textWriter.WriteLine($"<{property.Name}>");
-                // A null property value throws inside Write, at model.GetType().
-                Write(property.GetGetMethod().Invoke(model, null), textWriter);
+                Write(value, textWriter);
                 textWriter.WriteLine($"</{property.Name}>");
             }
         }
