@@ -197,7 +197,7 @@ namespace NoesisExtensions.Controls
                         // A gap between cues becomes an empty segment so the previous text
                         // disappears at its end time; e.g. cues 1000-2000 and 3000-4000 give
                         // segments at 1000, 2000 (empty), 3000, 4000 (empty).
-                        if (item.EndTime != subtileItems[i + 1].StartTime)
+                        if (item.EndTime < subtileItems[i + 1].StartTime)
                         {
                             tracks.Add(new CaptionTrack() { FromTime = item.EndTime });
                         }
