@@ -252,7 +252,7 @@ namespace NoesisExtensions.Controls
         {
             VideoPlayer videoPlayer = sender as VideoPlayer;
 
-            if (videoPlayer.IsLoaded)
+            if (videoPlayer.IsLoaded && !videoPlayer.SoundOff)
             {
                 videoPlayer.setupVolume((double)args.NewValue);
             }
@@ -517,9 +517,9 @@ namespace NoesisExtensions.Controls
         {
             if (_videoPlayer != null)
             {
-                // Destroys only the VideoPlayer component; the GameObject created for it is not
-                // destroyed here.
-                Object.Destroy(_videoPlayer);
+                // Destroys the GameObject created for the player, with its VideoPlayer and
+                // AudioSource components.
+                Object.Destroy(_videoPlayer.gameObject);
             }
             _videoPlayer = null;
         }
