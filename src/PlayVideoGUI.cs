@@ -373,7 +373,7 @@ Singleton<CreatorGUI>.Instance.GetGuiModePath() + "VIDEO/PLAY_VIDEO/PLAYBAR/Play
             transform.Find (Singleton<CreatorGUI>.Instance.GetGuiModePath() + "VIDEO/PLAY_VIDEO/PLAYBAR/AudioComment/MicButton").GetComponent<ButtonActivator>().Activate(playbar);
         }
 
-        transform.Find("NORMAL/DRILL/PLAY_ANIMATION/PLAYBAR/AudioComment/CANCEL").gameObject.SetActive(recorderCancel);
+        transform.Find(Singleton<CreatorGUI>.Instance.GetGuiModePath() + "VIDEO/PLAY_VIDEO/PLAYBAR/AudioComment/CANCEL").gameObject.SetActive(recorderCancel);
     }
 
     public bool GetGuiVisible()
