@@ -540,11 +540,11 @@ public class Spielfeld_DataModel
             UnityEngine.Debug.Log("Fix naechsteGoalTinyID currently at: " + naechsteGoalTinyID.ToString() + " but count is at: " + goalTinyListe.Count.ToString());
             this.naechsteGoalTinyID = (short)goalTinyListe.Count;
         }
-        // This branch only logs; naechsteStickID is not raised here, so a low stick counter stays
-        // low after this method.
+        // This branch logs and raises naechsteStickID to the stick count, like the other counters.
         if (this.naechsteStickID < stickListe.Count)
         {
             UnityEngine.Debug.Log("Fix naechsteStickID currently at: " + naechsteStickID.ToString() + " but count is at: " + stickListe.Count.ToString());
+            this.naechsteStickID = (short)stickListe.Count;
         }
         if (this.naechsteLinieID < linieListe.Count)
         {
