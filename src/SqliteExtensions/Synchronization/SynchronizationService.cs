@@ -178,7 +178,7 @@ namespace SqliteExtensions.Synchronization
 
         public void GetChangesOnServerCount(Action<int> onSucess, Action<int, string> onFail)
         {
-            using (SqliteCommand command = _syncDatabaseConnection.CreateCommand())
+            using (SqliteCommand command = _mainThreadDatabaseConnection.CreateCommand())
             {
                 var lastSync = command.Query<SynchronizationLog>("SELECT * FROM SynchronizationLog ORDER BY Id DESC LIMIT 1");
                 // Guid.Empty asks the server about changes since the beginning.
@@ -536,7 +536,7 @@ namespace SqliteExtensions.Synchronization
             long orderNumber = 0;
             while (true)
             {
-                var logs = command.QueryLog($"SELECT  * FROM {logTableName} WHERE OrderNumber > @OrderNumber LIMIT @MaxRecords", _jsonSerializer, new { OrderNumber = orderNumber, MaxRecords = maxNumberOfLogsInMemory });
+                var logs = command.QueryLog($"SELECT  * FROM {logTableName} WHERE OrderNumber > @OrderNumber ORDER BY OrderNumber LIMIT @MaxRecords", _jsonSerializer, new { OrderNumber = orderNumber, MaxRecords = maxNumberOfLogsInMemory });
 
                 if (logs.Count == 0) break;
 
