@@ -83,7 +83,7 @@ namespace TELTALIA.DataAccess.Repositories
                     Id = new Guid(newPackageQueryable.id),
                     Uid = 0,
                     GroupId = null,
-                    TeamId = null,
+                    TeamId = oldTeam.Id,
                     Name = newPackageQueryable.name,
                     Description = newPackageQueryable.description,
                     Keypoints = newPackageQueryable.keypoints,
