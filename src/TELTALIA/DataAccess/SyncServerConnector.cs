@@ -249,6 +249,7 @@ namespace TELTALIA.DataAccess
             request.MethodType = HTTPMethods.Get;
             _authorizationService.AuthorizeAndSendRequest(request, (result) =>
             {
+                onFail(result.StatusCode, result.Message);
             });
         }
         /// <summary>
@@ -370,7 +371,7 @@ namespace TELTALIA.DataAccess
                     {
                         // Keyset paging: each page starts after the last OrderNumber written.
                         // OrderNumber must be unique and ascending.
-                        var logs = outgoingLogrepository.QueryQueryableLog("SELECT * FROM {0} WHERE OrderNumber > @OrderNumber LIMIT @MaxRecords",new
+                        var logs = outgoingLogrepository.QueryQueryableLog("SELECT * FROM {0} WHERE OrderNumber > @OrderNumber ORDER BY OrderNumber LIMIT @MaxRecords",new
                         {
                             OrderNumber = previousOrderNumber,
                             MaxRecords = 1000
