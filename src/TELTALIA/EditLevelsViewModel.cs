@@ -129,11 +129,12 @@ namespace TELTALIA
         }
 
         /// <summary>
-        /// The parameter is expected to be a Level. A null argument throws.
+        /// The parameter is expected to be a Level. A null argument returns false.
         /// </summary>
         private bool canExecute_RemoveLevel(object o)
         {
-            if ((o as Level).CanBeRemoved)
+            var level = o as Level;
+            if (level != null && level.CanBeRemoved)
             {
                 return true;
             }
