@@ -458,7 +458,8 @@ namespace TELTALIA
 		{
 			// Compares against both the translated display name and the raw stored name. It shows
 			// the warning itself and returns true when the name is taken.
-			if (Tags.Any(t => t.DisplayName == tagName || t.Tag?.Name == tagName))
+			if (Tags.Any(t => t.DisplayName == tagName || t.Tag?.Name == tagName)
+				|| (HiddenTags != null && HiddenTags.Any(h => h.Item?.Name == tagName)))
 			{
 				_warningDialogPresenter.Show("", string.Format(Localizator.GetTranslationByKey("Tag_With_Same_Name_Already_Exists_Text"), tagName));
 
