@@ -313,17 +313,14 @@ namespace TELTALIA
             // stream throws at this point, before the request is returned.
             long fileSize = stream.Length;
             long totalUploaded = 0;
-            request.OnStreamingData += (req, resp, dataFragment, dataFragmentLength) =>
+            // The streamed answer keeps the request free of the timeout during a long upload.
+            request.OnStreamingData += (req, resp, dataFragment, dataFragmentLength) => true;
+            request.OnUploadProgress += (req, uploaded, length) =>
             {
-                if (resp != null && resp.IsSuccess)
-                {
-                    totalUploaded += dataFragmentLength;
-                    // The same int casts apply as in the download path, so progress values
-                    // overflow for uploads of 2 GiB or more.
-                    onProgress?.Invoke((int)totalUploaded, (int)fileSize);
-                }
-
-                return true;
+                totalUploaded = uploaded;
+                // The same int casts apply as in the download path, so progress values
+                // overflow for uploads of 2 GiB or more.
+                onProgress?.Invoke((int)totalUploaded, (int)fileSize);
             };
             return request;
         }
