@@ -415,7 +415,7 @@ namespace TELTALIA
             if (package.Team == null)
                 lines = new List<Line>();
             else
-                lines = package.Team.Lineup;
+                lines = package.Team.Lineup ?? new List<Line>();
 
             // The total of all drill minutes. It is printed as the plan duration on the first
             // exercise page.
@@ -642,7 +642,7 @@ namespace TELTALIA
             if (package.Team == null)
                 lines = new List<Line>();
             else
-                lines = package.Team.Lineup;
+                lines = package.Team.Lineup ?? new List<Line>();
 
             int packageTime = 0;
             foreach (SceneInPackage tr in package.ScenesInPackage)
@@ -874,7 +874,7 @@ namespace TELTALIA
 
             //Preview
             byte[] preview = _sceneRespoitory.GetPreview(drill); 
-            document.addImageReference(preview, "drillPreview");
+            document.addImageReference(preview ?? emptySceneImage, "drillPreview");
             drillImageReference = document.getImageReference("drillPreview");
             // The preview box is 521.3 wide and 263.755 high, about 2:1, with its bottom-left
             // corner at (36.85, 365.805).
@@ -1001,7 +1001,7 @@ namespace TELTALIA
 
             //Preview
             byte[] preview = _sceneRespoitory.GetPreview(drill);
-            document.addImageReference(preview, "drillPreview");
+            document.addImageReference(preview ?? emptySceneImage, "drillPreview");
             drillImageReference = document.getImageReference("drillPreview");
             float[] posAndSize = getPosAndSizeForPreviewImage(preview, steg, 505.7f, 127.672f, 255.66f);
             drillPage.addImage(drillImageReference, posAndSize[0], posAndSize[1], posAndSize[2], posAndSize[3]);
@@ -1207,13 +1207,22 @@ namespace TELTALIA
         private float getRatioOfPreviewImage(Scene scene, HockeyArchive archive)
         {
             byte[] preview = null;
-            if (archive != null)
+            try
             {
-                preview = File.ReadAllBytes(archive.GetScenePreviewPath(scene));
-            }
+                if (archive != null)
+                {
+                    preview = File.ReadAllBytes(archive.GetScenePreviewPath(scene));
+                }
 
-            else
-                preview = _sceneRespoitory.GetPreview(scene);
+                else
+                    preview = _sceneRespoitory.GetPreview(scene);
+            }
+            catch
+            {
+                preview = null;
+            }
+            if (preview == null)
+                preview = emptySceneImage;
 
             Size previewSize = JPEGUtils.GetJpegImageSize(preview);
 
@@ -1330,7 +1339,7 @@ namespace TELTALIA
                 page.addParagraph(_localizator.GetTranslationByKey("PDF_Keypoints_Text").ToUpper() + ":", bb.X, keypointsBoxYPosition, fontBold, 10, 11, (int)bb.width);
                 page.addParagraph(keypoints, bb.X, keypointsBoxYPosition - 11f, fontNormal, 9, 10, (int)bb.width);
             }
-            else if (keypointLine.Count > 2)//Case 5
+            else //Case 5
             {
                 page.addParagraph(_localizator.GetTranslationByKey("PDF_Description_Text").ToUpper() + ":", bb.X, bb.Top, fontBold, 10, 11, (int)bb.width);
 
@@ -1400,7 +1409,7 @@ namespace TELTALIA
                 page.addParagraph(_localizator.GetTranslationByKey("PDF_Keypoints_Text").ToUpper() + ":", bb.X, keypointsBoxYPosition, fontBold, 10, 11, (int)bb.width);
                 page.addParagraph(keypoints, bb.X, keypointsBoxYPosition - 11f, fontNormal, 9, 10, (int)bb.width);
             }
-            else if (keypointLine.Count > 2)//Case 5
+            else //Case 5
             {
                 page.addParagraph(_localizator.GetTranslationByKey("PDF_Description_Text").ToUpper() + ":", bb.X, bb.Top, fontBold, 10, 11, (int)bb.width);
 
@@ -1452,7 +1461,7 @@ namespace TELTALIA
                 string descriptionsubstr = getSubText(descriptionList, totalNumberOfLines - 6);
                 text += descriptionsubstr + "\n\n" + keypointsWithDesTex;
             }
-            else if (keypointLine.Count > 2)//Case 5
+            else //Case 5
             {
                 string descriptionsubstr = getSubText(descriptionList, totalNumberOfLines - 7);
                 text += descriptionsubstr + "\n\n" + keypointsWithDesTex;
