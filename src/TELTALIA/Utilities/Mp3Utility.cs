@@ -31,7 +31,7 @@ namespace TELTALIA.Utilities
         /// </summary>
         private static int WriteAudioClipData(Stream outputStream, AudioClip audioClip)
         {
-            var buffer = new float[batchSize];
+            var buffer = new float[batchSize - batchSize % audioClip.channels];
             int position = 0;
             int totalSamples = audioClip.samples * audioClip.channels;
             while (position < totalSamples)
