@@ -54,8 +54,13 @@ namespace TELTALIA.Tests
                 editNote.SaveCommand.Execute(null);
                 Assert.Equal("AnyView", requests.Last().Name);
 
-                // Paging away and back reads the month again from the database.
+                // Paging away and back reads the month again from the database. A note added two
+                // months on is for the day the calendar still shows.
                 viewModel.NextCommand.Execute(null);
+                viewModel.NextCommand.Execute(null);
+                viewModel.AddNoteCommand.Execute(null);
+                Assert.Equal(today, ((Note)requests.Last().Args[0]).Date);
+                viewModel.PreviousCommand.Execute(null);
                 viewModel.PreviousCommand.Execute(null);
                 var day = viewModel.CalendarDays.Single(x => x.Date == today);
                 Assert.Equal(today.AddHours(19), day.Packages.Single(x => x.Name == "Monday").Date);

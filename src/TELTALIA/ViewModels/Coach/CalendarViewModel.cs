@@ -260,7 +260,7 @@ namespace TELTALIA.ViewModels.Coach
             }
             else
             {
-                _navigationRequest("EditCalendarEvent", new object[] { new Note { Date = SelectedCalendarDay.Date, TeamId = SelectedTeam.Id } });
+                _navigationRequest("EditCalendarEvent", new object[] { new Note { Date = CurrentCalendarDay.Date, TeamId = SelectedTeam.Id } });
             }
         }
 
@@ -427,8 +427,8 @@ namespace TELTALIA.ViewModels.Coach
             {
                 foreach (var calendarDayVm in getCalendarDaysForDate(removed.Date.GetDate()))
                 {
-                    // First throws if a removed note is missing from a matching cell.
-                    calendarDayVm.Notes.Remove(calendarDayVm.Notes.First(x => x.Id == removed.Id));
+                    // A removed note missing from a matching cell is skipped.
+                    calendarDayVm.Notes.Remove(calendarDayVm.Notes.FirstOrDefault(x => x.Id == removed.Id));
                 }
             }
         }
