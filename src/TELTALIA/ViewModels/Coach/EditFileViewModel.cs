@@ -226,6 +226,7 @@ namespace TELTALIA.ViewModels.Coach
             }
             else
             {
+                Animation = null;
                 _sceneFilePath = parameters[1] as string;
             }
 
@@ -409,6 +410,7 @@ namespace TELTALIA.ViewModels.Coach
                 // A new video replaces the animation with the default video model and drops the
                 // old audio comment, so overlays made for the earlier clip are not kept. The
                 // Animation and Preview setters mark the model dirty.
+                _spielfeldDataModelGasChanged = true;
                 Animation = Spielfeld_DataModel.GetDefaultDataModel_ForVideo();
                 _audioComment = new Lazy<AudioClip>(() => null);
                 Preview = preview;
@@ -445,6 +447,7 @@ namespace TELTALIA.ViewModels.Coach
 
                 _importedFile = videoPath;
                 _previewHasChanged = true;
+                _spielfeldDataModelGasChanged = true;
                 Animation = Spielfeld_DataModel.GetDefaultDataModel_ForVideo();
                 _audioComment = new Lazy<AudioClip>(() => null);
                 Preview = preview;
