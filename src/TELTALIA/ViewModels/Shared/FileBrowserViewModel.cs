@@ -1449,6 +1449,10 @@ namespace TELTALIA.ViewModels.Shared
                     return scenes.OrderByDescending(x => x.Fun);
                 case SceneSorting.FunAscending:
                     return scenes.OrderBy(x => x.Fun);
+                case SceneSorting.TypeDescending:
+                    return scenes.OrderByDescending(x => x.Type);
+                case SceneSorting.TypeAscending:
+                    return scenes.OrderBy(x => x.Type);
                 default:
                     return scenes.OrderBy(x => x.Name);
             }
@@ -1505,7 +1509,7 @@ namespace TELTALIA.ViewModels.Shared
 
         private void onAsyncActionCallback(object asyncActionData)
         {
-            if (!SelectedSceneHasMissingFiles || !SelectedSceneHasUnsynchronisedChanges)
+            if (!SelectedSceneHasMissingFiles && !SelectedSceneHasUnsynchronisedChanges)
             {
                 return;
             }
