@@ -57,6 +57,9 @@ namespace TELTALIA.Tests
                 details.NavigateTo((name, args) => requests.Add((name, args)), requests.Single(x => x.Name == "PackageDetails").Args);
                 Assert.Equal(new[] { "Warm up", "Passing" }, details.ScenesInSelectedPackage.Select(x => x.Name));
                 details.SelectedPackage.Description = "Skating day";
+                // With no scene selected, moving down changes nothing.
+                details.SelectedSceneInPackage = null;
+                details.MoveSceneDownCommand.Execute(null);
                 details.SelectedSceneInPackage = details.ScenesInSelectedPackage[1];
                 details.MoveSceneUpCommand.Execute(null);
                 details.SelectedSceneInPackage.Minutes = 12;

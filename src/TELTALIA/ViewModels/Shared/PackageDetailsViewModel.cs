@@ -743,9 +743,8 @@ namespace TELTALIA.ViewModels.Shared
         {
             int currentIndex = _scenesInSelectedPackage.IndexOf(SelectedSceneInPackage);
 
-            // A missing selection gives -1, which passes this check. Only the last scene returns
-            // early here.
-            if (currentIndex >= _scenesInSelectedPackage.Count - 1)
+            // An index of -1 (no selection) and the last scene both return without changes.
+            if (currentIndex < 0 || currentIndex >= _scenesInSelectedPackage.Count - 1)
             {
                 return;
             }
@@ -1367,6 +1366,7 @@ namespace TELTALIA.ViewModels.Shared
 
                                 var updatedScenes = new List<Scene>();
                                 var newScenes = new List<Scene>();
+                                var keptScenes = new List<Scene>();
 
                                 for (int i = 0; i < package.ScenesInPackage.Count; i++)
                                 {
@@ -1426,6 +1426,7 @@ namespace TELTALIA.ViewModels.Shared
                                             existingScene.Tags = MergeTags(scene, existingScene);
                                             scene.SetScene(existingScene);
                                             updatedScenes.Add(scene);
+                                            keptScenes.Add(scene);
                                         }
                                     }
                                     else
@@ -1445,8 +1446,9 @@ namespace TELTALIA.ViewModels.Shared
                                 _sceneRepository.Save(newScenes, updatedScenes, null);
 
                                 // Union removes duplicates by reference, so each saved scene gets
-                                // its preview and content files written exactly once.
-                                foreach (var scene in newScenes.Union(updatedScenes))
+                                // its preview and content files written exactly once. Edited
+                                // scenes kept locally keep their local files.
+                                foreach (var scene in newScenes.Union(updatedScenes).Except(keptScenes))
                                 {
                                     _sceneRepository.AddPreview(scene, File.ReadAllBytes(importedPackage.GetScenePreviewPath(scene)), true);
 
@@ -1485,11 +1487,13 @@ namespace TELTALIA.ViewModels.Shared
 
                                 transaction.Commit();
                                 // Because SelectedPackage is assigned after Commit, the screen
-                                // reloads from the committed data. The change handler is attached
-                                // again because NavigateTo returned before attaching it when the
+                                // reloads from the committed data. The change handlers are attached
+                                // again because NavigateTo returned before attaching them when the
                                 // package was missing locally.
                                 SelectedPackage = existingPackage;
                                 SelectedPackage.PropertyChanged += packageChangeHandler;
+                                this.PropertyChanged -= productionreadyChangedHandler;
+                                this.PropertyChanged += productionreadyChangedHandler;
 
                                 var messageText = Localizator.GetTranslationByKey("Finished_Downloading_Package_Message");
 
@@ -1762,21 +1766,21 @@ namespace TELTALIA.ViewModels.Shared
             // remove all portal tags from scene 1
             tags.ExceptWith(portalTags);
             // add tags from scene 1
-            tags.UnionWith(scene1.Tags);
+            tags.UnionWith(scene1.Tags ?? new List<string>());
 
             scene1.Tags = tags.ToList();
             return tags.ToList();
         }
 
         /// <summary>
-        /// The result is an order-insensitive union of both tag lists with no duplicates. Neither
-        /// Tags list may be null.
+        /// The result is an order-insensitive union of both tag lists with no duplicates. scene2's
+        /// Tags list may not be null; a null list of scene1 adds no tag.
         /// </summary>
         public List<string> MergeTags(Scene scene1, Scene scene2)
         {
             HashSet<string> tags = new HashSet<string>();
             tags.UnionWith(scene2.Tags);
-            tags.UnionWith(scene1.Tags);
+            tags.UnionWith(scene1.Tags ?? new List<string>());
             return tags.ToList();
         }
 
