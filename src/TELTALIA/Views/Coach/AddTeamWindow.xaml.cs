@@ -58,11 +58,13 @@ namespace TELTALIA.Views.Coach
 
             _closeButton.Click += onCloseButtonClick;
             _discardButton.Click += onDiscardButtonClick;
+
+            Loaded += onWindowLoaded;
         }
 
         /// <summary>
-        /// Handlers are detached and the buttons released, so the window has to be initialised
-        /// again before the buttons work.
+        /// Handlers are detached and the buttons released; they are looked up and wired
+        /// again when the window is loaded again.
         /// </summary>
         protected override void OnUnloaded(object sender, RoutedEventArgs e)
         {
@@ -98,6 +100,18 @@ namespace TELTALIA.Views.Coach
         #endregion
 
         #region Private Methods
+
+        private void onWindowLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_closeButton != null)
+                return;
+
+            _closeButton = FindName("CloseButton") as Button;
+            _discardButton = FindName("DiscardButton") as Button;
+
+            _closeButton.Click += onCloseButtonClick;
+            _discardButton.Click += onDiscardButtonClick;
+        }
 
         private void onCloseButtonClick(object sender, RoutedEventArgs e)
         {
