@@ -102,6 +102,11 @@ namespace TELTALIA.Views.Coach
         {
             Initialized -= OnInitialized;
             Unloaded -= OnUnloaded;
+
+            Singleton<DragDropManager>.Instance.OnDrag -= onDragOver;
+            Singleton<DragDropManager>.Instance.OnDragStart -= onDragStart;
+            Singleton<DragDropManager>.Instance.OnDragDrop -= onDragDrop;
+            Singleton<DragDropManager>.Instance.OnDragDrop -= onDragEnd;
         }
 
         public void NavigateTo(Action<string, object[]> requestNavigation, params object[] parameters)
