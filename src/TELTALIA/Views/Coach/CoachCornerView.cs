@@ -170,7 +170,7 @@ namespace TELTALIA.Views.Coach
 
             _settingsButton.IsChecked = true;
             _content.Content = _currentView;
-            _currentView.NavigateTo(_navigationRequest, null);
+            _currentView.NavigateTo(requestNavigation, null);
         }
 
         private void onAnimationCompleted(object sender, EventArgs args)
