@@ -33,9 +33,14 @@ namespace TELTALIA.Tests
                 app.Find<ItemsControl>(x => x.Name == "PackageList").ScreenBox = new RectangleF(100, 100, 400, 700);
                 app.Find<ListBoxItem>(x => ((Scene)x.Content).Name == "Breakout").ScreenBox = new RectangleF(700, 200, 600, 60);
 
-                // A press selects the row; a press on the selected row and a move start the drag.
+                // A press selects the row; a press on the selected row and a move start the drag,
+                // but a move after that press was released does not.
                 mouse(900, 230, true);
                 mouse(900, 230, false);
+                mouse(900, 230, true);
+                mouse(900, 230, false);
+                mouse(920, 230, null);
+                Assert.Equal(Visibility.Collapsed, ((UIElement)app.Find<Views.Coach.FileBrowserView>().FindName("Overlay")).Visibility);
                 mouse(900, 230, true);
                 mouse(910, 230, null);
                 app.Find<ContentPresenter>(x => x.DataContext is Package shown && shown.Id == package.Id).ScreenBox = new RectangleF(100, 200, 400, 60);

@@ -319,6 +319,7 @@ namespace TELTALIA.Views.Coach
                 return;
             }
             ReleaseAllTouchCaptures();
+            _inputPositionOnInputDown = null;
             // Restores vertical-first panning that a started drag switched to Both.
             _scenesListbox.GetChildOfType<ScrollViewer>().PanningMode = PanningMode.VerticalFirst;
         }
