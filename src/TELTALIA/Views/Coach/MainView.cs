@@ -172,11 +172,10 @@ namespace TELTALIA.Views.Coach
         {
             _mainContent = FindName("MainContent") as ContentPresenter;
 
-            // Both lookups write to _newSyncChangesAnimation, so the second result replaces the
-            // first and _rotateSyncIconStoryboard stays unset.
+            // Each lookup stores its storyboard in its own field.
             _newSyncChangesAnimation = VisualTreeUtilityMethods.FindResourceInChildren<Storyboard>(this, "NewSyncChangesAnimation");
 
-            _newSyncChangesAnimation = VisualTreeUtilityMethods.FindResourceInChildren<Storyboard>(this, "RotateSyncIconStoryboard");
+            _rotateSyncIconStoryboard = VisualTreeUtilityMethods.FindResourceInChildren<Storyboard>(this, "RotateSyncIconStoryboard");
 
             _filesMenu = FindName("FilesMenu") as Button;
             _coachCornerMenu = FindName("CoachCornerMenu") as Button;
