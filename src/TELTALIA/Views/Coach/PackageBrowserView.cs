@@ -98,8 +98,8 @@ namespace TELTALIA.Views.Coach
             _packagesContainer = FindName("PackagesContainer") as FrameworkElement;
             _dragIconVisibilityPlaceholder = FindName("DragIconVisibilityPlaceholder") as FrameworkElement;
 
-            // Handlers are added to the shared DragDropManager singleton and never removed, so the
-            // singleton keeps this view alive.
+            // Handlers are added to the shared DragDropManager singleton and removed when the view
+            // is unloaded.
             Singleton<DragDropManager>.Instance.OnDrag += onDragOver;
             Singleton<DragDropManager>.Instance.OnDragDrop += onDragDrop;
 
@@ -116,8 +116,11 @@ namespace TELTALIA.Views.Coach
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            // Only these two handlers are removed; the drag manager and list input handlers stay
-            // attached.
+            // These two handlers and the drag manager handlers are removed; the list input handlers
+            // stay attached.
+            Singleton<DragDropManager>.Instance.OnDrag -= onDragOver;
+            Singleton<DragDropManager>.Instance.OnDragDrop -= onDragDrop;
+            Singleton<DragDropManager>.Instance.OnDragDrop -= onDragEnd;
             Initialized -= new Noesis.EventHandler(OnInitialized);
             Unloaded -= OnUnloaded;
         }
