@@ -36,6 +36,7 @@ namespace Noesis
         public static readonly RoutedEvent TouchUpEvent = new RoutedEvent("TouchUp", RoutingStrategy.Bubble);
         public static readonly RoutedEvent TouchMoveEvent = new RoutedEvent("TouchMove", RoutingStrategy.Bubble);
         public static readonly RoutedEvent KeyDownEvent = new RoutedEvent("KeyDown", RoutingStrategy.Bubble);
+        public static readonly RoutedEvent KeyUpEvent = new RoutedEvent("KeyUp", RoutingStrategy.Bubble);
 
         private static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register(
             "Visibility", typeof(Visibility), typeof(UIElement), new PropertyMetadata(Visibility.Visible));
@@ -123,6 +124,8 @@ namespace Noesis
         public event TouchEventHandler TouchMove { add { AddHandler(TouchMoveEvent, value); } remove { RemoveHandler(TouchMoveEvent, value); } }
 
         public event KeyEventHandler KeyDown { add { AddHandler(KeyDownEvent, value); } remove { RemoveHandler(KeyDownEvent, value); } }
+
+        public event KeyEventHandler KeyUp { add { AddHandler(KeyUpEvent, value); } remove { RemoveHandler(KeyUpEvent, value); } }
 
         public void AddHandler(RoutedEvent routedEvent, Delegate handler)
         {

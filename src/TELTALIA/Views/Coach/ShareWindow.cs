@@ -169,6 +169,7 @@ namespace TELTALIA.Views.Coach
 			_okButton.Click += okButton_Click;
 			_cancelButton.Click += cancelButton_Click;
 			_emailTextBox.KeyDown += emailTextBox_KeyDown;
+			_emailTextBox.KeyUp += emailTextBox_KeyDown;
 
 			// Highlights the first step indicator before any navigation; NavigateTo repeats this
 			// on every visit.
@@ -200,6 +201,7 @@ namespace TELTALIA.Views.Coach
 			_okButton.Click -= okButton_Click;
 			_cancelButton.Click -= cancelButton_Click;
 			_emailTextBox.KeyDown -= emailTextBox_KeyDown;
+			_emailTextBox.KeyUp -= emailTextBox_KeyDown;
 
 			_viewModel.Teams.CollectionChanged -= teams_PropertyChanged;
 			_viewModel.Players.CollectionChanged -= players_PropertyChanged;
@@ -476,8 +478,8 @@ namespace TELTALIA.Views.Coach
 		}
 
 		/// <summary>
-		/// Copies the text on KeyDown, so the value is the text before the key just pressed is
-		/// applied.
+		/// Copies the text on KeyDown and KeyUp, so after KeyUp the value includes the key just
+		/// pressed.
 		/// </summary>
 		private void emailTextBox_KeyDown(object sender, KeyEventArgs args)
 		{
