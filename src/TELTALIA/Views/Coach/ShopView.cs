@@ -38,6 +38,7 @@ namespace TELTALIA.Views.Coach
 			// place for OnInitialized.
 			_viewModel = viewModel;
 
+			Loaded += onLoaded;
 			InitializeComponent();
 		}
 
@@ -106,6 +107,17 @@ namespace TELTALIA.Views.Coach
         {
             _hideAnimation.Completed -= onAnimationCompleted;
             _navigationEnded.Invoke();
+        }
+
+        private void onLoaded(object sender, RoutedEventArgs args)
+        {
+            if (_scrollViewer != null)
+                return;
+
+            _showAnimation = VisualTreeUtilityMethods.FindResourceInChildren<Storyboard>(this, "ShowAnimation");
+            _hideAnimation = VisualTreeUtilityMethods.FindResourceInChildren<Storyboard>(this, "HideAnimation");
+            _scrollViewer = FindName("ScrollViewer") as ScrollViewer;
+            _scrollViewer.PreviewMouseWheel += scrollViewwer_PreviewMouseWheel;
         }
 
         #endregion // Actions
