@@ -63,12 +63,13 @@ namespace TELTALIA.Views.Coach
 		}
 
 		/// <summary>
-		/// The callback is only stored here, not invoked. Navigation away from this view finishes
-		/// only if something invokes _navigationEnded.
+		/// The callback is stored and then invoked, so navigation away from this view finishes
+		/// right away.
 		/// </summary>
 		public void NavigateFrom(System.Action navigationEnded)
 		{
 			_navigationEnded = navigationEnded;
+			_navigationEnded?.Invoke();
         }
         #endregion // UserControl
     }
