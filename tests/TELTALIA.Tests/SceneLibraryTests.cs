@@ -29,13 +29,15 @@ namespace TELTALIA.Tests
     public class SceneLibraryTests
     {
         private static readonly Localizator _localizator = new Localizator("Localization/KeyTranslations", "Localization/TextTranslations", "****");
+        private readonly ServerFixture _server;
 
         /// <summary>
         /// Each test queues its list refreshes on a scheduler of its own, so that a refresh left
         /// over from another test's closed database cannot hold up the queue.
         /// </summary>
-        public SceneLibraryTests()
+        public SceneLibraryTests(ServerFixture server)
         {
+            _server = server;
             new UnityEngine.GameObject("MainThreadTaskScheduler").AddComponent<MainThreadTaskScheduler>();
         }
 
@@ -92,6 +94,23 @@ namespace TELTALIA.Tests
                 Assert.True(((Button)deleteDialog.FindName("LeftButton")).PerformClick());
                 Assert.True(scenes.GetByUid(41).IsHidden);
                 Assert.True(PlayerLoop.RunFramesUntil(() => browser.Scenes.Count == 0, 100));
+            }
+        }
+
+        [Fact]
+        public void MobileFilesShowTheListAndTheOnboardingTextWhileNoSceneIsSelected()
+        {
+            using (var session = new PlayerSession(_server, true))
+            {
+                session.LogIn("mobile.files@club.test");
+                ((RadioButton)((FrameworkElement)session.Main.Child).FindName("FileBrowserButton")).IsChecked = true;
+                var files = session.Find<Views.Mobile.FileBrowserView>();
+                Func<string, Visibility> visibility = name => ((UIElement)files.FindName(name)).Visibility;
+
+                Assert.Equal(Visibility.Visible, visibility("OnBoardingText"));
+                ((FileBrowserViewModel)files.DataContext).SelectedScene = null;
+                Assert.Equal(Visibility.Visible, visibility("SceneList"));
+                Assert.Equal(Visibility.Collapsed, visibility("SceneDetailsContainer"));
             }
         }
 

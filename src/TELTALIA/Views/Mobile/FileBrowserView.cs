@@ -101,7 +101,7 @@ namespace TELTALIA.Views.Mobile
 				return;
 			}
 
-			if (_viewModel.SelectedScene == null)
+			if (_viewModel.SelectedScene != null)
 			{
 				_listHeader.Visibility = Visibility.Collapsed;
 				_sceneList.Visibility = Visibility.Collapsed;
@@ -128,7 +128,7 @@ namespace TELTALIA.Views.Mobile
 				return;
 			}
 
-			if (_viewModel.Scenes != null && !_viewModel.Scenes.Any() && string.IsNullOrEmpty(_viewModel.SearchPattern))
+			if (!(_viewModel.Scenes != null && !_viewModel.Scenes.Any() && string.IsNullOrEmpty(_viewModel.SearchPattern)))
 			{
 				_onBoardingText.Visibility = Visibility.Collapsed;
 			}
