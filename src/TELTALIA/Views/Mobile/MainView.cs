@@ -232,6 +232,8 @@ namespace TELTALIA.Views.Mobile
             // if file browse view is to navigate to
             if (viewName.Equals("FileBrowserView"))
             {
+                if (_fileBrowserButton.IsChecked == true && _partialViewContainer.Child != _fileBrowserView)
+                    _fileBrowserButton.IsChecked = false;
                 _fileBrowserButton.IsChecked = true;
             }
             
