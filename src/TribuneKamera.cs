@@ -650,6 +650,7 @@ public class TribuneKamera : Singleton<TribuneKamera>
 
         // Leaving free fly always returns the camera to its start pose.
         SetToStartPos();
+        hinterTor = false;
     }
 
     public bool GetFreeFlyModeOn()
