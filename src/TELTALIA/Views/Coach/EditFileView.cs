@@ -119,11 +119,14 @@ namespace TELTALIA.Views.Coach
             _sceneTypeLabel = FindName("SceneTypeLabel") as Label;
             _sceneTypeIcon = FindName("SceneTypeIcon") as Path;
 
-            // The scene fields are copied on KeyDown, which runs before the key's character
-            // reaches Text, so the last typed character is only stored on the next key press.
+            // The scene fields are copied on KeyDown and KeyUp; KeyUp runs after the key's character
+            // reaches Text, so the last typed character is stored too.
             _nameTextBox.KeyDown += nameTextBox_KeyDown;
+            _nameTextBox.KeyUp += nameTextBox_KeyDown;
             _descriptionTextBox.KeyDown += descriptionTextBox_KeyDown;
+            _descriptionTextBox.KeyUp += descriptionTextBox_KeyDown;
             _keypointsTextBox.KeyDown += keypointsTextBox_KeyDown;
+            _keypointsTextBox.KeyUp += keypointsTextBox_KeyDown;
 
             // Both handlers receive every property change and filter by name themselves.
             _viewModel.PropertyChanged += onScenePreviewChanged;
