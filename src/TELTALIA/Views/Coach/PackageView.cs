@@ -132,6 +132,7 @@ namespace TELTALIA.Views.Coach
         {
             Initialized -= OnInitialized;
             Unloaded -= OnUnloaded;
+            Singleton<DragDropManager>.Instance.OnDragStart -= onDragOver;
         }
 
         public void NavigateTo(Action<string, object[]> navigateAway, params object[] parameters)
