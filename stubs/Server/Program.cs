@@ -1,8 +1,8 @@
 // Stands in for the TELTALIA backend: an ASP.NET Core minimal API on 127.0.0.1 that serves the endpoints
-// E1-E31 of shared/map/jobs.md §4 and the paths U1-U9 of the client/server contract, keeping its state in SQLite.
+// the app calls, keeping its state in SQLite.
 //
 // Start:  dotnet run --project stubs/Server -- --port N [--seed FILE] [--db FILE]
-//         (db default: <temp>/teltalia-server/server.db; images for E28/E29 are read from <db folder>/images/)
+//         (db default: <temp>/teltalia-server/server.db; organisation and shop images are read from <db folder>/images/)
 // Auth:   "Authorization: Basic base64(email:passwordHash)"; missing or wrong -> 401, unknown e-mail -> 403.
 // Seed (JSON, applied on every start; rows with the same key are replaced):
 // {
@@ -72,7 +72,7 @@ var authed = app.MapGroup("/app").AddEndpointFilter(async (context, next) =>
     return await next(context);
 });
 
-// ---- Account (E1-E4, U2, U3) ----
+// ---- Account ----
 app.MapPost("/app/sc/4/authorize", async (HttpContext ctx) =>
 {
     var user = Authenticate(ctx, 404, 400, out var failure);
@@ -178,7 +178,7 @@ authed.MapDelete("/user", (HttpContext ctx) =>
     return Results.Ok();
 });
 
-// ---- Configuration, version, roster, newsletter (E5, E23-E27) ----
+// ---- Configuration, version, roster, newsletter ----
 authed.MapGet("/configuration", () =>
 {
     var values = new JsonArray();
@@ -236,7 +236,7 @@ authed.MapPut("/user/newsletter", (HttpContext ctx) =>
     return Results.Ok();
 });
 
-// ---- Synchronisation logs (E6-E9) ----
+// ---- Synchronisation logs ----
 authed.MapGet("/sync/logs/1/findAll", (HttpContext ctx) =>
 {
     var time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -300,7 +300,7 @@ authed.MapGet("/sync/logs/1/check", (HttpContext ctx) =>
 authed.MapGet("/sync/logs/2/check", (HttpContext ctx) =>
     LogsAfter(ctx, out var after, out var failure) ? Json(new JsonObject { ["logsToFetch"] = CountLogs(ctx, after) }) : failure);
 
-// ---- Sync file contents (U9) ----
+// ---- Sync file contents ----
 authed.MapPut("/files/{id}", async (HttpContext ctx, string id) =>
 {
     db.Execute("INSERT OR REPLACE INTO FileContent (user_id, id, content) VALUES ($0, $1, $2)", Me(ctx).Id, id, await ReadBytes(ctx));
@@ -316,7 +316,7 @@ authed.MapDelete("/files/{id}", (HttpContext ctx, string id) =>
     return Results.Ok();
 });
 
-// ---- Shop and organisation portal (E10-E22) ----
+// ---- Shop and organisation portal ----
 authed.MapPost("/organisation/{orgUid:long}/user/{userId:long}/scene/upload", async (HttpContext ctx, long orgUid, long userId) =>
 {
     if (userId != Me(ctx).Id)
@@ -480,7 +480,7 @@ authed.MapGet("/tags/{organisationId:long}", (HttpContext ctx, long organisation
         .Select(r => (JsonNode)new JsonObject { ["name"] = (string)r[0] }).ToArray()));
 });
 
-// ---- Images and web shop links (E28, E29, article thumbnails and previews) ----
+// ---- Images and web shop links (article thumbnails and previews) ----
 app.MapGet("/files/fetch/organisations_{portalId:long}/{name}", (HttpContext ctx, long portalId, string name) =>
     StoredImage(ctx, Path.Combine($"organisations_{portalId}", name)));
 
@@ -495,7 +495,7 @@ app.MapGet("/shop/articles/{uid:long}/previews/{sceneUid:long}", (HttpContext ct
 
 app.MapGet("/shop/articles/{uid:long}", () => Fail(402, "This server has no web shop"));
 
-// ---- Sharing (U4-U8) ----
+// ---- Sharing ----
 authed.MapPost("/share/reserve", (HttpContext ctx) =>
 {
     var fileId = Guid.NewGuid().ToString();
@@ -564,7 +564,7 @@ authed.MapGet("/share/messages", (HttpContext ctx) =>
 authed.MapGet("/share/messages/{serverFileId:long}/file", (HttpContext ctx, long serverFileId) =>
     Download(db.Scalar("SELECT f.content FROM Message m JOIN SharedFile f ON f.id = m.file_id WHERE m.id = $0 AND m.recipient_id = $1", serverFileId, Me(ctx).Id) as byte[], ctx, "application/zip"));
 
-// ---- Uploaded logs and events (E30, E31) ----
+// ---- Uploaded logs and events ----
 foreach (var kind in new[] { "logs", "events" })
 {
     app.MapPost($"/app/{kind}/upload", async (HttpContext ctx) =>
@@ -700,7 +700,7 @@ JsonObject ArticleJson(HttpContext ctx, object[] a)
     };
 }
 
-// An organisation's sponsor images as E1 lists them; their files are images/organisations_{uid}/{name} (E28).
+// An organisation's sponsor images as the login lists them; their files are images/organisations_{uid}/{name}.
 JsonArray SponsorImages(long organisationUid)
 {
     return new JsonArray(db.Query("SELECT location, name, updated FROM SponsorImage WHERE organisation_uid = $0 ORDER BY location", organisationUid)
