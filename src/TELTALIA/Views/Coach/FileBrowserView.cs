@@ -354,7 +354,7 @@ namespace TELTALIA.Views.Coach
 
             // The two brushes are white at alpha 0 and alpha 255; the icon is the AnimationsIcon
             // resource.
-            DragDropManager.Instance.StartDrag((object)selectedScene, new SolidColorBrush(Color.FromArgb((byte)0, (byte)byte.MaxValue, (byte)byte.MaxValue, (byte)byte.MaxValue)), new SolidColorBrush(Color.FromArgb((byte)byte.MaxValue, (byte)byte.MaxValue, (byte)byte.MaxValue, (byte)byte.MaxValue)), geometry, args);
+            DragDropManager.Instance.StartDrag(selectedScene, new SolidColorBrush(Color.FromArgb(0, byte.MaxValue, byte.MaxValue, byte.MaxValue)), new SolidColorBrush(Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue)), geometry, args);
             // The overlay stays visible for the whole drag and is hidden again only by onDragEnd.
             _overlay.Visibility = Visibility.Visible;
         }
