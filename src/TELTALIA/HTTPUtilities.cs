@@ -312,15 +312,13 @@ namespace TELTALIA
             // The length is read once, here, so the stream must support Length. A non-seekable
             // stream throws at this point, before the request is returned.
             long fileSize = stream.Length;
-            long totalUploaded = 0;
             // The streamed answer keeps the request free of the timeout during a long upload.
             request.OnStreamingData += (req, resp, dataFragment, dataFragmentLength) => true;
             request.OnUploadProgress += (req, uploaded, length) =>
             {
-                totalUploaded = uploaded;
                 // The same int casts apply as in the download path, so progress values
                 // overflow for uploads of 2 GiB or more.
-                onProgress?.Invoke((int)totalUploaded, (int)fileSize);
+                onProgress?.Invoke((int)uploaded, (int)fileSize);
             };
             return request;
         }
