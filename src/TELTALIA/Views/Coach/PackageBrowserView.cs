@@ -116,8 +116,8 @@ namespace TELTALIA.Views.Coach
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            // These two handlers and the drag manager handlers are removed; the list input handlers
-            // stay attached.
+            // The drag manager handlers and the view's own two are removed; the list input
+            // handlers stay attached.
             Singleton<DragDropManager>.Instance.OnDrag -= onDragOver;
             Singleton<DragDropManager>.Instance.OnDragDrop -= onDragDrop;
             Singleton<DragDropManager>.Instance.OnDragDrop -= onDragEnd;
