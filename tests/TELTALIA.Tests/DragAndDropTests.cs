@@ -131,17 +131,22 @@ namespace TELTALIA.Tests
                 ((FrameworkElement)calendar.FindName("Container")).ScreenBox = new RectangleF(600, 100, 1200, 900);
                 ((FrameworkElement)calendar.FindName("DayCanvas")).ScreenBox = new RectangleF(1300, 100, 400, 800);
                 var dayPackages = calendar.FindName("DayPackages");
-                app.Find<Button>(x => x.DataContext is PackageInCalendar && VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(x)) == dayPackages).ScreenBox = new RectangleF(1350, 500, 300, 60);
+                var planned = app.Find<Button>(x => x.DataContext is PackageInCalendar && VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(x)) == dayPackages);
+                planned.ScreenBox = new RectangleF(1350, 500, 300, 60);
                 var window = (ContentControl)app.View.Content.FindName("WindowContent");
+                var marker = (FrameworkElement)calendar.FindName("PositionStoper");
 
                 mouse(1500, 530, true);
                 mouse(1505, 530, null);
                 mouse(1515, 530, null);
                 mouse(1500, 400, null);
                 Assert.Equal("14:00", ((TextBlock)calendar.FindName("TimeText")).Text);
+                Assert.Equal(Visibility.Visible, marker.Visibility);
                 mouse(1500, 400, false);
 
                 Assert.True(PlayerLoop.RunFramesUntil(() => window.IsVisible && ((ContentControl)window.Content).Content is Views.Coach.PurchuaseCoachLicenseWindow, 20));
+                Assert.Equal(Visibility.Collapsed, marker.Visibility);
+                Assert.Equal(Visibility.Visible, ((FrameworkElement)VisualTreeHelper.GetParent(planned)).Visibility);
             }
         }
 

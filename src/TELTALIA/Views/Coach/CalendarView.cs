@@ -149,7 +149,7 @@ namespace TELTALIA.Views.Coach
 
                 if (_positionStoper != null)
                 {
-                    _positionStoper.Visibility = Visibility.Visible;
+                    _positionStoper.Visibility = Visibility.Collapsed;
                 }
 
                 Point pos = getPosition(_container);
@@ -209,18 +209,18 @@ namespace TELTALIA.Views.Coach
                     }
                 }
 
-                // When no handler reported a move, the dragged presenter is collapsed. When the
+                // When no handler reported a move, the dragged presenter is shown again. When the
                 // move succeeded, it stays as set in onCursorMoveInContainerBox.
                 if (_dragedContentPresenter != null && !isPackageMoved)
                 {
-                    _dragedContentPresenter.Visibility = Visibility.Collapsed;
+                    _dragedContentPresenter.Visibility = Visibility.Visible;
                 }
             }
         }
 
         /// <summary>
         /// While dragging, a pointer over a DayCanvas positions the time marker there. Anywhere
-        /// else inside the container, the marker's visibility is reset.
+        /// else inside the container, the marker is hidden.
         /// </summary>
         private void onDrag(object data, Func<UIElement, Point> getPosition)
         {
@@ -240,7 +240,7 @@ namespace TELTALIA.Views.Coach
                             return;
                         }
 
-                        _positionStoper.Visibility = Visibility.Visible;
+                        _positionStoper.Visibility = Visibility.Collapsed;
                     }
                 }
             }
@@ -259,11 +259,11 @@ namespace TELTALIA.Views.Coach
             // -10 or above 505 (520 - 15) are outside the time range.
             if (yPosOnCalendar < -10f || yPosOnCalendar > _hoursPerDay * _hourHeight - 15)
             {
-                _positionStoper.Visibility = Visibility.Visible;
+                _positionStoper.Visibility = Visibility.Collapsed;
                 return;
             }
 
-            _positionStoper.Visibility = Visibility.Collapsed;
+            _positionStoper.Visibility = Visibility.Visible;
             TextBlock timeText = _positionStoper.FindName("TimeText") as TextBlock;
 
             TimeSpan ts = getTimeSpanBasedOnPosition(yPosOnCalendar);
