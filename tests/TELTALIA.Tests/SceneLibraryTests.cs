@@ -67,6 +67,7 @@ namespace TELTALIA.Tests
                 Assert.Equal(Visibility.Collapsed, ((FrameworkElement)view.FindName("ImportVideoButtonsContainer")).Visibility);
                 editor.ImportImageFromGalleryCommand.Execute(null);
                 fileDialog.OpenFile(writeJpg(application));
+                Assert.Equal(Visibility.Visible, ((FrameworkElement)view.FindName("ScenePreview")).Visibility);
                 editor.Scene.Name = "Breakout 2-1";
                 Assert.True(editor.SaveCommand.CanExecute(null));
                 editor.SaveCommand.Execute(null);

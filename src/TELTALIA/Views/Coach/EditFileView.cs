@@ -242,17 +242,17 @@ namespace TELTALIA.Views.Coach
             switch (_viewModel.Scene.Type)
             {
                 case SceneType.Animation:
-                    // A null preview shows the preview image element and hides the placeholder; a
-                    // loaded preview does the reverse. This is kept as it stands in the code.
+                    // A null preview shows the placeholder and hides the preview image element; a
+                    // loaded preview does the reverse.
                     if (_viewModel.Preview == null)
-                    {
-                        _animationPreviewPlaceholder.Visibility = Visibility.Collapsed;
-                        _scenePreview.Visibility = Visibility.Visible;
-                    }
-                    else
                     {
                         _animationPreviewPlaceholder.Visibility = Visibility.Visible;
                         _scenePreview.Visibility = Visibility.Collapsed;
+                    }
+                    else
+                    {
+                        _animationPreviewPlaceholder.Visibility = Visibility.Collapsed;
+                        _scenePreview.Visibility = Visibility.Visible;
                         updateScenePreview();
                     }
 
@@ -265,12 +265,12 @@ namespace TELTALIA.Views.Coach
                     if (_viewModel.Preview == null)
                     {
                         _importThumbnailButton.Visibility = Visibility.Visible;
-                        _scenePreview.Visibility = Visibility.Visible;
+                        _scenePreview.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
                         _importThumbnailButton.Visibility = Visibility.Collapsed;
-                        _scenePreview.Visibility = Visibility.Collapsed;
+                        _scenePreview.Visibility = Visibility.Visible;
                         updateScenePreview();
                     }
 
@@ -280,11 +280,11 @@ namespace TELTALIA.Views.Coach
                     _animationPreviewPlaceholder.Visibility = Visibility.Visible;
                     if (_viewModel.Preview == null)
                     {
-                        _scenePreview.Visibility = Visibility.Visible;
+                        _scenePreview.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
-                        _scenePreview.Visibility = Visibility.Collapsed;
+                        _scenePreview.Visibility = Visibility.Visible;
                         updateScenePreview();
                     }
                     break;
