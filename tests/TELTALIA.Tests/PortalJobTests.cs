@@ -83,6 +83,27 @@ namespace TELTALIA.Tests
         }
 
         [Fact]
+        public void PackageButtonReopensTheOrganisationsListAndClosesItAgain()
+        {
+            using (var app = new PlayerSession(_server, false))
+            {
+                app.LogIn(ServerFixture.PortalAdmin);
+                Assert.True(app.Find<Button>(x => x.Name == "FilesMenu").PerformClick());
+                var packageButton = app.Find<Button>(x => x.Name == "PackageButton");
+                Assert.True(packageButton.PerformClick());
+                var packageBrowser = (PackageBrowserViewModel)app.Find<Views.Coach.PackageBrowserView>().DataContext;
+                Assert.True(PlayerLoop.RunFramesUntil(() => packageBrowser.Organisations.Any(), 500));
+                packageBrowser.Organisations[0].ShowArticlesCommand.Execute(null);
+                var articles = (ArticleBrowserViewModel)app.Find<Views.Coach.ArticleBrowserView>().DataContext;
+                foreach (var shown in new[] { false, true, false })
+                {
+                    Assert.True(packageButton.PerformClick());
+                    Assert.Equal(shown, articles.OrganisationIconUrl != null);
+                }
+            }
+        }
+
+        [Fact]
         public void AdminSetsAPortalPackageProductionReady()
         {
             using (var app = new PlayerSession(_server, false))

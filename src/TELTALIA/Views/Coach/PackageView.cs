@@ -45,6 +45,7 @@ namespace TELTALIA.Views.Coach
         private Localizator _localizator;
 
         private Action<string, object[]> _requestNavigation;
+        private Action _navigationEnded;
 
         /// <summary>
         /// Remembers the last list navigated to (name and arguments) so the toggle button, drag
@@ -179,22 +180,16 @@ namespace TELTALIA.Views.Coach
             {
                 _detailsView.NavigateFrom(() =>
                 {
-                    // A new handler is added on every call and never removed, so earlier callbacks
-                    // fire again on later hides.
-                    _hideAnimation.Completed += (object sender, Noesis.EventArgs e) =>
-                    {
-                        navigationEnded?.Invoke();
-                    };
+                    _navigationEnded = navigationEnded;
+                    _hideAnimation.Completed += onHideAnimationCompleted;
                     _hideAnimation.Begin();
                     _visibility = PackageViewVisibility.None;
                 });
             }
             else
             {
-                _hideAnimation.Completed += (object sender, Noesis.EventArgs e) =>
-                {
-                    navigationEnded?.Invoke();
-                };
+                _navigationEnded = navigationEnded;
+                _hideAnimation.Completed += onHideAnimationCompleted;
                 _hideAnimation.Begin();
 
                 // Leaves the open list's container visible for the next time the panel opens.
@@ -210,6 +205,12 @@ namespace TELTALIA.Views.Coach
                 _visibility = PackageViewVisibility.None;
             }
         } 
+
+        private void onHideAnimationCompleted(object sender, Noesis.EventArgs e)
+        {
+            _hideAnimation.Completed -= onHideAnimationCompleted;
+            _navigationEnded?.Invoke();
+        }
         #endregion
 
         /// <summary>
@@ -222,7 +223,6 @@ namespace TELTALIA.Views.Coach
             {
                 requestNavigationDelegate(GetLastListNavigationRequestOrDefault().Item1, GetLastListNavigationRequestOrDefault().Item2);
                 _showBrowserAnimation.Begin();
-                _visibility = PackageViewVisibility.List;
             }
             else if(_visibility == PackageViewVisibility.Articles)
             {
