@@ -58,6 +58,34 @@ namespace TELTALIA.Tests
         }
 
         [Fact]
+        public void MobilePortalPackageOffersTheRestoreOfASceneWhoseFilesAreMissing()
+        {
+            using (var session = new PlayerSession(_server, true))
+            {
+                session.LogIn(ServerFixture.PortalAdmin);
+                var article = (Article)Wait(done => session.Get<ShopService>().CreatePackage(ServerFixture.Organisation, "Portal restore", done, done));
+                session.Get<IArticleRepository>().Add(article);
+                var package = new Package { Uid = article.Uid, Name = article.Name, Type = PackageType.DownlodablePackage };
+                var scene = new Scene { Name = "Breakout", Type = SceneType.Picture };
+                session.Get<ISceneRepository>().Add(scene);
+                session.Get<IPackageRepository>().Add(package);
+                session.Get<IPackageRepository>().UpdateSceneInPackage(package, new[] { new SceneInPackage { Id = scene.Id, Minutes = 10, Order = 1 } });
+                ((RadioButton)((FrameworkElement)session.Main.Child).FindName("PackagesButton")).IsChecked = true;
+                ((RadioButton)session.Find<Views.Mobile.PackagesView>().FindName("PortalRadioButton")).IsChecked = true;
+                var portal = (PortalViewModel)session.Find<Views.Mobile.PortalView>().DataContext;
+                portal.SelectedOrganisation = session.Get<IUserSettings>().Organisations.Single();
+                Assert.True(PlayerLoop.RunFramesUntil(() => portal.Articles?.Any(x => x.IsT0 && x.AsT0.Article.Uid == article.Uid) == true, 500));
+                portal.ShowDetailsCommand.Execute(portal.Articles.Single(x => x.IsT0 && x.AsT0.Article.Uid == article.Uid));
+                var details = session.Find<Views.Mobile.PackageDetailsView>();
+                var viewModel = (PackageDetailsViewModel)details.DataContext;
+                Assert.True(PlayerLoop.RunFramesUntil(() => viewModel.ScenesInSelectedPackage?.Any() == true, 100));
+                viewModel.SelectedSceneInPackage = viewModel.ScenesInSelectedPackage.Single();
+
+                Assert.Equal(Visibility.Visible, ((UIElement)details.FindName("RestoreContainer")).Visibility);
+            }
+        }
+
+        [Fact]
         public void SceneNeverUploadedIsAddedToAPortalPackage()
         {
             Register(ServerFixture.PortalAdmin);

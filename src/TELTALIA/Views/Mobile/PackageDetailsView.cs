@@ -137,17 +137,17 @@ namespace TELTALIA.Views.Mobile
 
         private void restoreSceneCommand_CanExecuteChanged(object sender, System.EventArgs args)
         {
-            // When restore can run, the restore panel and the preview overlay are hidden;
-            // otherwise both are shown.
+            // When restore can run, the restore panel and the preview overlay are shown;
+            // otherwise both are hidden.
             if (_viewModel.RestoreSceneCommand.CanExecute(null))
-            {
-                _restoreContainer.Visibility = Visibility.Collapsed;
-                _showPreviewButtonOverlay.Visibility = Visibility.Collapsed;
-            }
-            else
             {
                 _restoreContainer.Visibility = Visibility.Visible;
                 _showPreviewButtonOverlay.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                _restoreContainer.Visibility = Visibility.Collapsed;
+                _showPreviewButtonOverlay.Visibility = Visibility.Collapsed;
             }
         }
     }
