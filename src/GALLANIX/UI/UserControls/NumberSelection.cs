@@ -122,14 +122,14 @@ namespace GALLANIX.UI.UserControls
 
             if (ButtonBackground != null)
             {
-                _upButton.Foreground = ButtonBackground;
-                _dwonButton.Foreground = ButtonBackground;
+                _upButton.Background = ButtonBackground;
+                _dwonButton.Background = ButtonBackground;
             }
 
             if (ButtonForeground != null)
             {
-                _upButton.Background = ButtonForeground;
-                _dwonButton.Background = ButtonForeground;
+                _upButton.Foreground = ButtonForeground;
+                _dwonButton.Foreground = ButtonForeground;
             }
 
             if (IsEditable)
@@ -309,8 +309,8 @@ namespace GALLANIX.UI.UserControls
                 return;
             }
 
-            instance._upButton.Foreground = newValue;
-            instance._dwonButton.Foreground = newValue;
+            instance._upButton.Background = newValue;
+            instance._dwonButton.Background = newValue;
         }
 
         private static void buttonForegroundChanged(object sender, DependencyPropertyChangedEventArgs args)
@@ -328,8 +328,8 @@ namespace GALLANIX.UI.UserControls
                 return;
             }
 
-            instance._upButton.Background = newValue;
-            instance._dwonButton.Background = newValue;
+            instance._upButton.Foreground = newValue;
+            instance._dwonButton.Foreground = newValue;
         }
     }
 }
