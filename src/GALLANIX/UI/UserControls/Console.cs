@@ -52,12 +52,11 @@ namespace GALLANIX.UI.UserControls
 
         public Console()
         {
+            // The collection is created before InitializeComponent, because loading the XAML
+            // raises Initialized, and OnInitialized binds _logs as the list's ItemsSource.
+            _logs = new ObservableCollection<Log>();
             Initialized += OnInitialized;
             InitializeComponent();
-
-            // The collection is created after InitializeComponent. This only works if Initialized
-            // fires later, because OnInitialized binds _logs as the list's ItemsSource.
-            _logs = new ObservableCollection<Log>();
         }
 
         void InitializeComponent()
