@@ -231,8 +231,9 @@ namespace GALLANIX.UI.UserControls
             }
             var header = selectedItem.Header as FileDescription;
 
-            // A folder is expanded, not returned. A file's path goes to OpenFile and the dialog
-            // stays visible.
+            // A folder is expanded, not returned. For a file, the folder field joined with the
+            // name field (which the user may have changed) goes to OpenFile, and the dialog stays
+            // visible.
             if (header.IsDirectory)
             {
                 expandFolder(selectedItem);
@@ -242,7 +243,7 @@ namespace GALLANIX.UI.UserControls
 
             if (OpenFile != null)
             {
-                OpenFile(header.Path);
+                OpenFile(selectedFolderTextBlock.Text + @"\" + fileNameInput.Text);
             }
         }
         
