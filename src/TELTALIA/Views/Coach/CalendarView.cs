@@ -209,7 +209,7 @@ namespace TELTALIA.Views.Coach
                     }
                 }
 
-                // When no handler reported a move, the dragged presenter is shown again. When the
+                // When no handler reported a move, the dragged presenter is shown. When the
                 // move succeeded, it stays as set in onCursorMoveInContainerBox.
                 if (_dragedContentPresenter != null && !isPackageMoved)
                 {
